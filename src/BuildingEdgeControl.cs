@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+[Serializable]
+public class BuildingEdgeControl : MonoBehaviour
+{
+    public List<Renderer> renderers;
+    public Material solidMaterial;
+    public Material fadeMaterial;
+    public Vector3 myNormal;
+    public Vector3 myPosition;
+    public float viewDot;
+    private bool fpsMode;
+    public BuildingEdgeControl() => this.viewDot = 1;
+    public virtual void Start() => this.renderers = new List<Renderer>();
+    public virtual void Update() 
+    {
+        if (LevelControl.gameType == "operation" && ChallengeControl.selectedOperation.fpsMode) this.fpsMode = true;
+        int num;
+        // Renderers are gathered lazily and only from meshes whose name contains "Combined"; if
+        // none match, the search repeats every frame.
+        if (this.renderers.Count == 0)
+        {
+            this.renderers = new List<Renderer>();
+            var componentsInChildren = (MeshFilter[]) ((Component) this).gameObject.GetComponentsInChildren<MeshFilter>();
+            num = 0;
+            for (; num < componentsInChildren.Length; num++)
+            {
+                if (componentsInChildren[num].mesh.name.Contains("Combined"))
+                {
+                    this.renderers.Add(((Component) componentsInChildren[num]).gameObject.renderer);
+                    ((Component) componentsInChildren[num]).gameObject.renderer.material = this.fadeMaterial;
+                }
+            }
+        }
+        // A normal pointing mostly down (ceiling) fades by camera height instead of view angle.
+        if (Vector3.Dot(this.myNormal, Vector3.up) < -0.9f)
+        {
+            if (GodControl.endingLevel != 2) this.viewDot = this.myPosition.y - ((Component) Camera.main).transform.position.y; else this.viewDot = -((Component) CameraControl.cameraScript.bossCam).transform.localPosition.y;
+            this.viewDot *= 3f;
+        }
+        else
+        {
+            this.viewDot = Vector3.Dot((((Component) Camera.main).transform.position - this.myPosition).normalized, this.myNormal.normalized);
+            this.viewDot *= 5f;
+            // During the boss intro the fade is pushed toward fully solid as bossIntroTimer goes
+            // from 0.75 down to 0.5.
+            if (GodControl.endingLevel == 2) this.viewDot = Mathf.Lerp(this.viewDot, 1f, 1 - (CameraControl.bossIntroTimer - 0.75f) / 0.25f);
+        }
+        if (this.viewDot > 1) this.viewDot = 1;
+        if (this.viewDot < 0) this.viewDot = 0;
+        // Smoothstep on the clamped value: 0.5 stays 0.5, 0.25 becomes about 0.16.
+        this.viewDot = 3 * this.viewDot * this.viewDot - 2 * this.viewDot * this.viewDot * this.viewDot;
+        num = 0;
+        for (; num < this.renderers.Count; num++)
+        {
+            // First-person mode always keeps edges solid.
+            if (this.viewDot >= 1 || this.fpsMode)
+            {
+                this.renderers[num].material = this.solidMaterial;
+                this.renderers[num].enabled = true;
+            }
+            else
+            {
+                this.renderers[num].material = this.fadeMaterial;
+                this.renderers[num].material.SetFloat("_Alpha", this.viewDot);
+                // Fully transparent edges are hidden rather than drawn at alpha 0.
+                if (!(this.viewDot > 0)) this.renderers[num].enabled = false; else this.renderers[num].enabled = true;
+            }
+        }
+    }
+    public virtual void Main()
+    {
+    }
+}
