@@ -24,11 +24,11 @@ public partial class GodControl : MonoBehaviour
             PlayerControl.selectedGadget = 0;
             LevelControl.gameType = "campaign";
         }
-        this.unpauseTicker = 0;
-        this.endingLevel = 0;
+        unpauseTicker = 0;
+        endingLevel = 0;
         // The campaign unlocks furniture sets as buildings are finished. From the seventh building
         // on, any of the three sets can appear.
-        if (LevelControl.gameType == "campaign") if (LevelControl.cCampaign.buildingsCompleted < 2) this.furnitureSet = 1; else if (LevelControl.cCampaign.buildingsCompleted < 4) this.furnitureSet = 2; else if (LevelControl.cCampaign.buildingsCompleted < 7) this.furnitureSet = 3; else this.furnitureSet = UnityEngine.Random.Range(1, 4); else
+        if (LevelControl.gameType == "campaign") if (LevelControl.cCampaign.buildingsCompleted < 2) furnitureSet = 1; else if (LevelControl.cCampaign.buildingsCompleted < 4) furnitureSet = 2; else if (LevelControl.cCampaign.buildingsCompleted < 7) furnitureSet = 3; else furnitureSet = UnityEngine.Random.Range(1, 4); else
         {
             List<int> sets = new List<int>();
             sets.Add(1);
@@ -36,9 +36,9 @@ public partial class GodControl : MonoBehaviour
             // and 61 record that.
             if (JSONPlayerPrefs.HasKey("Furniture Set")) sets.Add(2);
             if (JSONPlayerPrefs.HasKey("Another Furniture Set")) sets.Add(3);
-            this.furnitureSet = sets[UnityEngine.Random.Range(0, sets.Count)];
+            furnitureSet = sets[UnityEngine.Random.Range(0, sets.Count)];
         }
-        if (this.furnitureSet == 2)
+        if (furnitureSet == 2)
         {
             this.allObstacles = this.allObstacles2;
             this.permawallPrefab = this.permawallPrefab2;
@@ -50,7 +50,7 @@ public partial class GodControl : MonoBehaviour
             this.smallDoodads = this.smallDoodads2;
             JSONPlayerPrefs.SetInt("Furniture Set", 1);
         }
-        else if (this.furnitureSet == 3)
+        else if (furnitureSet == 3)
         {
             this.allObstacles = this.allObstacles3;
             this.permawallPrefab = this.permawallPrefab3;
@@ -63,43 +63,43 @@ public partial class GodControl : MonoBehaviour
             JSONPlayerPrefs.SetInt("Another Furniture Set", 1);
         }
         JSONPlayerPrefs.Save();
-        this.blockTeleportTimer = 0;
-        this.sequenceLength = 0;
-        this.staticItems = this.unlockedItems;
+        blockTeleportTimer = 0;
+        sequenceLength = 0;
+        staticItems = this.unlockedItems;
         this.availableObstacles = new List<Obstacle>();
-        this.maxFood = false;
-        this.smashedFood = 0;
+        maxFood = false;
+        smashedFood = 0;
         VideoOptionsControl.shadowLight.intensity = UnityEngine.Random.Range(0.35f, 0.55f);
         if (LevelControl.gameType == "campaign")
         {
-            this.currentBuildingNumber = LevelControl.cCampaign.buildingsCompleted;
-            this.currentFloorNumber = LevelControl.cBuilding.currentFloor;
-            if (this.currentFloorNumber == 2) this.newBuilding = true; else this.newBuilding = false;
+            currentBuildingNumber = LevelControl.cCampaign.buildingsCompleted;
+            currentFloorNumber = LevelControl.cBuilding.currentFloor;
+            if (currentFloorNumber == 2) newBuilding = true; else newBuilding = false;
         }
         if (LevelControl.gameType == "operation")
         {
-            this.currentBuildingNumber = ChallengeControl.selectedOperation.cLevelIndex / 2;
-            this.currentFloorNumber = ChallengeControl.selectedOperation.cLevelIndex % 2;
-            if (this.currentFloorNumber == 2) this.newBuilding = true; else this.newBuilding = false;
+            currentBuildingNumber = ChallengeControl.selectedOperation.cLevelIndex / 2;
+            currentFloorNumber = ChallengeControl.selectedOperation.cLevelIndex % 2;
+            if (currentFloorNumber == 2) newBuilding = true; else newBuilding = false;
         }
         if (LevelControl.gameType == "single" && ChallengeControl.selectedChallenge.wallMultiplier == 0) UnlockControl.UnlockOperation("ELITE: Wallless");
-        this.challengeTimer = 0;
+        challengeTimer = 0;
         UnityEngine.Time.timeScale = 1.0f;
-        this.paused = false;
+        paused = false;
         this.gTimeScale = 1;
         this.roundDisplayTimer = 0;
-        this.upgradeTextTimer = 0;
-        this.gotFoodBonus = false;
-        this.lastBlock = new Vector2(-1, -1);
-        this.myScript = (GodControl)this.gameObject.GetComponent(typeof(GodControl));
+        upgradeTextTimer = 0;
+        gotFoodBonus = false;
+        lastBlock = new Vector2(-1, -1);
+        myScript = (GodControl)this.gameObject.GetComponent(typeof(GodControl));
         this.storyWindow = (StoryWindowControl)this.gameObject.GetComponent(typeof(StoryWindowControl));
-        this.ssao = (SSAOEffectDepthCutoff)UnityEngine.Camera.main.GetComponent(typeof(SSAOEffectDepthCutoff));
+        ssao = (SSAOEffectDepthCutoff)UnityEngine.Camera.main.GetComponent(typeof(SSAOEffectDepthCutoff));
         if (VideoOptionsControl.SSAO)
         {
-            if (!this.ssao.enabled) this.ssao.enabled = true;
+            if (!ssao.enabled) ssao.enabled = true;
         }
-        else if (this.ssao.enabled) this.ssao.enabled = false;
-        this.scanlineAlpha = 0;
+        else if (ssao.enabled) ssao.enabled = false;
+        scanlineAlpha = 0;
         this.obstacleContainer = new GameObject();
         this.obstacleContainer.name = "Obstacle Container";
         this.bgContainer = new GameObject();
@@ -117,33 +117,33 @@ public partial class GodControl : MonoBehaviour
         if (LevelControl.gameType == "building" || LevelControl.gameType == "tutorial") this.floorHeight = LevelControl.cBuilding.currentFloor * 2 + 1; else if (LevelControl.gameType == "campaign") this.floorHeight = (int)((LevelControl.cCampaign.buildingsCompleted / 6f + 1) * LevelControl.cBuilding.currentFloor * 10 + 1); else if (LevelControl.gameType == "operation") this.floorHeight = (int)((LevelControl.cCampaign.buildingsCompleted / 6f + 1) * (ChallengeControl.selectedOperation.cLevelIndex % 2) * 10 + 1); else this.floorHeight = UnityEngine.Random.Range(1, 20);
         this.TintPalette();
         UnityEngine.Time.timeScale = 1;
-        this.realDeltaTime = 0;
+        realDeltaTime = 0;
         this.lastFrameTime = UnityEngine.Time.realtimeSinceStartup;
         bool flag = false;
-        this.stolenObstacles = 0;
-        this.levelStatus = "elevator arrive";
-        this.objectiveComplete = false;
-        this.foodComplete = false;
-        this.overdrive = false;
+        stolenObstacles = 0;
+        levelStatus = "elevator arrive";
+        objectiveComplete = false;
+        foodComplete = false;
+        overdrive = false;
         this.resetTimer = 0;
-        this.levelWidth = LevelControl.cLevel.levelWidth;
-        this.levelHeight = LevelControl.cLevel.levelHeight;
+        levelWidth = LevelControl.cLevel.levelWidth;
+        levelHeight = LevelControl.cLevel.levelHeight;
         this.startingGuards = LevelControl.cLevel.spawnEnemies;
         this.burglaryGoal = LevelControl.cLevel.burglaryGoal;
         this.objectSpawnChance = LevelControl.cLevel.objectSpawnChance;
         this.numberOfWalls = LevelControl.cLevel.numberOfWalls;
         // Expected gadget count spread over every tile of the level area.
-        this.gadgetSpawnChance = LevelControl.cLevel.targetGadgets / (this.levelWidth * this.levelHeight);
+        this.gadgetSpawnChance = LevelControl.cLevel.targetGadgets / (levelWidth * levelHeight);
         this.numberOfGadgets = (int)LevelControl.cLevel.targetGadgets;
         this.numberOfHealthPacks = LevelControl.cLevel.healthPacks;
         this.numberOfUpgrades = LevelControl.cLevel.upgradeBoxes;
-        this.objective = LevelControl.cLevel.objective;
+        objective = LevelControl.cLevel.objective;
         if (LevelControl.gameType == "operation") this.numberOfWalls *= ChallengeControl.selectedOperation.cLevel.wallMultiplier;
         if (LevelControl.gameType == "challenge" || LevelControl.gameType == "single") if (ChallengeControl.selectedChallenge.wallMultiplier != -1) this.numberOfWalls = ChallengeControl.selectedChallenge.wallMultiplier;
-        if (this.objective == "key") this.objective = "none";
+        if (objective == "key") objective = "none";
         // Below half difficulty, the sixth campaign building always has at least one health pack.
         if (LevelControl.gameType == "campaign" && !(LevelControl.cCampaign.descriptiveDifficulty >= 0.5f) && LevelControl.cCampaign.buildingsCompleted == 5 && this.numberOfHealthPacks < 1) this.numberOfHealthPacks = 1;
-        if (this.objective == "tag") this.numberOfGadgets++;
+        if (objective == "tag") this.numberOfGadgets++;
         int g = 0;
         int h = 0;
         int i = 0;
@@ -189,7 +189,7 @@ public partial class GodControl : MonoBehaviour
         // Layer 9 holds the exterior and scenery, the same layer used for the edges, pillars and
         // walls below.
         this.groundContainer.layer = 9;
-        Vector3 groundCenter = new Vector3(this.levelWidth / 2f, -this.floorHeight * this.buildingWallHeight, this.levelHeight / 2f);
+        Vector3 groundCenter = new Vector3(levelWidth / 2f, -this.floorHeight * this.buildingWallHeight, levelHeight / 2f);
         GameObject groundTile = null;
         GameObject groundPrefab = null;
         // A 7x7 grid of ground tiles, 50 units apart, is laid around the building at street depth.
@@ -237,19 +237,19 @@ public partial class GodControl : MonoBehaviour
                 {
                     // Distant building heights are multiples of 5, from 20 to 95.
                     buildingHeight = UnityEngine.Random.Range(4, 20) * 5;
-                    distantBuilding = ((GameObject)UnityEngine.Object.Instantiate(this.distantBuildingPrefabs[UnityEngine.Random.Range(0, this.distantBuildingPrefabs.Length)], new Vector3(g * this.buildingSpread + this.levelWidth / 2f, -this.floorHeight * this.buildingWallHeight + buildingHeight / 2f, h * this.buildingSpread + this.levelHeight / 2f), UnityEngine.Quaternion.Euler(0, UnityEngine.Random.Range(0, 4) * 90, 0))).transform;
+                    distantBuilding = ((GameObject)UnityEngine.Object.Instantiate(this.distantBuildingPrefabs[UnityEngine.Random.Range(0, this.distantBuildingPrefabs.Length)], new Vector3(g * this.buildingSpread + levelWidth / 2f, -this.floorHeight * this.buildingWallHeight + buildingHeight / 2f, h * this.buildingSpread + levelHeight / 2f), UnityEngine.Quaternion.Euler(0, UnityEngine.Random.Range(0, 4) * 90, 0))).transform;
                     distantBuilding.parent = this.distantBuildingContainer.transform;
                     distantBuilding.localScale = new Vector3(UnityEngine.Random.Range(12, 40), buildingHeight, UnityEngine.Random.Range(12, 40));
                     distantBuilding.gameObject.AddComponent(typeof(NoShadows));
                     distantBuilding.gameObject.AddComponent(typeof(NoCastShadows));
                 }
         }
-        this.tileObjects = new GameObject[this.levelWidth, this.levelHeight, 2];
-        this.holograms = new List<Transform>();
-        this.enemies = new List<Transform>();
-        this.untaggedEnemies = new List<Transform>();
-        this.taggedEnemies = new List<Transform>();
-        this.traps = new List<Transform>();
+        tileObjects = new GameObject[levelWidth, levelHeight, 2];
+        holograms = new List<Transform>();
+        enemies = new List<Transform>();
+        untaggedEnemies = new List<Transform>();
+        taggedEnemies = new List<Transform>();
+        traps = new List<Transform>();
         TileTrapControl.trapTiles = new List<Vector2>();
         int obstacleCount = this.allObstacles.Length;
         this.PickObstacles(obstacleCount);
@@ -272,12 +272,12 @@ public partial class GodControl : MonoBehaviour
         // Seeding with the building's chunk seed makes the setup and shape drawn next repeat for
         // the same building. Line 325 reseeds from the clock, so everything after the corner pick
         // varies from run to run.
-        if (LevelControl.gameType == "building" || LevelControl.gameType == "tutorial" || LevelControl.gameType == "campaign" || LevelControl.gameType == "operation") if (this.endingLevel != 1 && this.endingLevel != 3) UnityEngine.Random.seed = LevelControl.cBuilding.chunkSeed;
+        if (LevelControl.gameType == "building" || LevelControl.gameType == "tutorial" || LevelControl.gameType == "campaign" || LevelControl.gameType == "operation") if (endingLevel != 1 && endingLevel != 3) UnityEngine.Random.seed = LevelControl.cBuilding.chunkSeed;
         if (LevelControl.gameType == "campaign" && !AlphaVersionControl.alphaVersion && !AlphaVersionControl.betaVersion && !LevelControl.infiniteCampaign && LevelControl.cCampaign.buildingsCompleted == 6)
         {
-            this.endingLevel = LevelControl.cBuilding.currentFloor + 1;
-            this.levelWidth = LevelControl.cBuilding.levelWidth = 17;
-            this.levelHeight = LevelControl.cBuilding.levelHeight = 17;
+            endingLevel = LevelControl.cBuilding.currentFloor + 1;
+            levelWidth = LevelControl.cBuilding.levelWidth = 17;
+            levelHeight = LevelControl.cBuilding.levelHeight = 17;
             this.startingGuards = 0;
             this.numberOfUpgrades = 0;
             this.numberOfGadgets = 0;
@@ -285,8 +285,8 @@ public partial class GodControl : MonoBehaviour
         }
         if (LevelControl.gameType == "operation")
         {
-            this.endingLevel = ChallengeControl.selectedOperation.cLevel.endingLevel;
-            if (this.endingLevel != 0)
+            endingLevel = ChallengeControl.selectedOperation.cLevel.endingLevel;
+            if (endingLevel != 0)
             {
                 this.startingGuards = 0;
                 this.numberOfUpgrades = 0;
@@ -294,51 +294,51 @@ public partial class GodControl : MonoBehaviour
                 this.numberOfWalls = 1;
             }
         }
-        if (this.endingLevel == 1)
+        if (endingLevel == 1)
         {
             this.objectSpawnChance = 0.0f;
             this.numberOfHealthPacks = 4;
-            this.objective = "sequence";
+            objective = "sequence";
         }
-        else if (this.endingLevel == 2)
+        else if (endingLevel == 2)
         {
             this.objectSpawnChance = 0.75f;
             this.numberOfHealthPacks = 0;
-            this.objective = "none";
+            objective = "none";
         }
-        else if (this.endingLevel == 3)
+        else if (endingLevel == 3)
         {
             this.numberOfHealthPacks = 0;
             this.objectSpawnChance = 0.0f;
             this.startingGuards = 1;
             this.numberOfWalls = 0;
-            this.objective = "sequence";
+            objective = "sequence";
         }
         // Single mode is always mirrored unless it is an ending level. Other modes are mirrored
         // one time in three. Ending levels are never mirrored.
-        if (!(UnityEngine.Random.value >= 2.0f / 3.0f) && LevelControl.gameType != "single" || this.endingLevel != 0) mirrored = false; else mirrored = true;
+        if (!(UnityEngine.Random.value >= 2.0f / 3.0f) && LevelControl.gameType != "single" || endingLevel != 0) mirrored = false; else mirrored = true;
         // The building runs along its longer axis. A square level picks an axis at random.
-        if (this.levelWidth > this.levelHeight) vertical = false; else if (this.levelWidth < this.levelHeight) vertical = true; else if (!(UnityEngine.Random.value >= 0.5f)) vertical = true; else vertical = false;
+        if (levelWidth > levelHeight) vertical = false; else if (levelWidth < levelHeight) vertical = true; else if (!(UnityEngine.Random.value >= 0.5f)) vertical = true; else vertical = false;
         shape = UnityEngine.Random.Range(0, 8);
-        if (this.endingLevel != 0) shape = 0;
+        if (endingLevel != 0) shape = 0;
         if (LevelControl.gameType == "operation" && ChallengeControl.selectedOperation.forceRectangularBuilding) shape = 0;
         // Mirrored buildings move shapes 1 and 3 to 2 and 4, which cut corners in matched pairs.
         if (mirrored) if (shape == 1 || shape == 3) shape++;
         // For a width of 17, Floor(17/2) is 8, and subtracting 3 gives 5. Random.Range then
         // returns a float from 1 to 5, so the cut after Ceil is 1 to 5 tiles.
-        cut = new Vector2(UnityEngine.Mathf.Ceil(UnityEngine.Random.Range(1, UnityEngine.Mathf.Floor(this.levelWidth / 2) - 3)), UnityEngine.Mathf.Ceil(UnityEngine.Random.Range(1, UnityEngine.Mathf.Floor(this.levelHeight / 2) - 3)));
+        cut = new Vector2(UnityEngine.Mathf.Ceil(UnityEngine.Random.Range(1, UnityEngine.Mathf.Floor(levelWidth / 2) - 3)), UnityEngine.Mathf.Ceil(UnityEngine.Random.Range(1, UnityEngine.Mathf.Floor(levelHeight / 2) - 3)));
         if (shape == 5)
         {
             // The centre hole's size must match the level's parity so it sits evenly. For width 17
             // and cut 3, the hole covers columns 7 to 9, with three columns on each side.
-            if (cut.x % 2 != this.levelWidth % 2) cut.x = cut.x + 1;
-            if (cut.y % 2 != this.levelHeight % 2) cut.y = cut.y + 1;
+            if (cut.x % 2 != levelWidth % 2) cut.x = cut.x + 1;
+            if (cut.y % 2 != levelHeight % 2) cut.y = cut.y + 1;
         }
         if (shape == 6) if (!vertical)
             {
-                if (cut.y % 2 != this.levelHeight % 2) cut.y = cut.y + 1;
+                if (cut.y % 2 != levelHeight % 2) cut.y = cut.y + 1;
             }
-            else if (cut.x % 2 != this.levelWidth % 2) cut.x = cut.x + 1;
+            else if (cut.x % 2 != levelWidth % 2) cut.x = cut.x + 1;
         if (shape == 7)
         {
             // Shape 7's slot is at least 3 tiles wide. It cuts up to twice the cut depth from one
@@ -347,16 +347,16 @@ public partial class GodControl : MonoBehaviour
             if (!(cut.y >= 3)) cut.y = 3;
             if (vertical)
             {
-                if (cut.y % 2 != this.levelHeight % 2) cut.y = cut.y + 1;
+                if (cut.y % 2 != levelHeight % 2) cut.y = cut.y + 1;
             }
-            else if (cut.x % 2 != this.levelWidth % 2) cut.x = cut.x + 1;
+            else if (cut.x % 2 != levelWidth % 2) cut.x = cut.x + 1;
         }
-        this.map = new string[this.levelWidth, this.levelHeight];
-        this.roomMap = new int[this.levelWidth, this.levelHeight];
+        map = new string[levelWidth, levelHeight];
+        this.roomMap = new int[levelWidth, levelHeight];
         corner = UnityEngine.Random.Range(0, 4);
         // The corner is drawn before this reseed, so it still follows the chunk seed. Ending
         // levels 1 and 3 keep the seeded sequence for the rest of the build.
-        if (LevelControl.gameType == "building" || LevelControl.gameType == "campaign" || LevelControl.gameType == "operation") if (this.endingLevel != 1 && this.endingLevel != 3) UnityEngine.Random.seed = (int)(UnityEngine.Mathf.Floor(UnityEngine.Time.realtimeSinceStartup * 1000) % 1401233);
+        if (LevelControl.gameType == "building" || LevelControl.gameType == "campaign" || LevelControl.gameType == "operation") if (endingLevel != 1 && endingLevel != 3) UnityEngine.Random.seed = (int)(UnityEngine.Mathf.Floor(UnityEngine.Time.realtimeSinceStartup * 1000) % 1401233);
         if (LevelControl.gameType == "challenge")
         {
             if (ChallengeControl.selectedChallenge.digCaves)
@@ -422,23 +422,23 @@ public partial class GodControl : MonoBehaviour
                     {
                         // Map characters: '-' air, '|' wall, '+' outside, 'K' key, '=' start, '!'
                         // gadget. g is the column and h is the row.
-                        if (symbol == "-") this.map[g, h] = "air"; else if (symbol == "|") this.map[g, h] = "permawall"; else if (symbol == "+") this.map[g, h] = "outside"; else if (symbol == "K")
+                        if (symbol == "-") map[g, h] = "air"; else if (symbol == "|") map[g, h] = "permawall"; else if (symbol == "+") map[g, h] = "outside"; else if (symbol == "K")
                         {
-                            this.key = (GameObject)UnityEngine.Object.Instantiate(this.keyPrefab, new Vector3(g + 0.5f, 0, h + 0.5f), UnityEngine.Quaternion.identity);
+                            key = (GameObject)UnityEngine.Object.Instantiate(this.keyPrefab, new Vector3(g + 0.5f, 0, h + 0.5f), UnityEngine.Quaternion.identity);
                             keyPosition = new Vector2(g, h);
-                            this.map[g, h] = "key";
+                            map[g, h] = "key";
                         }
                         else if (symbol == "=")
                         {
                             this.startFlag = (GameObject)UnityEngine.Object.Instantiate(this.startPrefab, new Vector3(g + 0.5f, 0, h + 0.5f), UnityEngine.Quaternion.identity);
-                            this.hero = this.staticHero = (GameObject)UnityEngine.Object.Instantiate(this.heroPrefab, new Vector3(g + 0.5f, 0, h + 0.5f), UnityEngine.Quaternion.identity);
-                            this.map[g, h] = "player";
-                            this.heroSpawnPosition = new Vector2(g + 0.5f, h + 0.5f);
+                            this.hero = staticHero = (GameObject)UnityEngine.Object.Instantiate(this.heroPrefab, new Vector3(g + 0.5f, 0, h + 0.5f), UnityEngine.Quaternion.identity);
+                            map[g, h] = "player";
+                            heroSpawnPosition = new Vector2(g + 0.5f, h + 0.5f);
                         }
                         else if (symbol == "!")
                         {
                             gadgetSpots.Add(new Vector2(g, h));
-                            this.map[g, h] = "gadget";
+                            map[g, h] = "gadget";
                         }
                         g++;
                     }
@@ -447,124 +447,124 @@ public partial class GodControl : MonoBehaviour
         }
         if (LevelControl.gameType != "challenge")
         {
-            for (g = 0; g < this.levelWidth; g++)
+            for (g = 0; g < levelWidth; g++)
             {
-                for (h = 0; h < this.levelHeight; h++)
+                for (h = 0; h < levelHeight; h++)
                 {
-                    this.map[g, h] = "air";
+                    map[g, h] = "air";
                     if (shape == 1)
                     {
                         if (corner == 0)
                         {
-                            if (!(g >= cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
+                            if (!(g >= cut.x) && !(h >= cut.y)) map[g, h] = "outside";
                         }
                         else if (corner == 1)
                         {
-                            if (!(g >= cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
+                            if (!(g >= cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
                         }
                         else if (corner == 2)
                         {
-                            if (!(g < this.levelWidth - cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
+                            if (!(g < levelWidth - cut.x) && !(h >= cut.y)) map[g, h] = "outside";
                         }
-                        else if (corner == 3) if (!(g < this.levelWidth - cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
+                        else if (corner == 3) if (!(g < levelWidth - cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
                     }
                     else if (shape == 2) if (!vertical)
                         {
                             if (corner % 2 == 0)
                             {
-                                if (!(g >= cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
-                                if (!(g < this.levelWidth - cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
+                                if (!(g >= cut.x) && !(h >= cut.y)) map[g, h] = "outside";
+                                if (!(g < levelWidth - cut.x) && !(h >= cut.y)) map[g, h] = "outside";
                             }
                             else
                             {
-                                if (!(g >= cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
-                                if (!(g < this.levelWidth - cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
+                                if (!(g >= cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
+                                if (!(g < levelWidth - cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
                             }
                         }
                         else if (corner % 2 == 0)
                         {
-                            if (!(g >= cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
-                            if (!(g >= cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
+                            if (!(g >= cut.x) && !(h >= cut.y)) map[g, h] = "outside";
+                            if (!(g >= cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
                         }
                         else
                         {
-                            if (!(g < this.levelWidth - cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
-                            if (!(g < this.levelWidth - cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
+                            if (!(g < levelWidth - cut.x) && !(h >= cut.y)) map[g, h] = "outside";
+                            if (!(g < levelWidth - cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
                         }
                     else if (shape == 3) if (corner % 2 == 0)
                         {
-                            if (!(g >= cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
-                            if (!(g < this.levelWidth - cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
+                            if (!(g >= cut.x) && !(h >= cut.y)) map[g, h] = "outside";
+                            if (!(g < levelWidth - cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
                         }
                         else
                         {
-                            if (!(g < this.levelWidth - cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
-                            if (!(g >= cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
+                            if (!(g < levelWidth - cut.x) && !(h >= cut.y)) map[g, h] = "outside";
+                            if (!(g >= cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
                         }
                     else if (shape == 4)
                     {
-                        if (!(g >= cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
-                        if (!(g >= cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
-                        if (!(g < this.levelWidth - cut.x) && !(h >= cut.y)) this.map[g, h] = "outside";
-                        if (!(g < this.levelWidth - cut.x) && !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
+                        if (!(g >= cut.x) && !(h >= cut.y)) map[g, h] = "outside";
+                        if (!(g >= cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
+                        if (!(g < levelWidth - cut.x) && !(h >= cut.y)) map[g, h] = "outside";
+                        if (!(g < levelWidth - cut.x) && !(h < levelHeight - cut.y)) map[g, h] = "outside";
                     }
                     else if (shape == 5)
                     {
-                        center = new Vector2(this.levelWidth / 2.0f, this.levelHeight / 2.0f);
-                        if (!(g < center.x - cut.x / 2.0f) && !(g >= center.x + cut.x / 2.0f) && !(h < center.y - cut.y / 2.0f) && !(h >= center.y + cut.y / 2.0f)) this.map[g, h] = "outside";
+                        center = new Vector2(levelWidth / 2.0f, levelHeight / 2.0f);
+                        if (!(g < center.x - cut.x / 2.0f) && !(g >= center.x + cut.x / 2.0f) && !(h < center.y - cut.y / 2.0f) && !(h >= center.y + cut.y / 2.0f)) map[g, h] = "outside";
                     }
                     else if (shape == 6)
                     {
-                        center = new Vector2(this.levelWidth / 2.0f, this.levelHeight / 2.0f);
+                        center = new Vector2(levelWidth / 2.0f, levelHeight / 2.0f);
                         if (!vertical)
                         {
-                            if (!(h < center.y - cut.y / 2.0f) && !(h >= center.y + cut.y / 2.0f)) if (g < cut.x || !(g < this.levelWidth - cut.x)) this.map[g, h] = "outside";
+                            if (!(h < center.y - cut.y / 2.0f) && !(h >= center.y + cut.y / 2.0f)) if (g < cut.x || !(g < levelWidth - cut.x)) map[g, h] = "outside";
                         }
-                        else if (!(g < center.x - cut.x / 2.0f) && !(g >= center.x + cut.x / 2.0f)) if (h < cut.y || !(h < this.levelHeight - cut.y)) this.map[g, h] = "outside";
+                        else if (!(g < center.x - cut.x / 2.0f) && !(g >= center.x + cut.x / 2.0f)) if (h < cut.y || !(h < levelHeight - cut.y)) map[g, h] = "outside";
                     }
                     else if (shape == 7)
                     {
-                        center = new Vector2(this.levelWidth / 2.0f, this.levelHeight / 2.0f);
+                        center = new Vector2(levelWidth / 2.0f, levelHeight / 2.0f);
                         if (vertical)
                         {
                             if (!(h < center.y - cut.y / 2.0f) && !(h >= center.y + cut.y / 2.0f)) if (corner % 2 == 0)
                                 {
-                                    if (!(g <= cut.x * 2)) this.map[g, h] = "outside";
+                                    if (!(g <= cut.x * 2)) map[g, h] = "outside";
                                 }
-                                else if (!(g >= this.levelWidth - cut.x * 2)) this.map[g, h] = "outside";
+                                else if (!(g >= levelWidth - cut.x * 2)) map[g, h] = "outside";
                         }
                         else if (!(g < center.x - cut.x / 2.0f) && !(g >= center.x + cut.x / 2.0f)) if (corner % 2 == 0)
                             {
-                                if (!(h <= cut.y * 2)) this.map[g, h] = "outside";
+                                if (!(h <= cut.y * 2)) map[g, h] = "outside";
                             }
-                            else if (!(h >= this.levelHeight - cut.y * 2)) this.map[g, h] = "outside";
+                            else if (!(h >= levelHeight - cut.y * 2)) map[g, h] = "outside";
                     }
                 }
             }
         }
         this.unshuffledOpenTiles = new List<Vector2>();
-        this.openTiles = new List<Vector2>();
-        this.nonRoadTiles = new List<Vector2>();
+        openTiles = new List<Vector2>();
+        nonRoadTiles = new List<Vector2>();
         g = 0;
-        for (; g < this.levelWidth; g++)
+        for (; g < levelWidth; g++)
         {
             h = 0;
-            for (; h < this.levelHeight; h++) if (this.map[g, h] == "air") this.unshuffledOpenTiles.Add(new Vector2(g, h));
+            for (; h < levelHeight; h++) if (map[g, h] == "air") this.unshuffledOpenTiles.Add(new Vector2(g, h));
         }
         // This shuffles the list. The loop body picks a random index first, then the increment
         // clause moves that tile to openTiles. The earlier value of g is never used.
-        for (; this.unshuffledOpenTiles.Count != 0; this.openTiles.Add(this.unshuffledOpenTiles[g]), this.unshuffledOpenTiles.RemoveAt(g))
+        for (; this.unshuffledOpenTiles.Count != 0; openTiles.Add(this.unshuffledOpenTiles[g]), this.unshuffledOpenTiles.RemoveAt(g))
         { g = UnityEngine.Random.Range(0, this.unshuffledOpenTiles.Count); }
-        if (LevelControl.gameType != "challenge") if (this.endingLevel == 2) makeBossPermawalls(); else if (!mirrored) makePermawalls((int)this.numberOfWalls); else makeMirroredPermawalls((int)this.numberOfWalls, vertical);
+        if (LevelControl.gameType != "challenge") if (endingLevel == 2) makeBossPermawalls(); else if (!mirrored) makePermawalls((int)this.numberOfWalls); else makeMirroredPermawalls((int)this.numberOfWalls, vertical);
         List<Vector2> neighbours = null;
         List<Vector2> diagonals = null;
         Quaternion wallRotation = default(Quaternion);
         GameObject wallPrefab = null;
         Vector3 wallDoodadPosition;
         Vector3 wallDoodadAngles;
-        for (g = 0; g < this.levelWidth; g++)
+        for (g = 0; g < levelWidth; g++)
         {
-            for (h = 0; h < this.levelHeight; h++) if (this.endingLevel != 2) if (this.map[g, h] == "permawall")
+            for (h = 0; h < levelHeight; h++) if (endingLevel != 2) if (map[g, h] == "permawall")
                     {
                         neighbours = new List<Vector2>();
                         diagonals = new List<Vector2>();
@@ -572,7 +572,7 @@ public partial class GodControl : MonoBehaviour
                         for (i = 0; i < 4; i++)
                         {
                             if (i == 0) tile = new Vector2(1, 0); else if (i == 1) tile = new Vector2(-1, 0); else if (i == 2) tile = new Vector2(0, 1); else if (i == 3) tile = new Vector2(0, -1);
-                            if (!(g + tile.x < 0) && !(g + tile.x >= this.levelWidth) && !(h + tile.y < 0) && !(h + tile.y >= this.levelHeight) && this.map[(int)(g + tile.x), (int)(h + tile.y)] == "permawall") neighbours.Add(tile);
+                            if (!(g + tile.x < 0) && !(g + tile.x >= levelWidth) && !(h + tile.y < 0) && !(h + tile.y >= levelHeight) && map[(int)(g + tile.x), (int)(h + tile.y)] == "permawall") neighbours.Add(tile);
                         }
                         for (i = 0; i < neighbours.Count; i++)
                         {
@@ -580,7 +580,7 @@ public partial class GodControl : MonoBehaviour
                             // Two perpendicular in-bounds neighbours always give an in-bounds
                             // diagonal, so this index needs no bounds check. Opposite neighbours
                             // sum to zero and are skipped.
-                            for (; k < neighbours.Count; k++) if (neighbours[i] + neighbours[k] != Vector2.zero) if (this.map[(int)(g + neighbours[i].x + neighbours[k].x), (int)(h + neighbours[i].y + neighbours[k].y)] == "permawall") diagonals.Add(neighbours[i] + neighbours[k]);
+                            for (; k < neighbours.Count; k++) if (neighbours[i] + neighbours[k] != Vector2.zero) if (map[(int)(g + neighbours[i].x + neighbours[k].x), (int)(h + neighbours[i].y + neighbours[k].y)] == "permawall") diagonals.Add(neighbours[i] + neighbours[k]);
                         }
                         // The piece depends on the wall neighbours: none gives a single block, a
                         // straight run gives a line, two at a right angle give a corner, three
@@ -614,18 +614,18 @@ public partial class GodControl : MonoBehaviour
                                 wallRotation = UnityEngine.Quaternion.Euler(0, UnityEngine.Mathf.Round(angle + 180), 0);
                             }
                         else if (neighbours.Count == 4) if (diagonals.Count == 0) wallPrefab = this.permawallCrossPrefab; else wallPrefab = this.permawallPrefab;
-                        this.tileObjects[g, h, 0] = (GameObject)UnityEngine.Object.Instantiate(wallPrefab, new Vector3(g + 0.5f, 1, h + 0.5f), wallRotation);
-                        children = this.tileObjects[g, h, 0].GetComponentsInChildren<Transform>();
+                        tileObjects[g, h, 0] = (GameObject)UnityEngine.Object.Instantiate(wallPrefab, new Vector3(g + 0.5f, 1, h + 0.5f), wallRotation);
+                        children = tileObjects[g, h, 0].GetComponentsInChildren<Transform>();
                         // A wall doodad only appears on a side of the wall facing a non-wall tile.
                         // It is found by stepping one tile in the marker's direction from the wall
                         // centre.
-                        for (i = 0; i < children.Length; i++) if (children[i].gameObject.name == "Wall Doodad") if (!this.checkWallTile(new Vector2(g, h) + (new Vector2(children[i].position.x, children[i].position.z) - new Vector2(this.tileObjects[g, h, 0].transform.position.x, this.tileObjects[g, h, 0].transform.position.z)).normalized, this.map) && !(UnityEngine.Random.value >= this.wallDoodadSpawnChance))
+                        for (i = 0; i < children.Length; i++) if (children[i].gameObject.name == "Wall Doodad") if (!this.checkWallTile(new Vector2(g, h) + (new Vector2(children[i].position.x, children[i].position.z) - new Vector2(tileObjects[g, h, 0].transform.position.x, tileObjects[g, h, 0].transform.position.z)).normalized, map) && !(UnityEngine.Random.value >= this.wallDoodadSpawnChance))
                                     {
                                         doodad = (GameObject)UnityEngine.Object.Instantiate(this.wallDoodads[UnityEngine.Random.Range(0, this.wallDoodads.Length)], children[i].position, UnityEngine.Quaternion.identity);
                                         wallDoodadPosition = doodad.transform.position;
                                         wallDoodadPosition.y = wallDoodadPosition.y + UnityEngine.Random.Range(-0.2f, 0.2f);
                                         doodad.transform.position = wallDoodadPosition;
-                                        doodad.transform.parent = this.tileObjects[g, h, 0].transform;
+                                        doodad.transform.parent = tileObjects[g, h, 0].transform;
                                         // The doodad is turned to face away from the wall centre,
                                         // using its local offset. It gets a random height and a
                                         // tilt of up to 15 degrees.
@@ -637,71 +637,71 @@ public partial class GodControl : MonoBehaviour
                                         wallDoodadAngles.z = UnityEngine.Random.Range(-15.0f, 15.0f);
                                         doodad.transform.localEulerAngles = wallDoodadAngles;
                                     }
-                        this.tileObjects[g, h, 0].AddComponent(typeof(CombineChildren));
-                        this.tileObjects[g, h, 0].AddComponent(typeof(NoShadows));
-                        this.tileObjects[g, h, 0].transform.parent = this.obstacleContainer.transform;
+                        tileObjects[g, h, 0].AddComponent(typeof(CombineChildren));
+                        tileObjects[g, h, 0].AddComponent(typeof(NoShadows));
+                        tileObjects[g, h, 0].transform.parent = this.obstacleContainer.transform;
                     }
         }
         this.allDoors = new List<Door>();
         Door door = null;
-        for (g = 0; g < this.levelWidth; g++)
+        for (g = 0; g < levelWidth; g++)
         {
-            for (h = 0; h < this.levelHeight; h++) if (!this.checkWallTile(new Vector2(g, h), this.map))
+            for (h = 0; h < levelHeight; h++) if (!this.checkWallTile(new Vector2(g, h), map))
                 {
                     // A one-wide horizontal gap between walls becomes a door. At least one
                     // diagonal must be open, so a tile walled on every side is not a door.
-                    if (this.checkWallTile(new Vector2(g + 1, h), this.map) && this.checkWallTile(new Vector2(g - 1, h), this.map)) if (!this.checkWallTile(new Vector2(g + 1, h + 1), this.map) || !this.checkWallTile(new Vector2(g + 1, h - 1), this.map) || !this.checkWallTile(new Vector2(g - 1, h + 1), this.map) || !this.checkWallTile(new Vector2(g - 1, h - 1), this.map))
+                    if (this.checkWallTile(new Vector2(g + 1, h), map) && this.checkWallTile(new Vector2(g - 1, h), map)) if (!this.checkWallTile(new Vector2(g + 1, h + 1), map) || !this.checkWallTile(new Vector2(g + 1, h - 1), map) || !this.checkWallTile(new Vector2(g - 1, h + 1), map) || !this.checkWallTile(new Vector2(g - 1, h - 1), map))
                         {
                             door = new Door();
                             door.position = new Vector2(g, h);
                             door.direction = Vector2.right;
                             door.length = 1;
                             this.allDoors.Add(door);
-                            this.map[g, h] = "door";
+                            map[g, h] = "door";
                         }
-                    if (this.checkWallTile(new Vector2(g, h + 1), this.map) && this.checkWallTile(new Vector2(g, h - 1), this.map)) if (!this.checkWallTile(new Vector2(g + 1, h + 1), this.map) || !this.checkWallTile(new Vector2(g - 1, h + 1), this.map) || !this.checkWallTile(new Vector2(g + 1, h - 1), this.map) || !this.checkWallTile(new Vector2(g - 1, h - 1), this.map))
+                    if (this.checkWallTile(new Vector2(g, h + 1), map) && this.checkWallTile(new Vector2(g, h - 1), map)) if (!this.checkWallTile(new Vector2(g + 1, h + 1), map) || !this.checkWallTile(new Vector2(g - 1, h + 1), map) || !this.checkWallTile(new Vector2(g + 1, h - 1), map) || !this.checkWallTile(new Vector2(g - 1, h - 1), map))
                         {
                             door = new Door();
                             door.position = new Vector2(g, h);
                             door.direction = Vector2.up;
                             door.length = 1;
                             this.allDoors.Add(door);
-                            this.map[g, h] = "door";
+                            map[g, h] = "door";
                         }
                     // Two-wide gaps become a single door of length 2 that covers both tiles.
-                    if (!this.checkWallTile(new Vector2(g + 1, h), this.map) && this.checkWallTile(new Vector2(g + 2, h), this.map) && this.checkWallTile(new Vector2(g - 1, h), this.map)) if (!this.checkWallTile(new Vector2(g + 2, h + 1), this.map) || !this.checkWallTile(new Vector2(g + 2, h - 1), this.map) || !this.checkWallTile(new Vector2(g - 1, h + 1), this.map) || !this.checkWallTile(new Vector2(g - 1, h - 1), this.map))
+                    if (!this.checkWallTile(new Vector2(g + 1, h), map) && this.checkWallTile(new Vector2(g + 2, h), map) && this.checkWallTile(new Vector2(g - 1, h), map)) if (!this.checkWallTile(new Vector2(g + 2, h + 1), map) || !this.checkWallTile(new Vector2(g + 2, h - 1), map) || !this.checkWallTile(new Vector2(g - 1, h + 1), map) || !this.checkWallTile(new Vector2(g - 1, h - 1), map))
                         {
                             door = new Door();
                             door.position = new Vector2(g, h);
                             door.direction = Vector2.right;
                             door.length = 2;
                             this.allDoors.Add(door);
-                            this.map[g, h] = "door";
-                            this.map[g + 1, h] = "door";
+                            map[g, h] = "door";
+                            map[g + 1, h] = "door";
                         }
-                    if (!this.checkWallTile(new Vector2(g, h + 1), this.map) && this.checkWallTile(new Vector2(g, h + 2), this.map) && this.checkWallTile(new Vector2(g, h - 1), this.map)) if (!this.checkWallTile(new Vector2(g + 1, h + 2), this.map) || !this.checkWallTile(new Vector2(g - 1, h + 2), this.map) || !this.checkWallTile(new Vector2(g + 1, h - 1), this.map) || !this.checkWallTile(new Vector2(g - 1, h - 1), this.map))
+                    if (!this.checkWallTile(new Vector2(g, h + 1), map) && this.checkWallTile(new Vector2(g, h + 2), map) && this.checkWallTile(new Vector2(g, h - 1), map)) if (!this.checkWallTile(new Vector2(g + 1, h + 2), map) || !this.checkWallTile(new Vector2(g - 1, h + 2), map) || !this.checkWallTile(new Vector2(g + 1, h - 1), map) || !this.checkWallTile(new Vector2(g - 1, h - 1), map))
                         {
                             door = new Door();
                             door.position = new Vector2(g, h);
                             door.direction = Vector2.up;
                             door.length = 2;
                             this.allDoors.Add(door);
-                            this.map[g, h] = "door";
-                            this.map[g, h + 1] = "door";
+                            map[g, h] = "door";
+                            map[g, h + 1] = "door";
                         }
                 }
         }
         this.allRooms = new List<Room>();
         List<Vector2> roomlessTiles = new List<Vector2>();
-        for (g = 0; g < this.levelWidth; g++)
+        for (g = 0; g < levelWidth; g++)
         {
-            for (h = 0; h < this.levelHeight; h++)
+            for (h = 0; h < levelHeight; h++)
             {
-                if (this.map[g, h] == "air")
+                if (map[g, h] == "air")
                 {
                     // Only plain air becomes roomless. Door tiles are still marked "door" here, so
                     // no room fill includes them.
-                    this.map[g, h] = "roomless";
+                    map[g, h] = "roomless";
                     roomlessTiles.Add(new Vector2(g, h));
                 }
             }
@@ -722,34 +722,34 @@ public partial class GodControl : MonoBehaviour
             this.allRooms.Add(new Room(this.availableObstacles));
             roomIndex++;
         }
-        for (g = 0; g < this.levelWidth; g++)
+        for (g = 0; g < levelWidth; g++)
         {
             // Doors become air again once rooms are numbered, so later placement can use them.
-            for (h = 0; h < this.levelHeight; h++) if (this.map[g, h] == "door") this.map[g, h] = "air";
+            for (h = 0; h < levelHeight; h++) if (map[g, h] == "door") map[g, h] = "air";
         }
         if (this.startFlag == null)
         {
-            if (this.endingLevel == 1 || this.endingLevel == 3)
+            if (endingLevel == 1 || endingLevel == 3)
             {
                 // Ending levels 1 and 3 spawn the hero at (3,8). That tile must be in openTiles,
                 // or the RemoveAt at line 692 fails.
-                this.heroSpawnPosition = new Vector2(3, 8);
-                h = this.openTiles.IndexOf(this.heroSpawnPosition);
-                this.heroSpawnPosition += new Vector2(0.5f, 0.5f);
+                heroSpawnPosition = new Vector2(3, 8);
+                h = openTiles.IndexOf(heroSpawnPosition);
+                heroSpawnPosition += new Vector2(0.5f, 0.5f);
             }
-            else if (this.endingLevel == 2)
+            else if (endingLevel == 2)
             {
                 bool found = false;
                 // The boss level spawns the hero on the open tile with the highest row, taking the
                 // highest column within that row.
-                for (i = this.levelHeight - 1; i >= 0; i--)
+                for (i = levelHeight - 1; i >= 0; i--)
                 {
-                    for (g = this.levelWidth - 1; g >= 0; g--)
+                    for (g = levelWidth - 1; g >= 0; g--)
                     {
-                        if (this.openTiles.IndexOf(new Vector2(g, i)) != -1)
+                        if (openTiles.IndexOf(new Vector2(g, i)) != -1)
                         {
-                            h = this.openTiles.IndexOf(new Vector2(g, i));
-                            this.heroSpawnPosition = this.openTiles[h] + new Vector2(0.5f, 0.5f);
+                            h = openTiles.IndexOf(new Vector2(g, i));
+                            heroSpawnPosition = openTiles[h] + new Vector2(0.5f, 0.5f);
                             found = true;
                             break;
                         }
@@ -762,28 +762,28 @@ public partial class GodControl : MonoBehaviour
             }
             else
             {
-                h = UnityEngine.Random.Range(0, this.openTiles.Count);
-                this.heroSpawnPosition = this.openTiles[h] + new Vector2(0.5f, 0.5f);
+                h = UnityEngine.Random.Range(0, openTiles.Count);
+                heroSpawnPosition = openTiles[h] + new Vector2(0.5f, 0.5f);
             }
-            this.openTiles.RemoveAt(h);
-            this.startFlag = (GameObject)UnityEngine.Object.Instantiate(this.startPrefab, new Vector3(this.heroSpawnPosition.x, 0, this.heroSpawnPosition.y), UnityEngine.Quaternion.identity);
-            this.hero = this.staticHero = (GameObject)UnityEngine.Object.Instantiate(this.heroPrefab, new Vector3(this.heroSpawnPosition.x, 0, this.heroSpawnPosition.y), UnityEngine.Quaternion.identity);
-            this.map[(int)this.heroSpawnPosition.x, (int)this.heroSpawnPosition.y] = "player";
+            openTiles.RemoveAt(h);
+            this.startFlag = (GameObject)UnityEngine.Object.Instantiate(this.startPrefab, new Vector3(heroSpawnPosition.x, 0, heroSpawnPosition.y), UnityEngine.Quaternion.identity);
+            this.hero = staticHero = (GameObject)UnityEngine.Object.Instantiate(this.heroPrefab, new Vector3(heroSpawnPosition.x, 0, heroSpawnPosition.y), UnityEngine.Quaternion.identity);
+            map[(int)heroSpawnPosition.x, (int)heroSpawnPosition.y] = "player";
         }
         Transform pad = null;
-        this.sequenceTargets = new List<Transform>();
-        if (this.objective == "sequence")
+        sequenceTargets = new List<Transform>();
+        if (objective == "sequence")
         {
             SequenceLayout layout = null;
-            if (LevelControl.gameType == "challenge") if (ChallengeControl.selectedChallenge.sequenceLength != -1) this.sequenceLength = ChallengeControl.selectedChallenge.sequenceLength; else this.sequenceLength = UnityEngine.Random.Range(3, 6);
-            else if (LevelControl.gameType == "operation") if (ChallengeControl.selectedOperation.cLevel.sequenceLength != -1) this.sequenceLength = ChallengeControl.selectedOperation.cLevel.sequenceLength; else this.sequenceLength = UnityEngine.Random.Range(3, 6);
-            else this.sequenceLength = UnityEngine.Random.Range(3, 6);
-            if (this.endingLevel == 1 || this.endingLevel == 3)
+            if (LevelControl.gameType == "challenge") if (ChallengeControl.selectedChallenge.sequenceLength != -1) sequenceLength = ChallengeControl.selectedChallenge.sequenceLength; else sequenceLength = UnityEngine.Random.Range(3, 6);
+            else if (LevelControl.gameType == "operation") if (ChallengeControl.selectedOperation.cLevel.sequenceLength != -1) sequenceLength = ChallengeControl.selectedOperation.cLevel.sequenceLength; else sequenceLength = UnityEngine.Random.Range(3, 6);
+            else sequenceLength = UnityEngine.Random.Range(3, 6);
+            if (endingLevel == 1 || endingLevel == 3)
             {
                 layout = new SequenceLayout();
                 layout.myPositions = new List<Vector2>();
                 layout.myPositions.Add(new Vector2(13, 8));
-                this.sequenceLength = 1;
+                sequenceLength = 1;
             }
             else
             {
@@ -796,31 +796,31 @@ public partial class GodControl : MonoBehaviour
                 {
                     picked = new List<Vector2>();
                     this.sequenceSpawnPositions = new List<Vector2>();
-                    for (g = 0; g < this.sequenceLength; g++)
+                    for (g = 0; g < sequenceLength; g++)
                     {
                         // Trial tiles are removed while drawing so one trial never repeats a tile.
                         // They are put back afterward so each trial draws from the full pool.
-                        h = UnityEngine.Random.Range(0, this.openTiles.Count);
-                        keyPosition = this.openTiles[h] + new Vector2(0.5f, 0.5f);
-                        this.sequenceSpawnPositions.Add(this.openTiles[h]);
-                        picked.Add(this.openTiles[h]);
-                        this.openTiles.RemoveAt(h);
+                        h = UnityEngine.Random.Range(0, openTiles.Count);
+                        keyPosition = openTiles[h] + new Vector2(0.5f, 0.5f);
+                        this.sequenceSpawnPositions.Add(openTiles[h]);
+                        picked.Add(openTiles[h]);
+                        openTiles.RemoveAt(h);
                     }
-                    for (g = 0; g < picked.Count; g++) this.openTiles.Add(picked[g]);
+                    for (g = 0; g < picked.Count; g++) openTiles.Add(picked[g]);
                     layout = new SequenceLayout();
                     layout.fitness = 0;
-                    for (g = this.sequenceLength; g >= 0; g--)
+                    for (g = sequenceLength; g >= 0; g--)
                     {
                         // The legs run hero to last pad, then each pad to the one before, then the
                         // first pad back to the hero. An unreachable leg counts as 15.
-                        if (g == 0) to = new Vector2(UnityEngine.Mathf.Floor(this.heroSpawnPosition.x), UnityEngine.Mathf.Floor(this.heroSpawnPosition.y)); else to = this.sequenceSpawnPositions[g - 1];
-                        if (g == this.sequenceLength) from = new Vector2(UnityEngine.Mathf.Floor(this.heroSpawnPosition.x), UnityEngine.Mathf.Floor(this.heroSpawnPosition.y)); else from = this.sequenceSpawnPositions[g];
+                        if (g == 0) to = new Vector2(UnityEngine.Mathf.Floor(heroSpawnPosition.x), UnityEngine.Mathf.Floor(heroSpawnPosition.y)); else to = this.sequenceSpawnPositions[g - 1];
+                        if (g == sequenceLength) from = new Vector2(UnityEngine.Mathf.Floor(heroSpawnPosition.x), UnityEngine.Mathf.Floor(heroSpawnPosition.y)); else from = this.sequenceSpawnPositions[g];
                         pathLength = Pathfinding.FastPath(from, to).Count;
                         if (pathLength == 0) pathLength = 15;
                         layout.fitness = layout.fitness + pathLength;
                     }
                     // Fitness is the average leg length over sequenceLength + 1 legs.
-                    layout.fitness = layout.fitness / (this.sequenceLength + 1);
+                    layout.fitness = layout.fitness / (sequenceLength + 1);
                     layout.myPositions = this.sequenceSpawnPositions;
                     layouts.Add(layout);
                 }
@@ -829,46 +829,46 @@ public partial class GodControl : MonoBehaviour
                 layout = layouts[(int)UnityEngine.Mathf.Floor(layouts.Count * 0.6f)];
             }
             this.sequenceSpawnPositions = new List<Vector2>();
-            for (g = 0; g < this.sequenceLength; g++)
+            for (g = 0; g < sequenceLength; g++)
             {
                 pad = ((GameObject)UnityEngine.Object.Instantiate(this.sequencePadPrefab, new Vector3(layout.myPositions[g].x + 0.5f, 0, layout.myPositions[g].y + 0.5f), UnityEngine.Quaternion.identity)).transform;
                 this.sequenceSpawnPositions.Add(new Vector2(UnityEngine.Mathf.Floor(layout.myPositions[g].x), UnityEngine.Mathf.Floor(layout.myPositions[g].y)));
-                h = this.openTiles.IndexOf(layout.myPositions[g]);
-                if (h != -1) this.openTiles.RemoveAt(h);
-                this.map[(int)layout.myPositions[g].x, (int)layout.myPositions[g].y] = "sequence";
-                this.sequenceTargets.Add(pad);
+                h = openTiles.IndexOf(layout.myPositions[g]);
+                if (h != -1) openTiles.RemoveAt(h);
+                map[(int)layout.myPositions[g].x, (int)layout.myPositions[g].y] = "sequence";
+                sequenceTargets.Add(pad);
                 // The pad placed last is set to "red".
-                if (g == this.sequenceLength - 1)
+                if (g == sequenceLength - 1)
                 {
                     ((SequencePadControl)pad.GetComponent(typeof(SequencePadControl))).mode = "red";
                     TutorialControl.ShowTutorial("sequence start", pad);
                 }
             }
         }
-        if (this.objective == "key" && this.key == null)
+        if (objective == "key" && key == null)
         {
-            if (this.endingLevel == 1 || this.endingLevel == 3)
+            if (endingLevel == 1 || endingLevel == 3)
             {
                 keyPosition = new Vector2(13, 8);
-                h = this.openTiles.IndexOf(keyPosition);
+                h = openTiles.IndexOf(keyPosition);
                 keyPosition += new Vector2(0.5f, 0.5f);
             }
             else
             {
-                h = UnityEngine.Random.Range(0, this.openTiles.Count);
-                keyPosition = this.openTiles[h] + new Vector2(0.5f, 0.5f);
+                h = UnityEngine.Random.Range(0, openTiles.Count);
+                keyPosition = openTiles[h] + new Vector2(0.5f, 0.5f);
             }
-            this.openTiles.RemoveAt(h);
-            this.key = (GameObject)UnityEngine.Object.Instantiate(this.keyPrefab, new Vector3(keyPosition.x, 0, keyPosition.y), UnityEngine.Quaternion.identity);
-            this.map[(int)keyPosition.x, (int)keyPosition.y] = "key";
+            openTiles.RemoveAt(h);
+            key = (GameObject)UnityEngine.Object.Instantiate(this.keyPrefab, new Vector3(keyPosition.x, 0, keyPosition.y), UnityEngine.Quaternion.identity);
+            map[(int)keyPosition.x, (int)keyPosition.y] = "key";
         }
-        if (this.endingLevel == 1)
+        if (endingLevel == 1)
         {
             Vector3 gatePosition = new Vector3(8.5f, 0, 8.5f);
             UnityEngine.Object.Instantiate(this.endingGatePrefab, gatePosition, UnityEngine.Quaternion.Euler(-90, 0, 0));
         }
-        this.heroScript = (PlayerControl)this.hero.GetComponent(typeof(PlayerControl));
-        this.heroScript.cameraScript = this.cameraScript;
+        heroScript = (PlayerControl)this.hero.GetComponent(typeof(PlayerControl));
+        heroScript.cameraScript = this.cameraScript;
         this.cameraScript.target = this.hero.transform;
         List<int> usedColumns = null;
         List<int> usedRows = null;
@@ -943,7 +943,7 @@ public partial class GodControl : MonoBehaviour
         }
         if (LevelControl.gameType == "campaign")
         {
-            if (this.endingLevel == 0 && LevelControl.cCampaign.buildingsCompleted % 2 == 0)
+            if (endingLevel == 0 && LevelControl.cCampaign.buildingsCompleted % 2 == 0)
             {
                 LevelControl.cCampaign.levelsSinceSpecial = 0;
                 this.specialLevel = true;
@@ -956,7 +956,7 @@ public partial class GodControl : MonoBehaviour
             }
             if (!this.specialLevel) LevelControl.cCampaign.levelsSinceSpecial = LevelControl.cCampaign.levelsSinceSpecial + 1;
             // Until the guard tutorial has been read, ordinary campaign floors have one enemy.
-            if (!this.specialLevel && !TutorialControl.HasReadTutorial("guard")) this.startingGuards = 1;
+            if (!this.specialLevel && endingLevel == 0 && !TutorialControl.HasReadTutorial("guard")) this.startingGuards = 1;
         }
         SpotlightControl.allSpotlights = new List<SpotlightControl>();
         int guardCount = 0;
@@ -983,7 +983,7 @@ public partial class GodControl : MonoBehaviour
                 // This keeps later picks out of the guard band.
                 if (!(guardCount >= UnityEngine.Mathf.Ceil(this.startingGuards / 2.0f))) roll = UnityEngine.Random.value; else roll = UnityEngine.Random.Range(0.17666666f, 1.0f);
                 if (LevelControl.gameType == "challenge" || LevelControl.gameType == "single") enemyType = ChallengeControl.selectedChallenge.enemies[g]; else enemyType = trapTypes[UnityEngine.Random.Range(0, trapTypes.Count)];
-                if (this.endingLevel == 3) enemyType = "guard";
+                if (endingLevel == 3) enemyType = "guard";
                 // A fixed enemy type overrides the roll with a value inside its band. The bands
                 // are: guard below 1/6, laser 1/6 to 1/3, floor trap 1/3 to 1/2, sliding wall 1/2
                 // to 2/3, spotlight 2/3 to 5/6, thief above that.
@@ -995,12 +995,12 @@ public partial class GodControl : MonoBehaviour
                 {
                     guardCount++;
                     attempts = 0;
-                    if (this.endingLevel == 3) tile = new Vector2(8, 8); else
+                    if (endingLevel == 3) { tile = new Vector2(8, 8); h = openTiles.IndexOf(tile); } else
                     {
-                        h = UnityEngine.Random.Range(0, this.openTiles.Count);
-                        tile = this.openTiles[h];
+                        h = UnityEngine.Random.Range(0, openTiles.Count);
+                        tile = openTiles[h];
                     }
-                    this.openTiles.RemoveAt(h);
+                    openTiles.RemoveAt(h);
                     takenTiles.Add(tile);
                     enemyPosition = new EnemyPosition();
                     enemyPosition.position = tile;
@@ -1011,9 +1011,9 @@ public partial class GodControl : MonoBehaviour
                 {
                     for (i = 0; i < 2; i++)
                     {
-                        h = UnityEngine.Random.Range(0, this.openTiles.Count);
-                        tile = this.openTiles[h];
-                        this.openTiles.RemoveAt(h);
+                        h = UnityEngine.Random.Range(0, openTiles.Count);
+                        tile = openTiles[h];
+                        openTiles.RemoveAt(h);
                         takenTiles.Add(tile);
                         enemyPosition = new EnemyPosition();
                         enemyPosition.position = tile;
@@ -1031,9 +1031,9 @@ public partial class GodControl : MonoBehaviour
                     {
                         for (i = 0; i < 2; i++)
                         {
-                            h = UnityEngine.Random.Range(0, this.openTiles.Count);
-                            tile = this.openTiles[h];
-                            this.openTiles.RemoveAt(h);
+                            h = UnityEngine.Random.Range(0, openTiles.Count);
+                            tile = openTiles[h];
+                            openTiles.RemoveAt(h);
                             takenTiles.Add(tile);
                             enemyPosition = new EnemyPosition();
                             enemyPosition.position = tile;
@@ -1050,14 +1050,14 @@ public partial class GodControl : MonoBehaviour
                         {
                             wallAttempts++;
                             flag = false;
-                            h = UnityEngine.Random.Range(0, this.openTiles.Count);
-                            tile = this.openTiles[h];
+                            h = UnityEngine.Random.Range(0, openTiles.Count);
+                            tile = openTiles[h];
                             // Sliding walls avoid rows and columns already used by another wall,
                             // and avoid tiles between two walls. After 20 tries the last tile
                             // drawn is taken anyway.
                             if (usedColumns.IndexOf((int)tile.x) != -1) flag = true; else if (usedRows.IndexOf((int)tile.y) != -1) flag = true;
-                            if (this.checkWallTile(tile + Vector2.right, this.map) && this.checkWallTile(tile - Vector2.right, this.map)) flag = true;
-                            if (this.checkWallTile(tile + Vector2.up, this.map) && this.checkWallTile(tile - Vector2.up, this.map)) flag = true;
+                            if (this.checkWallTile(tile + Vector2.right, map) && this.checkWallTile(tile - Vector2.right, map)) flag = true;
+                            if (this.checkWallTile(tile + Vector2.up, map) && this.checkWallTile(tile - Vector2.up, map)) flag = true;
                             if (flag != true || wallAttempts >= 20)
                             {
                                 break;
@@ -1065,7 +1065,7 @@ public partial class GodControl : MonoBehaviour
                         }
                         usedColumns.Add((int)tile.x);
                         usedRows.Add((int)tile.y);
-                        this.openTiles.RemoveAt(h);
+                        openTiles.RemoveAt(h);
                         takenTiles.Add(tile);
                         enemyPosition = new EnemyPosition();
                         enemyPosition.position = tile;
@@ -1080,15 +1080,15 @@ public partial class GodControl : MonoBehaviour
                     {
                         attempts++;
                         flag = false;
-                        h = UnityEngine.Random.Range(0, this.openTiles.Count);
-                        tile = this.openTiles[h];
+                        h = UnityEngine.Random.Range(0, openTiles.Count);
+                        tile = openTiles[h];
                         // A spotlight needs a 3x3 block with no wall and is dropped after 20
                         // failed tries. Its tile stays in openTiles and is not marked on the map.
-                        if (this.checkWallTile(tile, this.map)) flag = true;
+                        if (this.checkWallTile(tile, map)) flag = true;
                         if (flag) continue;
                         for (i = (int)(tile.x - 1); i <= tile.x + 1; i++)
                         {
-                            for (k = (int)(tile.y - 1); k <= tile.y + 1; k++) if (this.checkWallTile(new Vector2(i, k), this.map)) flag = true;
+                            for (k = (int)(tile.y - 1); k <= tile.y + 1; k++) if (this.checkWallTile(new Vector2(i, k), map)) flag = true;
                         }
                     }
                     while (flag == true && attempts < 20);
@@ -1102,9 +1102,9 @@ public partial class GodControl : MonoBehaviour
                 }
                 else
                 {
-                    h = UnityEngine.Random.Range(0, this.openTiles.Count);
-                    tile = this.openTiles[h];
-                    this.openTiles.RemoveAt(h);
+                    h = UnityEngine.Random.Range(0, openTiles.Count);
+                    tile = openTiles[h];
+                    openTiles.RemoveAt(h);
                     takenTiles.Add(tile);
                     enemyPosition = new EnemyPosition();
                     enemyPosition.position = tile;
@@ -1125,7 +1125,7 @@ public partial class GodControl : MonoBehaviour
             {
                 if (positions[g].type == "guard")
                 {
-                    pathCount = Pathfinding.FastPath(positions[g].position, this.heroSpawnPosition).Count;
+                    pathCount = Pathfinding.FastPath(positions[g].position, heroSpawnPosition).Count;
                     if (pathCount != 0) enemyLayout.elevatorPressure = enemyLayout.elevatorPressure + pathCount; else enemyLayout.elevatorPressure = enemyLayout.elevatorPressure + 15;
                 }
                 for (h = g + 1; h < positions.Count; h++)
@@ -1139,7 +1139,7 @@ public partial class GodControl : MonoBehaviour
             enemyLayouts.Add(enemyLayout);
             // Tiles taken in this attempt go back to openTiles so the next attempt draws from the
             // same pool. The chosen layout removes them again when it is spawned.
-            for (g = 0; g < takenTiles.Count; g++) this.openTiles.Add(takenTiles[g]);
+            for (g = 0; g < takenTiles.Count; g++) openTiles.Add(takenTiles[g]);
         }
         enemyLayouts.Sort(this.CompareLayouts);
         List<Vector2> chaserTiles = new List<Vector2>();
@@ -1155,53 +1155,53 @@ public partial class GodControl : MonoBehaviour
                 chaserTiles.Add(tile);
                 spawned = (GameObject)UnityEngine.Object.Instantiate(this.guardPrefab, new Vector3(tile.x + 0.5f, 0.9f, tile.y + 0.5f), UnityEngine.Quaternion.Euler(0, UnityEngine.Random.Range(0, 4) * 90, 0));
                 ((GuardControl)spawned.GetComponent(typeof(GuardControl))).hero = this.hero.transform;
-                this.enemies.Add(spawned.transform);
-                this.untaggedEnemies.Add(spawned.transform);
-                this.map[(int)tile.x, (int)tile.y] = "enemy";
+                enemies.Add(spawned.transform);
+                untaggedEnemies.Add(spawned.transform);
+                map[(int)tile.x, (int)tile.y] = "enemy";
                 // Spawned enemies occupy their tile until line 2085 turns "enemy" back to air, so
                 // furniture and pickups are kept off them.
-                i = this.openTiles.IndexOf(tile);
-                if (i != -1) this.openTiles.RemoveAt(i);
+                i = openTiles.IndexOf(tile);
+                if (i != -1) openTiles.RemoveAt(i);
             }
             else if (enemyPosition.type == "laser")
             {
                 spawned = (GameObject)UnityEngine.Object.Instantiate(this.laserPrefab, new Vector3(tile.x + 0.5f, 0, tile.y + 0.5f), UnityEngine.Quaternion.identity);
-                this.enemies.Add(spawned.transform);
-                this.untaggedEnemies.Add(spawned.transform);
-                this.map[(int)tile.x, (int)tile.y] = "enemy";
-                i = this.openTiles.IndexOf(tile);
-                if (i != -1) this.openTiles.RemoveAt(i);
+                enemies.Add(spawned.transform);
+                untaggedEnemies.Add(spawned.transform);
+                map[(int)tile.x, (int)tile.y] = "enemy";
+                i = openTiles.IndexOf(tile);
+                if (i != -1) openTiles.RemoveAt(i);
             }
             else if (enemyPosition.type == "wall")
             {
                 spawned = (GameObject)UnityEngine.Object.Instantiate(this.slidingWallPrefab, new Vector3(tile.x + 0.5f, 1, tile.y + 0.5f), UnityEngine.Quaternion.identity);
-                this.enemies.Add(spawned.transform);
-                this.untaggedEnemies.Add(spawned.transform);
-                this.map[(int)tile.x, (int)tile.y] = "enemy";
-                i = this.openTiles.IndexOf(tile);
-                if (i != -1) this.openTiles.RemoveAt(i);
+                enemies.Add(spawned.transform);
+                untaggedEnemies.Add(spawned.transform);
+                map[(int)tile.x, (int)tile.y] = "enemy";
+                i = openTiles.IndexOf(tile);
+                if (i != -1) openTiles.RemoveAt(i);
             }
             else if (enemyPosition.type == "spotlight")
             {
                 spawned = (GameObject)UnityEngine.Object.Instantiate(this.spotlightPrefab, new Vector3(tile.x + 0.5f, 0, tile.y + 0.5f), UnityEngine.Quaternion.identity);
-                this.enemies.Add(spawned.transform);
-                this.untaggedEnemies.Add(spawned.transform);
+                enemies.Add(spawned.transform);
+                untaggedEnemies.Add(spawned.transform);
             }
             else if (enemyPosition.type == "thief")
             {
                 chaserTiles.Add(tile);
                 spawned = (GameObject)UnityEngine.Object.Instantiate(this.thiefPrefab, new Vector3(tile.x + 0.5f, 0.9f, tile.y + 0.5f), UnityEngine.Quaternion.Euler(0, UnityEngine.Random.Range(0, 4) * 90, 0));
                 ((ThiefControl)spawned.GetComponent(typeof(ThiefControl))).hero = this.hero.transform;
-                this.enemies.Add(spawned.transform);
-                this.untaggedEnemies.Add(spawned.transform);
-                this.map[(int)tile.x, (int)tile.y] = "enemy";
-                i = this.openTiles.IndexOf(tile);
-                if (i != -1) this.openTiles.RemoveAt(i);
+                enemies.Add(spawned.transform);
+                untaggedEnemies.Add(spawned.transform);
+                map[(int)tile.x, (int)tile.y] = "enemy";
+                i = openTiles.IndexOf(tile);
+                if (i != -1) openTiles.RemoveAt(i);
             }
         }
-        this.totalTags = this.untaggedEnemies.Count;
+        totalTags = untaggedEnemies.Count;
         tileTrapCount = enemyLayout.tileTraps;
-        if (this.objective == "tag" && this.untaggedEnemies.Count == 0) this.objective = "none";
+        if (objective == "tag" && untaggedEnemies.Count == 0) objective = "none";
         this.floorContainers = new GameObject[this.allRooms.Count];
         this.ceilingContainers = new GameObject[this.allRooms.Count];
         for (g = 0; g < this.floorContainers.Length; g++)
@@ -1231,19 +1231,19 @@ public partial class GodControl : MonoBehaviour
         SplitFloorControl splitFloor;
         Vector2 panelDirection;
         Vector3 pillarScale;
-        for (g = 0; g < this.levelWidth; g++)
+        for (g = 0; g < levelWidth; g++)
         {
-            for (h = 0; h < this.levelHeight; h++)
+            for (h = 0; h < levelHeight; h++)
             {
                 // Every third diagonal tile gets a windowless exterior panel.
                 if ((g + h) % 3 == 0) windowPrefab = this.wallWindowlessPrefab; else windowPrefab = this.wallWindowPrefab;
                 pillarOffset = default(Vector2);
                 sides = 0;
-                if (this.map[g, h] != "outside")
+                if (map[g, h] != "outside")
                 {
-                    if (this.map[g, h] != "permawall")
+                    if (map[g, h] != "permawall")
                     {
-                        if (this.map[g, h] != "player")
+                        if (map[g, h] != "player")
                         {
                             tilePiece = ((GameObject)UnityEngine.Object.Instantiate(this.floorPrefab, new Vector3(g + 0.5f, 0, h + 0.5f), UnityEngine.Quaternion.identity)).transform;
                             tilePiece.parent = this.floorContainers[this.roomMap[g, h]].transform;
@@ -1264,7 +1264,7 @@ public partial class GodControl : MonoBehaviour
                             // A wall tile's four floor quarters join the room of a neighbour that
                             // is not a wall, checking sideways first, then up or down, then
                             // diagonally. A quarter with no such neighbour joins room 0.
-                            if (!this.checkWallTile(new Vector2(g + panelDirection.x, h), this.map)) splitFloor.floorPanels[i].parent = this.floorContainers[this.roomMap[(int)(g + panelDirection.x), h]].transform; else if (!this.checkWallTile(new Vector2(g, h + panelDirection.y), this.map)) splitFloor.floorPanels[i].parent = this.floorContainers[this.roomMap[g, (int)(h + panelDirection.y)]].transform; else if (!this.checkWallTile(new Vector2(g + panelDirection.x, h + panelDirection.y), this.map)) splitFloor.floorPanels[i].parent = this.floorContainers[this.roomMap[(int)(g + panelDirection.x), (int)(h + panelDirection.y)]].transform; else splitFloor.floorPanels[i].parent = this.floorContainers[0].transform;
+                            if (!this.checkWallTile(new Vector2(g + panelDirection.x, h), map)) splitFloor.floorPanels[i].parent = this.floorContainers[this.roomMap[(int)(g + panelDirection.x), h]].transform; else if (!this.checkWallTile(new Vector2(g, h + panelDirection.y), map)) splitFloor.floorPanels[i].parent = this.floorContainers[this.roomMap[g, (int)(h + panelDirection.y)]].transform; else if (!this.checkWallTile(new Vector2(g + panelDirection.x, h + panelDirection.y), map)) splitFloor.floorPanels[i].parent = this.floorContainers[this.roomMap[(int)(g + panelDirection.x), (int)(h + panelDirection.y)]].transform; else splitFloor.floorPanels[i].parent = this.floorContainers[0].transform;
                         }
                         UnityEngine.Object.Destroy(tilePiece.gameObject);
                     }
@@ -1312,7 +1312,7 @@ public partial class GodControl : MonoBehaviour
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingAOPrefab, new Vector3(g, -this.floorHeight * this.buildingWallHeight + 0.01f, h + 0.5f), UnityEngine.Quaternion.Euler(0, 90, 0))).transform;
                         wallPiece.parent = this.aoContainer.transform;
                     }
-                    else if (this.map[g - 1, h] == "outside")
+                    else if (map[g - 1, h] == "outside")
                     {
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(windowPrefab, new Vector3(g, 0, h + 0.5f), UnityEngine.Quaternion.Euler(0, 90, 0))).transform;
                         tilePiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingEdgeCapPrefab, new Vector3(g, 0, h + 0.5f), UnityEngine.Quaternion.Euler(0, 90, 0))).transform;
@@ -1354,7 +1354,7 @@ public partial class GodControl : MonoBehaviour
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingAOPrefab, new Vector3(g, -this.floorHeight * this.buildingWallHeight + 0.01f, h + 0.5f), UnityEngine.Quaternion.Euler(0, 90, 0))).transform;
                         wallPiece.parent = this.aoContainer.transform;
                     }
-                    if (g == this.levelWidth - 1)
+                    if (g == levelWidth - 1)
                     {
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(windowPrefab, new Vector3(g + 1, 0, h + 0.5f), UnityEngine.Quaternion.Euler(0, 270, 0))).transform;
                         tilePiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingEdgeCapPrefab, new Vector3(g + 1, 0, h + 0.5f), UnityEngine.Quaternion.Euler(0, 270, 0))).transform;
@@ -1396,7 +1396,7 @@ public partial class GodControl : MonoBehaviour
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingAOPrefab, new Vector3(g + 1, -this.floorHeight * this.buildingWallHeight + 0.01f, h + 0.5f), UnityEngine.Quaternion.Euler(0, 270, 0))).transform;
                         wallPiece.parent = this.aoContainer.transform;
                     }
-                    else if (this.map[g + 1, h] == "outside")
+                    else if (map[g + 1, h] == "outside")
                     {
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(windowPrefab, new Vector3(g + 1, 0, h + 0.5f), UnityEngine.Quaternion.Euler(0, 270, 0))).transform;
                         tilePiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingEdgeCapPrefab, new Vector3(g + 1, 0, h + 0.5f), UnityEngine.Quaternion.Euler(0, 270, 0))).transform;
@@ -1480,7 +1480,7 @@ public partial class GodControl : MonoBehaviour
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingAOPrefab, new Vector3(g + 0.5f, -this.floorHeight * this.buildingWallHeight + 0.01f, h), UnityEngine.Quaternion.Euler(0, 0, 0))).transform;
                         wallPiece.parent = this.aoContainer.transform;
                     }
-                    else if (this.map[g, h - 1] == "outside")
+                    else if (map[g, h - 1] == "outside")
                     {
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(windowPrefab, new Vector3(g + 0.5f, 0, h), UnityEngine.Quaternion.Euler(0, 0, 0))).transform;
                         tilePiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingEdgeCapPrefab, new Vector3(g + 0.5f, 0, h), UnityEngine.Quaternion.Euler(0, 0, 0))).transform;
@@ -1522,7 +1522,7 @@ public partial class GodControl : MonoBehaviour
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingAOPrefab, new Vector3(g + 0.5f, -this.floorHeight * this.buildingWallHeight + 0.01f, h), UnityEngine.Quaternion.Euler(0, 0, 0))).transform;
                         wallPiece.parent = this.aoContainer.transform;
                     }
-                    if (h == this.levelHeight - 1)
+                    if (h == levelHeight - 1)
                     {
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(windowPrefab, new Vector3(g + 0.5f, 0, h + 1), UnityEngine.Quaternion.Euler(0, 180, 0))).transform;
                         tilePiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingEdgeCapPrefab, new Vector3(g + 0.5f, 0, h + 1), UnityEngine.Quaternion.Euler(0, 180, 0))).transform;
@@ -1564,7 +1564,7 @@ public partial class GodControl : MonoBehaviour
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingAOPrefab, new Vector3(g + 0.5f, -this.floorHeight * this.buildingWallHeight + 0.01f, h + 1), UnityEngine.Quaternion.Euler(0, 180, 0))).transform;
                         wallPiece.parent = this.aoContainer.transform;
                     }
-                    else if (this.map[g, h + 1] == "outside")
+                    else if (map[g, h + 1] == "outside")
                     {
                         wallPiece = ((GameObject)UnityEngine.Object.Instantiate(windowPrefab, new Vector3(g + 0.5f, 0, h + 1), UnityEngine.Quaternion.Euler(0, 180, 0))).transform;
                         tilePiece = ((GameObject)UnityEngine.Object.Instantiate(this.buildingEdgeCapPrefab, new Vector3(g + 0.5f, 0, h + 1), UnityEngine.Quaternion.Euler(0, 180, 0))).transform;
@@ -1635,22 +1635,22 @@ public partial class GodControl : MonoBehaviour
                 {
                     // On an outside tile, building tiles on two or more sides mark an inner
                     // corner. The offsets lean the pillar's normal toward the building.
-                    if (g != 0 && this.map[g - 1, h] != "outside")
+                    if (g != 0 && map[g - 1, h] != "outside")
                     {
                         sides++;
                         pillarOffset.x = pillarOffset.x + 0.5f;
                     }
-                    if (g != this.levelWidth - 1 && this.map[g + 1, h] != "outside")
+                    if (g != levelWidth - 1 && map[g + 1, h] != "outside")
                     {
                         sides++;
                         pillarOffset.x = pillarOffset.x - 0.5f;
                     }
-                    if (h != 0 && this.map[g, h - 1] != "outside")
+                    if (h != 0 && map[g, h - 1] != "outside")
                     {
                         sides++;
                         pillarOffset.y = pillarOffset.y + 0.5f;
                     }
-                    if (h != this.levelHeight - 1 && this.map[g, h + 1] != "outside")
+                    if (h != levelHeight - 1 && map[g, h + 1] != "outside")
                     {
                         sides++;
                         pillarOffset.y = pillarOffset.y - 0.5f;
@@ -1727,11 +1727,11 @@ public partial class GodControl : MonoBehaviour
         // openTiles, map and gadgetSpots are copied here so every trial starts from the same
         // state. The trial loop restores them whenever attempt is not 0.
         List<Vector2> savedOpenTiles = new List<Vector2>();
-        for (g = 0; g < this.openTiles.Count; g++) savedOpenTiles.Add(this.openTiles[g]);
-        string[,] savedMap = new string[this.levelWidth, this.levelHeight];
-        for (g = 0; g < this.levelWidth; g++)
+        for (g = 0; g < openTiles.Count; g++) savedOpenTiles.Add(openTiles[g]);
+        string[,] savedMap = new string[levelWidth, levelHeight];
+        for (g = 0; g < levelWidth; g++)
         {
-            for (h = 0; h < this.levelHeight; h++) savedMap[g, h] = this.map[g, h];
+            for (h = 0; h < levelHeight; h++) savedMap[g, h] = map[g, h];
         }
         List<Vector2> savedGadgetSpots = new List<Vector2>();
         for (g = 0; g < gadgetSpots.Count; g++) savedGadgetSpots.Add(gadgetSpots[g]);
@@ -1747,17 +1747,17 @@ public partial class GodControl : MonoBehaviour
         for (attempt = 0; attempt <= layoutTries; attempt++)
         {
             candidateLayout = new FurnitureLayout();
-            this.totalObstacles = 0;
-            this.totalFood = 0;
+            totalObstacles = 0;
+            totalFood = 0;
             instanceCounts = new List<int>();
             for (g = 0; g < this.availableObstacles.Count; g++) instanceCounts.Add(0);
             if (attempt != 0)
             {
-                this.openTiles = new List<Vector2>();
-                for (g = 0; g < savedOpenTiles.Count; g++) this.openTiles.Add(savedOpenTiles[g]);
-                for (g = 0; g < this.levelWidth; g++)
+                openTiles = new List<Vector2>();
+                for (g = 0; g < savedOpenTiles.Count; g++) openTiles.Add(savedOpenTiles[g]);
+                for (g = 0; g < levelWidth; g++)
                 {
-                    for (h = 0; h < this.levelHeight; h++) this.map[g, h] = savedMap[g, h];
+                    for (h = 0; h < levelHeight; h++) map[g, h] = savedMap[g, h];
                 }
                 gadgetSpots = new List<Vector2>();
                 for (g = 0; g < savedGadgetSpots.Count; g++) gadgetSpots.Add(savedGadgetSpots[g]);
@@ -1768,24 +1768,24 @@ public partial class GodControl : MonoBehaviour
                 // exists, so what is built matches what was scored.
                 if (attempt != layoutTries || bestLayout == null) if (gadgetSpots.Count == 0)
                     {
-                        r = UnityEngine.Random.Range(0, this.openTiles.Count);
-                        tile = this.openTiles[r];
-                        this.openTiles.RemoveAt(r);
+                        r = UnityEngine.Random.Range(0, openTiles.Count);
+                        tile = openTiles[r];
+                        openTiles.RemoveAt(r);
                     }
                     else
                     {
                         tile = new Vector2(UnityEngine.Mathf.Round(gadgetSpots[0].x), UnityEngine.Mathf.Round(gadgetSpots[0].y));
-                        r = this.openTiles.IndexOf(tile);
-                        if (r != -1) this.openTiles.RemoveAt(r);
+                        r = openTiles.IndexOf(tile);
+                        if (r != -1) openTiles.RemoveAt(r);
                         gadgetSpots.RemoveAt(0);
                     }
                 else
                 {
                     tile = bestLayout.gadgetPositions[g];
-                    r = this.openTiles.IndexOf(tile);
-                    if (r != -1) this.openTiles.RemoveAt(r);
+                    r = openTiles.IndexOf(tile);
+                    if (r != -1) openTiles.RemoveAt(r);
                 }
-                this.map[(int)tile.x, (int)tile.y] = "gadget";
+                map[(int)tile.x, (int)tile.y] = "gadget";
                 // Objects are only instantiated on the final pass. Trials just record positions in
                 // candidateLayout.
                 if (attempt == layoutTries)
@@ -1811,12 +1811,12 @@ public partial class GodControl : MonoBehaviour
                     // The last gadget box on a tag level always holds the tagger and has an active
                     // scanner. This is why numberOfGadgets was raised by one earlier for tag
                     // levels.
-                    if (this.objective == "tag" && g == this.numberOfGadgets - 1)
+                    if (objective == "tag" && g == this.numberOfGadgets - 1)
                     {
                         ((GadgetBoxControl)placed.GetComponent(typeof(GadgetBoxControl))).myItem = "tagger";
                         ((GadgetBoxControl)placed.GetComponent(typeof(GadgetBoxControl))).SetMaterial();
                         ((GadgetScannerControl)placed.GetComponent(typeof(GadgetScannerControl))).activated = true;
-                        this.tagBox = placed.transform;
+                        tagBox = placed.transform;
                     }
                     else if (scannersLeft > 0)
                     {
@@ -1824,34 +1824,34 @@ public partial class GodControl : MonoBehaviour
                         scanners.Add((GadgetScannerControl)placed.GetComponent(typeof(GadgetScannerControl)));
                         scannersLeft--;
                     }
-                    this.tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
+                    tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
                 }
                 else candidateLayout.gadgetPositions.Add(tile);
             }
             for (g = 0; g < this.numberOfHealthPacks; g++)
             {
-                if (attempt != layoutTries || bestLayout == null) if (this.endingLevel == 1)
+                if (attempt != layoutTries || bestLayout == null) if (endingLevel == 1)
                     {
                         // The first ending level always puts its four health packs on fixed tiles
                         // in column 15. Those tiles must still be in openTiles, or RemoveAt gets
                         // -1.
                         if (g == 0) tile = new Vector2(15, 12); else if (g == 1) tile = new Vector2(15, 4); else if (g == 2) tile = new Vector2(15, 10); else if (g == 3) tile = new Vector2(15, 6);
-                        r = this.openTiles.IndexOf(tile);
-                        this.openTiles.RemoveAt(r);
+                        r = openTiles.IndexOf(tile);
+                        openTiles.RemoveAt(r);
                     }
                     else
                     {
-                        r = UnityEngine.Random.Range(0, this.openTiles.Count);
-                        tile = this.openTiles[r];
-                        this.openTiles.RemoveAt(r);
+                        r = UnityEngine.Random.Range(0, openTiles.Count);
+                        tile = openTiles[r];
+                        openTiles.RemoveAt(r);
                     }
                 else
                 {
                     tile = bestLayout.healthPositions[g];
-                    r = this.openTiles.IndexOf(tile);
-                    if (r != -1) this.openTiles.RemoveAt(r);
+                    r = openTiles.IndexOf(tile);
+                    if (r != -1) openTiles.RemoveAt(r);
                 }
-                this.map[(int)tile.x, (int)tile.y] = "health";
+                map[(int)tile.x, (int)tile.y] = "health";
                 if (attempt == layoutTries)
                 {
                     placed = (GameObject)UnityEngine.Object.Instantiate(this.healthPackPrefab, new Vector3(tile.x + 0.5f, 0.5f, tile.y + 0.5f), UnityEngine.Quaternion.identity);
@@ -1859,7 +1859,7 @@ public partial class GodControl : MonoBehaviour
                     tracker = (TileTracker)placed.AddComponent(typeof(TileTracker));
                     tracker.tiles = new Vector2[] { tile };
                     tracker.value = 0;
-                    this.tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
+                    tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
                 }
                 else candidateLayout.healthPositions.Add(tile);
             }
@@ -1870,11 +1870,11 @@ public partial class GodControl : MonoBehaviour
                     {
                         attempts++;
                         flag = false;
-                        r = UnityEngine.Random.Range(0, this.openTiles.Count);
-                        tile = this.openTiles[r];
+                        r = UnityEngine.Random.Range(0, openTiles.Count);
+                        tile = openTiles[r];
                         for (h = (int)(tile.x - 1); h <= tile.x + 1; h++)
                         {
-                            for (i = (int)(tile.y - 1); i <= tile.y + 1; i++) if (this.checkWallTile(new Vector2(h, i), this.map)) flag = true;
+                            for (i = (int)(tile.y - 1); i <= tile.y + 1; i++) if (this.checkWallTile(new Vector2(h, i), map)) flag = true;
                         }
                         // An upgrade needs a 3x3 block with no wall. Outside the tutorial, the
                         // search gives up after 20 tries. In the tutorial it keeps trying until it
@@ -1887,7 +1887,7 @@ public partial class GodControl : MonoBehaviour
                 else if (bestLayout.upgradePositions.Count > g)
                 {
                     tile = bestLayout.upgradePositions[g];
-                    r = this.openTiles.IndexOf(tile);
+                    r = openTiles.IndexOf(tile);
                 }
                 else
                 {
@@ -1898,8 +1898,8 @@ public partial class GodControl : MonoBehaviour
                 // comes from replay. Otherwise this upgrade is skipped and its tile stays open.
                 if (attempts < 20 || LevelControl.gameType == "tutorial")
                 {
-                    this.map[(int)tile.x, (int)tile.y] = upgrade.type;
-                    this.openTiles.RemoveAt(r);
+                    map[(int)tile.x, (int)tile.y] = upgrade.type;
+                    openTiles.RemoveAt(r);
                     if (attempt == layoutTries)
                     {
                         LevelControl.cCampaign.totalUpgrades = LevelControl.cCampaign.totalUpgrades + 1;
@@ -1908,7 +1908,7 @@ public partial class GodControl : MonoBehaviour
                         tracker.tiles = new Vector2[] { tile };
                         tracker.value = 0;
                         placed.transform.parent = this.obstacleContainer.transform;
-                        this.tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
+                        tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
                         if (scannersLeft > 0)
                         {
                             ((GadgetScannerControl)placed.GetComponent(typeof(GadgetScannerControl))).activated = true;
@@ -1923,7 +1923,7 @@ public partial class GodControl : MonoBehaviour
                     else candidateLayout.upgradePositions.Add(tile);
                 }
             }
-            initialOpenTiles = this.openTiles.Count;
+            initialOpenTiles = openTiles.Count;
             passes = 0;
             replayIndex = 0;
             this.spawnedStoryPedestal = false;
@@ -1932,10 +1932,10 @@ public partial class GodControl : MonoBehaviour
             // objectSpawnChance, for at most six passes. For example, with 100 open tiles and a
             // chance of 0.3, it stops once 70 or fewer remain. initialOpenTiles is a float so the
             // ratio is not integer division.
-            while (passes <= 5 && 1.0f - this.openTiles.Count / initialOpenTiles < this.objectSpawnChance)
+            while (passes <= 5 && 1.0f - openTiles.Count / initialOpenTiles < this.objectSpawnChance)
             {
                 passes++;
-                for (r = 0; r < this.openTiles.Count; r++)
+                for (r = 0; r < openTiles.Count; r++)
                 {
                     if (replay)
                     {
@@ -1960,14 +1960,14 @@ public partial class GodControl : MonoBehaviour
                     {
                         // The fill target is checked again for every tile, so the pass stops as
                         // soon as enough tiles are covered, not at the end of the list.
-                        if (!(1.0f - this.openTiles.Count / initialOpenTiles < this.objectSpawnChance))
+                        if (!(1.0f - openTiles.Count / initialOpenTiles < this.objectSpawnChance))
                         {
                             break;
                         }
-                        g = (int)this.openTiles[r].x;
-                        h = (int)this.openTiles[r].y;
+                        g = (int)openTiles[r].x;
+                        h = (int)openTiles[r].y;
                     }
-                    if (this.map[g, h] == "air" || replay)
+                    if (map[g, h] == "air" || replay)
                     {
                         // A larger OrientPositionToWalls result gives a smaller exponent. A result
                         // of 1 maps to exponent 2.0 and a result of 6 maps to 0.5. Raising a 0..1
@@ -2002,17 +2002,17 @@ public partial class GodControl : MonoBehaviour
                                             // differ from the tiles claimed there.
                                             tile.x = UnityEngine.Mathf.Round(g + UnityEngine.Mathf.Cos(angle) * piece.tiles[k].x + UnityEngine.Mathf.Cos(angle + 3.1415927f / 2) * piece.tiles[k].y);
                                             tile.y = UnityEngine.Mathf.Round(h + UnityEngine.Mathf.Sin(angle) * piece.tiles[k].x + UnityEngine.Mathf.Sin(angle + 3.1415927f / 2) * piece.tiles[k].y);
-                                            if (tile.x < 0 || !(tile.x < this.levelWidth))
+                                            if (tile.x < 0 || !(tile.x < levelWidth))
                                             {
                                                 flag = false;
                                                 break;
                                             }
-                                            if (tile.y < 0 || !(tile.y < this.levelHeight))
+                                            if (tile.y < 0 || !(tile.y < levelHeight))
                                             {
                                                 flag = false;
                                                 break;
                                             }
-                                            if (this.map[(int)tile.x, (int)tile.y] != "air")
+                                            if (map[(int)tile.x, (int)tile.y] != "air")
                                             {
                                                 flag = false;
                                                 break;
@@ -2024,7 +2024,7 @@ public partial class GodControl : MonoBehaviour
                             }
                             if (candidates.Count > 0 || replay)
                             {
-                                if (!replay) if (this.storyLevel && !this.spawnedStoryPedestal)
+                                if (!replay) if (storyLevel && !this.spawnedStoryPedestal)
                                     {
                                         piece = this.storyPedestal;
                                         this.spawnedStoryPedestal = true;
@@ -2040,8 +2040,8 @@ public partial class GodControl : MonoBehaviour
                                     piece = potential.myFurniture;
                                     angle = potential.myRotation;
                                 }
-                                this.totalObstacles = (int)(this.totalObstacles + piece.value);
-                                this.totalFood = (int)(this.totalFood + piece.value);
+                                totalObstacles = (int)(totalObstacles + piece.value);
+                                totalFood = (int)(totalFood + piece.value);
                                 if (!replay) spawnHeight = 0.5f; else spawnHeight = potential.myPosition.y;
                                 if (attempt == layoutTries)
                                 {
@@ -2053,7 +2053,7 @@ public partial class GodControl : MonoBehaviour
                                         tracker.storyPedestal = true;
                                         TutorialControl.ShowTutorial("story pedestal", placed.transform);
                                     }
-                                    tracker.tiles = new Vector2[piece.tiles.Length];
+                                    tracker.tiles = new Vector2[spawnHeight == 0.5f ? piece.tiles.Length : 1];
                                     tracker.value = piece.value;
                                 }
                                 else
@@ -2064,18 +2064,18 @@ public partial class GodControl : MonoBehaviour
                                     potential.myRotation = angle;
                                     candidateLayout.furnitureObjects.Add(potential);
                                 }
-                                for (k = 0; k < piece.tiles.Length; k++)
+                                for (k = 0; k < (spawnHeight == 0.5f ? piece.tiles.Length : 1); k++)
                                 {
                                     tile.x = UnityEngine.Mathf.Round(g + UnityEngine.Mathf.Cos(angle) * piece.tiles[k].x + UnityEngine.Mathf.Cos(angle + 3.1415927f / 2) * piece.tiles[k].y);
                                     tile.y = UnityEngine.Mathf.Round(h + UnityEngine.Mathf.Sin(angle) * piece.tiles[k].x + UnityEngine.Mathf.Sin(angle + 3.1415927f / 2) * piece.tiles[k].y);
-                                    i = this.openTiles.IndexOf(tile);
+                                    i = openTiles.IndexOf(tile);
                                     if (i != -1)
                                     {
                                         // Removing a tile at or before the loop index moves later
                                         // tiles down by one, so r is moved back to avoid skipping
                                         // the next tile.
                                         if (i <= r) r--;
-                                        this.openTiles.RemoveAt(i);
+                                        openTiles.RemoveAt(i);
                                     }
                                     if (attempt == layoutTries)
                                     {
@@ -2102,8 +2102,8 @@ public partial class GodControl : MonoBehaviour
                                                     stackPiece = candidates[UnityEngine.Random.Range(0, candidates.Count)];
                                                     i = this.availableObstacles.IndexOf(stackPiece);
                                                     instanceCounts[i] = instanceCounts[i] + 1;
-                                                    this.totalObstacles = (int)(this.totalObstacles + stackPiece.value);
-                                                    this.totalFood = (int)(this.totalFood + stackPiece.value);
+                                                    totalObstacles = (int)(totalObstacles + stackPiece.value);
+                                                    totalFood = (int)(totalFood + stackPiece.value);
                                                     if (attempt == layoutTries)
                                                     {
                                                         stacked = (GameObject)UnityEngine.Object.Instantiate(stackPiece.graphic, new Vector3(tile.x + 0.5f, 1.5f, tile.y + 0.5f), UnityEngine.Quaternion.Euler(0, -angle * 180 / 3.1415927f - 90, 0));
@@ -2114,7 +2114,7 @@ public partial class GodControl : MonoBehaviour
                                                         stackTracker.tiles = new Vector2[1];
                                                         stackTracker.tiles[0] = tile;
                                                         stackTracker.value = stackPiece.value;
-                                                        this.tileObjects[(int)tile.x, (int)tile.y, 1] = stacked;
+                                                        tileObjects[(int)tile.x, (int)tile.y, 1] = stacked;
                                                     }
                                                     else
                                                     {
@@ -2127,13 +2127,13 @@ public partial class GodControl : MonoBehaviour
                                                     // "double wall" marks a tile holding a low piece
                                                     // with a stacked piece on top. The doodad check at
                                                     // line 2001 relies on this mark.
-                                                    this.map[(int)tile.x, (int)tile.y] = "double wall";
+                                                    map[(int)tile.x, (int)tile.y] = "double wall";
                                                 }
-                                                else this.map[(int)tile.x, (int)tile.y] = "low wall";
+                                                else map[(int)tile.x, (int)tile.y] = "low wall";
                                             }
-                                            else this.map[(int)tile.x, (int)tile.y] = "low wall";
+                                            else map[(int)tile.x, (int)tile.y] = "low wall";
                                         }
-                                        else if (piece.height == 2) this.map[(int)tile.x, (int)tile.y] = "high wall";
+                                        else if (piece.height == 2) map[(int)tile.x, (int)tile.y] = "high wall";
                                     }
                                     else if (spawnHeight == 0.5f)
                                     {
@@ -2142,30 +2142,30 @@ public partial class GodControl : MonoBehaviour
                                             // A replayed low base piece keeps "double wall" when
                                             // the stacked piece above it was placed first, so its
                                             // tile still reads as carrying two levels.
-                                            if (this.map[(int)tile.x, (int)tile.y] != "double wall") this.map[(int)tile.x, (int)tile.y] = "low wall";
+                                            if (map[(int)tile.x, (int)tile.y] != "double wall") map[(int)tile.x, (int)tile.y] = "low wall";
                                         }
-                                        else this.map[(int)tile.x, (int)tile.y] = "high wall";
+                                        else map[(int)tile.x, (int)tile.y] = "high wall";
                                     }
                                     else
                                     {
                                         // In replay, a spawn height other than 0.5 means a stacked
                                         // piece, so its tile is marked as carrying two levels.
-                                        this.map[(int)tile.x, (int)tile.y] = "double wall";
+                                        map[(int)tile.x, (int)tile.y] = "double wall";
                                     }
                                     if (replay)
                                     {
                                         if (spawnHeight == 0.5f)
                                         {
-                                            this.tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
+                                            tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
                                         }
                                         else if (!(spawnHeight <= 1.0f))
                                         {
-                                            this.tileObjects[(int)tile.x, (int)tile.y, 1] = placed;
+                                            tileObjects[(int)tile.x, (int)tile.y, 1] = placed;
                                         }
                                     }
                                     else
                                     {
-                                        this.tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
+                                        tileObjects[(int)tile.x, (int)tile.y, 0] = placed;
                                     }
                                 }
                                 if (attempt == layoutTries)
@@ -2183,9 +2183,9 @@ public partial class GodControl : MonoBehaviour
                                                 // lies inside the level and its tile holds no
                                                 // stacked piece. A spot outside the level is always
                                                 // dropped.
-                                                if (doodadTile.y == 1) if (!(doodadTile.x < 0) && !(doodadTile.x >= this.levelWidth) && !(doodadTile.z < 0) && !(doodadTile.z >= this.levelHeight))
+                                                if (doodadTile.y == 1) if (!(doodadTile.x < 0) && !(doodadTile.x >= levelWidth) && !(doodadTile.z < 0) && !(doodadTile.z >= levelHeight))
                                                     {
-                                                        if (this.map[(int)doodadTile.x, (int)doodadTile.z] == "double wall") flag = false;
+                                                        if (map[(int)doodadTile.x, (int)doodadTile.z] == "double wall") flag = false;
                                                     }
                                                     else flag = false;
                                             }
@@ -2237,7 +2237,7 @@ public partial class GodControl : MonoBehaviour
             if (LevelControl.gameType == "operation" && ChallengeControl.selectedOperation.mashySmashyMode)
             {
                 chaserTiles = new List<Vector2>();
-                chaserTiles.Add(this.heroSpawnPosition);
+                chaserTiles.Add(heroSpawnPosition);
             }
             for (g = 0; g < chaserTiles.Count; g++)
             {
@@ -2262,29 +2262,29 @@ public partial class GodControl : MonoBehaviour
         }
         // Boss permawalls are cleared only after furniture placement, so no furniture sits on
         // them. They then become open tiles.
-        if (this.endingLevel == 2)
+        if (endingLevel == 2)
         {
-            for (g = 0; g < this.levelWidth; g++)
+            for (g = 0; g < levelWidth; g++)
             {
-                for (h = 0; h < this.levelHeight; h++) if (this.map[g, h] == "permawall")
+                for (h = 0; h < levelHeight; h++) if (map[g, h] == "permawall")
                     {
-                        this.map[g, h] = "air";
-                        this.openTiles.Add(new Vector2(g, h));
+                        map[g, h] = "air";
+                        openTiles.Add(new Vector2(g, h));
                     }
             }
-            this.cBoss = (GameObject)UnityEngine.Object.Instantiate(this.bossPrefab, this.bossSpawnPosition, UnityEngine.Quaternion.Euler(0, 90, 0));
-            this.cBossScript = (BossControl)this.cBoss.GetComponent(typeof(BossControl));
+            cBoss = (GameObject)UnityEngine.Object.Instantiate(this.bossPrefab, this.bossSpawnPosition, UnityEngine.Quaternion.Euler(0, 90, 0));
+            cBossScript = (BossControl)cBoss.GetComponent(typeof(BossControl));
         }
         this.allClusteredObstacles = new List<GameObject>();
         this.clusterTargets = new List<GameObject>();
         this.allObstacleClusters = new List<GameObject>();
         this.allWallClusters = new List<GameObject>();
         new GameObject();
-        for (g = 0; g < this.levelWidth; g++)
+        for (g = 0; g < levelWidth; g++)
         {
-            for (h = 0; h < this.levelHeight; h++) if (this.map[g, h] == "enemy") this.map[g, h] = "air";
+            for (h = 0; h < levelHeight; h++) if (map[g, h] == "enemy") map[g, h] = "air";
         }
-        this.healingMult = LevelControl.cLevel.totalHealingValue / this.totalObstacles;
+        healingMult = LevelControl.cLevel.totalHealingValue / totalObstacles;
         List<Vector2> nextFrontier = null;
         List<Vector2> frontier = null;
         List<Vector2> trapArea = null;
@@ -2293,7 +2293,7 @@ public partial class GodControl : MonoBehaviour
         // Each trap patch grows outward from a random open tile, one ring per step, across air
         // tiles only. In sparse mode, odd rings are skipped, which leaves gaps between rings. A
         // tile reached from more than one side is listed more than once, which is harmless.
-        for (g = 0; g < tileTrapCount; g++) if (this.openTiles.Count > 0)
+        for (g = 0; g < tileTrapCount; g++) if (openTiles.Count > 0)
             {
                 if (LevelControl.cLevel.autoDifficulty) if (!(UnityEngine.Random.value >= LevelControl.cLevel.difficulty)) sparse = false; else sparse = true; else if (!(UnityEngine.Random.value >= 0.5f)) sparse = false; else sparse = true;
                 // Until hard floor traps are unlocked, patches are always sparse.
@@ -2301,7 +2301,7 @@ public partial class GodControl : MonoBehaviour
                 nextFrontier = new List<Vector2>();
                 frontier = new List<Vector2>();
                 trapArea = new List<Vector2>();
-                trapCenter = this.openTiles[UnityEngine.Random.Range(0, this.openTiles.Count)];
+                trapCenter = openTiles[UnityEngine.Random.Range(0, openTiles.Count)];
                 trapRadius = UnityEngine.Random.Range(this.trapMinRadius, this.trapMaxRadius);
                 trapArea.Add(trapCenter);
                 frontier.Add(trapCenter);
@@ -2312,22 +2312,22 @@ public partial class GodControl : MonoBehaviour
                     while (frontier.Count > 0)
                     {
                         tile = frontier[0];
-                        if (!(tile.x <= 0) && this.map[(int)(tile.x - 1), (int)tile.y] == "air")
+                        if (!(tile.x <= 0) && map[(int)(tile.x - 1), (int)tile.y] == "air")
                         {
                             nextFrontier.Add(new Vector2(tile.x - 1, tile.y));
                             if (step % 2 == 0 || !sparse) trapArea.Add(new Vector2(tile.x - 1, tile.y));
                         }
-                        if (!(tile.x >= this.levelWidth - 1) && this.map[(int)(tile.x + 1), (int)tile.y] == "air")
+                        if (!(tile.x >= levelWidth - 1) && map[(int)(tile.x + 1), (int)tile.y] == "air")
                         {
                             nextFrontier.Add(new Vector2(tile.x + 1, tile.y));
                             if (step % 2 == 0 || !sparse) trapArea.Add(new Vector2(tile.x + 1, tile.y));
                         }
-                        if (!(tile.y <= 0) && this.map[(int)tile.x, (int)(tile.y - 1)] == "air")
+                        if (!(tile.y <= 0) && map[(int)tile.x, (int)(tile.y - 1)] == "air")
                         {
                             nextFrontier.Add(new Vector2(tile.x, tile.y - 1));
                             if (step % 2 == 0 || !sparse) trapArea.Add(new Vector2(tile.x, tile.y - 1));
                         }
-                        if (!(tile.y >= this.levelHeight - 1) && this.map[(int)tile.x, (int)(tile.y + 1)] == "air")
+                        if (!(tile.y >= levelHeight - 1) && map[(int)tile.x, (int)(tile.y + 1)] == "air")
                         {
                             nextFrontier.Add(new Vector2(tile.x, tile.y + 1));
                             if (step % 2 == 0 || !sparse) trapArea.Add(new Vector2(tile.x, tile.y + 1));
@@ -2340,38 +2340,38 @@ public partial class GodControl : MonoBehaviour
                         nextFrontier.RemoveAt(0);
                     }
                 }
-                for (h = 0; h < trapArea.Count; h++) this.map[(int)trapArea[h].x, (int)trapArea[h].y] = "trap";
+                for (h = 0; h < trapArea.Count; h++) map[(int)trapArea[h].x, (int)trapArea[h].y] = "trap";
             }
         if (LevelControl.gameType == "challenge" && ChallengeControl.selectedChallenge.bigFloorTraps != 0)
         {
-            for (g = 0; g < this.levelWidth; g++)
+            for (g = 0; g < levelWidth; g++)
             {
                 // Big floor traps cover every air tile when the setting is 2, or a checkerboard of
                 // them when it is 1.
-                for (h = 0; h < this.levelHeight; h++) if (this.map[g, h] == "air") if ((g + h) % 2 == 0 || ChallengeControl.selectedChallenge.bigFloorTraps == 2) this.map[g, h] = "trap";
+                for (h = 0; h < levelHeight; h++) if (map[g, h] == "air") if ((g + h) % 2 == 0 || ChallengeControl.selectedChallenge.bigFloorTraps == 2) map[g, h] = "trap";
             }
         }
-        for (g = 0; g < this.levelWidth; g++)
+        for (g = 0; g < levelWidth; g++)
         {
-            for (h = 0; h < this.levelHeight; h++)
+            for (h = 0; h < levelHeight; h++)
             {
-                if (this.map[g, h] == "trap")
+                if (map[g, h] == "trap")
                 {
                     TileTrapControl.trapTiles.Add(new Vector2(g, h));
                     spawned = (GameObject)UnityEngine.Object.Instantiate(this.tileTrapPrefab, new Vector3(g + 0.5f, 0.001f, h + 0.5f), UnityEngine.Quaternion.Euler(0, 90 * UnityEngine.Random.Range(0, 4), 0));
                     spawned.transform.parent = this.tileTrapContainer.transform;
-                    this.map[g, h] = "air";
+                    map[g, h] = "air";
                 }
-                if (this.map[g, h] == "sequence") this.map[g, h] = "air";
+                if (map[g, h] == "sequence") map[g, h] = "air";
             }
         }
         this.tileTrapContainer.AddComponent(typeof(CombineChildren));
         this.tileTrapContainer.AddComponent(typeof(NoCastShadows));
         // Objective tiles are freed only now, so traps and furniture above could not use them.
-        if (this.objective == "key") this.map[(int)keyPosition.x, (int)keyPosition.y] = "air";
-        if (this.objective == "sequence")
+        if (objective == "key") map[(int)keyPosition.x, (int)keyPosition.y] = "air";
+        if (objective == "sequence")
         {
-            for (g = 0; g < this.sequenceSpawnPositions.Count; g++) this.map[(int)this.sequenceSpawnPositions[g].x, (int)this.sequenceSpawnPositions[g].y] = "air";
+            for (g = 0; g < this.sequenceSpawnPositions.Count; g++) map[(int)this.sequenceSpawnPositions[g].x, (int)this.sequenceSpawnPositions[g].y] = "air";
         }
         for (g = 0; g < pillarContainers.Count; g++)
         {
