@@ -1902,7 +1902,7 @@ public partial class GodControl : MonoBehaviour
                     openTiles.RemoveAt(r);
                     if (attempt == layoutTries)
                     {
-                        LevelControl.cCampaign.totalUpgrades = LevelControl.cCampaign.totalUpgrades + 1;
+                        if (LevelControl.cCampaign != null) LevelControl.cCampaign.totalUpgrades = LevelControl.cCampaign.totalUpgrades + 1;
                         placed = (GameObject)UnityEngine.Object.Instantiate(upgrade.myPrefab, new Vector3(tile.x + 0.5f, 0.5f, tile.y + 0.5f), UnityEngine.Quaternion.identity);
                         tracker = (TileTracker)placed.AddComponent(typeof(TileTracker));
                         tracker.tiles = new Vector2[] { tile };
@@ -2053,7 +2053,7 @@ public partial class GodControl : MonoBehaviour
                                         tracker.storyPedestal = true;
                                         TutorialControl.ShowTutorial("story pedestal", placed.transform);
                                     }
-                                    tracker.tiles = new Vector2[spawnHeight == 0.5f ? piece.tiles.Length : 1];
+                                    tracker.tiles = new Vector2[piece.tiles.Length];
                                     tracker.value = piece.value;
                                 }
                                 else
@@ -2064,7 +2064,7 @@ public partial class GodControl : MonoBehaviour
                                     potential.myRotation = angle;
                                     candidateLayout.furnitureObjects.Add(potential);
                                 }
-                                for (k = 0; k < (spawnHeight == 0.5f ? piece.tiles.Length : 1); k++)
+                                for (k = 0; k < piece.tiles.Length; k++)
                                 {
                                     tile.x = UnityEngine.Mathf.Round(g + UnityEngine.Mathf.Cos(angle) * piece.tiles[k].x + UnityEngine.Mathf.Cos(angle + 3.1415927f / 2) * piece.tiles[k].y);
                                     tile.y = UnityEngine.Mathf.Round(h + UnityEngine.Mathf.Sin(angle) * piece.tiles[k].x + UnityEngine.Mathf.Sin(angle + 3.1415927f / 2) * piece.tiles[k].y);

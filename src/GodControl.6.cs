@@ -312,8 +312,7 @@ public partial class GodControl : MonoBehaviour
 		if (LevelControl.gameType == "operation" && ChallengeControl.selectedOperation.mashySmashyMode)
 			forceComplete = true;
 		
-		if (!objectiveComplete) {//If it's an objective, determine if the player has completed it
-			if (objective!="none" || forceComplete) {
+		if (!objectiveComplete && (objective!="none" || forceComplete)) {//If it's an objective not yet completed, determine if the player has completed it
 				
 				if (objective=="key") {
 					vector.x = hero.transform.position.x-key.transform.position.x;
@@ -359,8 +358,8 @@ public partial class GodControl : MonoBehaviour
 						objectiveComplete = true;
 				}
 			} else {
-				// Without an objective, the player must reach the burglary goal, or boss stage 5
-				// in the boss level, then press Steal within 0.7 of the start flag.
+				// Once the objective is complete, or without one, the player must reach the burglary goal,
+				// or boss stage 5 in the boss level, then press Steal within 0.7 of the start flag.
 				if ((stolenObstacles>=totalObstacles*burglaryGoal && endingLevel != 2) || (endingLevel==2 && BossControl.currentStage == 5)) {//or if there isn't an objective, there's another way to complete
 					vector.x = hero.transform.position.x-startFlag.transform.position.x;
 					vector.y = hero.transform.position.z-startFlag.transform.position.z;
@@ -461,7 +460,6 @@ public partial class GodControl : MonoBehaviour
 				}
 			}
 		
-		}
 		
 		
 		// grabbingKey is cleared every frame, so a grab only counts on the frame it was set.
