@@ -192,17 +192,12 @@ public class VideoOptionsControl : MonoBehaviour
 				allVideoOptions[i].currentValue = 0;
 		}
 
-		// A stored preset is always reapplied after the per-option load, so its values replace the
-		// individually saved ones; with no stored preset, preset 2 is used.
+		// A stored preset 0 to 3 is reapplied after the per-option load; a stored preset above 3
+		// marks options chosen one by one, which ApplyPreset leaves as loaded. With no stored
+		// preset, preset 2 is used.
 		if (PlayerPrefs.HasKey("video_preset"))
 		{
 			graphicsPreset = PlayerPrefs.GetInt("video_preset");
-			//if loaded with it above 3, set it back to 3
-			if (graphicsPreset > 3)
-			{
-				graphicsPreset = 3;
-				PlayerPrefs.SetInt("video_preset", 3);
-			}
 			ApplyPreset();
 		}
 		else

@@ -573,8 +573,8 @@ public class blindMenuControl : MonoBehaviour
                 {
                     // Continue campaign
 
-                    LevelControl.LoadSaveData();
                     LevelControl.gameType = "campaign";
+                    LevelControl.LoadSaveData();
 
                     TransitionControl.loadingText = "loading";
                     TransitionControl.transitionAction = "game";
@@ -1269,6 +1269,22 @@ public class blindMenuControl : MonoBehaviour
 
                 newSubMenuItem.Apply();
                 subMenuItems.Add(newSubMenuItem);
+
+                // A saved campaign puts its Continue button in this empty slot.
+                if (JSONPlayerPrefs.HasKey("buildingsCompleted"))
+                {
+                    Destroy(newSubMenuItem.gameObject);
+                    newSubMenuItem.type = "button";
+                    newSubMenuItem.gameObject = (GameObject)Instantiate(buttonSubItemPrefab, Vector3.zero, Quaternion.identity);
+                    newGUIButton = continueButton = (blindGUIButton)newSubMenuItem.gameObject.GetComponent(typeof(blindGUIButton));
+                    ((blindGUIText)newGUIButton.GetComponentInChildren(typeof(blindGUIText))).m_text = "Continue: building " + loadedBuilding + ", floor " + loadedFloor;
+                    newGUIButton.m_offset.y = -150;
+                    newGUIButton.m_buttonClickDelegate = SubClickDelegate;
+
+                    MenuControllerControl.AddButton(newGUIButton);
+
+                    newSubMenuItem.Apply();
+                }
 
                 newSubMenuItem = new SubMenuItem();
                 newSubMenuItem.type = "text";

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public delegate int SubtitleComparer(Subtitle x, Subtitle y);

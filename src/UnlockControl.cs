@@ -1,0 +1,174 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Progress kept in the save file. currentLevel is the most campaign floors ever completed in one
+/// campaign; it unlocks items, traps, challenges, custom levels and the campaign difficulty.
+/// Operations are unlocked by title; one unlocked in the game while cheat mode is on is marked as
+/// cheated. Challenges open one after another: a finished one (a saved best time) opens the next.
+/// </summary>
+[System.Serializable]
+public class UnlockControl
+{
+	// Items and traps with the currentLevel that unlocks them. A "+" item comes after its base.
+	private static string[] itemNames = new string[]{"invisible", "sprint", "blocks", "freebie", "teleport", "dig", "stun", "quickcharge", "hologram", "armor",
+		"invisible+", "sprint+", "blocks+", "freebie+", "teleport+", "dig+", "quickcharge+"};
+	private static int[] itemLevels = new int[]{0, 0, 2, 2, 4, 4, 6, 6, 6, 8, 8, 8, 10, 10, 11, 11, 12};
+	private static string[] trapNames = new string[]{"guard", "easy laser", "easy floor", "easy wall", "spotlight", "thief", "hard laser", "hard floor", "hard wall"};
+	private static int[] trapLevels = new int[]{0, 0, 2, 4, 6, 8, 10, 11, 12};
+
+	// The floors of one campaign (6 buildings of 2 floors) that open the whole difficulty range.
+	private static float campaignFloors = 12;
+	private static int challengesLevel = 2;
+	private static int customLevel = 4;
+
+	private static object loadedFrom;
+	private static int savedLevel;
+	private static int savedStories;
+
+	/// <summary>
+	/// Raised as the campaign goes: reading it in a campaign's game scene takes in the floors
+	/// completed so far.
+	/// </summary>
+	public static int currentLevel
+	{
+		get
+		{
+			Load();
+			if (Application.loadedLevelName == "game" && LevelControl.gameType == "campaign" && LevelControl.cCampaign != null && LevelControl.cCampaign.floorsCompleted > savedLevel)
+			{
+				savedLevel = LevelControl.cCampaign.floorsCompleted;
+				JSONPlayerPrefs.SetInt("Current Level", savedLevel);
+			}
+			return savedLevel;
+		}
+	}
+
+	/// <summary>Stories found so far; the game raises it and saves "Stories Found" itself.</summary>
+	public static int storiesFound
+	{
+		get
+		{
+			Load();
+			return savedStories;
+		}
+		set
+		{
+			Load();
+			savedStories = value;
+		}
+	}
+
+	/// <summary>
+	/// Reads the progress again whenever the save data is a new object (a new run or a new data
+	/// folder), and the challenge times and operation scores with it.
+	/// </summary>
+	private static void Load()
+	{
+		if (JSONPlayerPrefs.saveData == null || loadedFrom == JSONPlayerPrefs.saveData)
+		{
+			return;
+		}
+		loadedFrom = JSONPlayerPrefs.saveData;
+		savedLevel = JSONPlayerPrefs.GetInt("Current Level");
+		savedStories = JSONPlayerPrefs.GetInt("Stories Found");
+		ChallengeControl.LoadScores();
+	}
+
+	public static void UnlockOperation(string title)
+	{
+		Load();
+		bool cheated = PlayerControl.cheatMode && Application.loadedLevelName == "game";
+		if (!JSONPlayerPrefs.HasKey("operation_unlocked_" + title))
+		{
+			JSONPlayerPrefs.SetInt("operation_unlocked_" + title, 1);
+			if (cheated)
+			{
+				JSONPlayerPrefs.SetInt("operation_cheated_" + title, 1);
+			}
+			JSONPlayerPrefs.Save();
+		}
+		else if (!cheated && JSONPlayerPrefs.HasKey("operation_cheated_" + title))
+		{
+			// Earned again without cheating.
+			JSONPlayerPrefs.DeleteKey("operation_cheated_" + title);
+			JSONPlayerPrefs.Save();
+		}
+	}
+
+	public static bool IsOperationUnlocked(int index)
+	{
+		Load();
+		return JSONPlayerPrefs.HasKey("operation_unlocked_" + ChallengeControl.allOperations[index].title);
+	}
+
+	public static bool IsOperationCheated(int index)
+	{
+		Load();
+		return JSONPlayerPrefs.HasKey("operation_cheated_" + ChallengeControl.allOperations[index].title);
+	}
+
+	/// <summary>
+	/// The first challenge opens with currentLevel 2 (the first building done), and each one
+	/// finished opens the next.
+	/// </summary>
+	public static int GetUnlockedChallenges()
+	{
+		if (currentLevel < challengesLevel)
+		{
+			return 0;
+		}
+		int i;
+		for (i = 0; i < ChallengeControl.allChallenges.Count - 1; i++)
+		{
+			if (ChallengeControl.allChallenges[i].fastestTime == 999999)
+			{
+				break;
+			}
+		}
+		return i + 1;
+	}
+
+	/// <summary>The highest start difficulty offered, 0 to 1 of the slider's range (more past 12 floors).</summary>
+	public static float GetCampaignDifficulty()
+	{
+		return currentLevel / campaignFloors;
+	}
+
+	public static bool IsCustomLevelAvailable()
+	{
+		return currentLevel >= customLevel;
+	}
+
+	public static bool IsItemUnlocked(string item)
+	{
+		int i = System.Array.IndexOf(itemNames, item);
+		return i != -1 && currentLevel >= itemLevels[i];
+	}
+
+	public static bool IsTrapUnlocked(string trap)
+	{
+		int i = System.Array.IndexOf(trapNames, trap);
+		return i != -1 && currentLevel >= trapLevels[i];
+	}
+
+	/// <summary>A new list each call (callers remove from it).</summary>
+	public static List<string> GetUnlockedTraps()
+	{
+		List<string> traps = new List<string>();
+		int level = currentLevel;
+		for (int i = 0; i < trapNames.Length; i++)
+		{
+			if (level >= trapLevels[i])
+			{
+				traps.Add(trapNames[i]);
+			}
+		}
+		return traps;
+	}
+
+	public static List<string> GetAllTraps()
+	{
+		return new List<string>(trapNames);
+	}
+}
