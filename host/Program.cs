@@ -136,7 +136,8 @@ public static class HostCommands
 	public static string Screen()
 	{
 		var sb = new StringBuilder();
-		sb.AppendLine("--- screen: " + Application.loadedLevelName + ", frame " + Time.frameCount);
+		sb.AppendLine("--- screen: " + Application.loadedLevelName + ", frame " + Time.frameCount
+			+ (TransitionControl.transitionAlpha > 0 ? ", fade " + TransitionControl.transitionAlpha.ToString("0.00", CultureInfo.InvariantCulture) : ""));
 		foreach (string t in GUI.drawnText)
 			if (!string.IsNullOrEmpty(t)) sb.AppendLine("  " + t.Replace("\n", "\n  "));
 		blindGUITexturedContainer selected = MenuControllerControl.GetSelected();
@@ -149,6 +150,9 @@ public static class HostCommands
 		{
 			string t = e.ShownText();
 			if (string.IsNullOrEmpty(t)) continue;
+			// A checkbox (toggle button) shows its state before its label.
+			blindGUIButton toggle = e.ParentElement() as blindGUIButton;
+			if (toggle != null && toggle.m_toggle) t = (toggle.m_pushed ? "[x] " : "[ ] ") + t;
 			bool mark = !marked && selected != null && (labelled ? selected.IsLabelledBy(e) : row != null && row.IsLabelledBy(e));
 			marked |= mark;
 			sb.AppendLine((mark ? "> " : "  ") + t.Replace("\n", "\n  "));
@@ -191,6 +195,22 @@ public static class HostCommands
 			}
 			sb.AppendLine("inventory: [" + string.Join(", ", items) + "] (" + PlayerControl.inventorySlots + " slots)");
 		}
+		// What the speakers would play: the music stems (clip and volume) and the voiceover.
+		var music = (MusicControl)UnityEngine.Object.FindObjectOfType(typeof(MusicControl));
+		if (music != null)
+		{
+			var stems = new List<string>();
+			foreach (AudioSource a in music.GetComponentsInChildren<AudioSource>())
+				if (a.isPlaying && a.clip != null) stems.Add(a.clip.name + " " + a.volume.ToString("0.00", inv));
+			sb.AppendLine("music: [" + string.Join(", ", stems) + "] (intensity " + MusicControl.intensity.ToString("0.00", inv) + ")");
+		}
+		if (VoiceoverControl.playing && VoiceoverControl.myScript != null && VoiceoverControl.myScript.audioSource.clip != null)
+			sb.AppendLine("voiceover: " + VoiceoverControl.myScript.audioSource.clip.name);
+		// What the display would be set to.
+		sb.AppendLine("video: " + UnityEngine.Screen.width + "x" + UnityEngine.Screen.height + (UnityEngine.Screen.fullScreen ? " full screen" : " windowed")
+			+ ", pixel lights " + QualitySettings.pixelLightCount + ", shadows " + (VideoOptionsControl.shadowLight != null ? VideoOptionsControl.shadowLight.shadows.ToString() : "-")
+			+ ", antialiasing " + QualitySettings.antiAliasing + ", SSAO " + (VideoOptionsControl.SSAO ? "on" : "off")
+			+ ", vsync " + QualitySettings.vSyncCount + ", anisotropic " + QualitySettings.anisotropicFiltering);
 		return sb.ToString();
 	}
 

@@ -221,6 +221,8 @@ public class SubtitleUtility : MonoBehaviour
 				}
 				selectedTrack.ApplyPosition();
 			}
+			// A moved mark may pass another: the list is kept in order for OnGUI and Export.
+			if (Input.GetKey(KeyCode.LeftArrow) || Input.GetKey(KeyCode.RightArrow)) subtitles.Sort(new Comparison<Subtitle>(this.SortSubtitles));
 			if (Input.GetKeyDown(KeyCode.Delete))
 			{
 				// The mark is removed from both lists before its object is destroyed so OnGUI

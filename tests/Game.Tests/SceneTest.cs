@@ -22,7 +22,11 @@ public abstract class SceneTest : IDisposable
 		Directory.CreateDirectory(dataDir);
 		Application.dataPath = dataDir;
 		MusicControl.hasSpawned = false;
+		MusicControl.extraIntensity = 0;
 		JSONPlayerPrefs.saveData = null;
+		// No level yet: "game" started on its own builds its default floor; the menu opens on its main list.
+		LevelControl.cLevel = null; LevelControl.cBuilding = null; LevelControl.cCampaign = null; LevelControl.gameType = null;
+		blindMenuControl.menuState = "main";
 	}
 
 	protected void Start(string scene)
