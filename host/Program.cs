@@ -124,7 +124,8 @@ public static class HostCommands
 		{
 			if (name.Length == 0) continue;
 			KeyCode k;
-			if (!Enum.TryParse(name, true, out k) && !(name.Length == 1 && char.IsDigit(name[0]) && Enum.TryParse("Alpha" + name, true, out k)))
+			// A digit is the number key (Enum.TryParse would take "1" as the value 1, no key at all).
+			if (!(name.Length == 1 && char.IsDigit(name[0]) && Enum.TryParse("Alpha" + name, true, out k)) && !Enum.TryParse(name, true, out k))
 				throw new ArgumentException("unknown key \"" + name + "\" (KeyCode names: Space, LeftShift, W, A, S, D, Mouse0, Escape, Return, UpArrow...)");
 			keys.Add(k);
 		}

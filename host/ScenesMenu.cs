@@ -69,6 +69,7 @@ public static partial class Scenes
 		// The custom level overlay: hidden (alpha 0) until the custom menu fades it in.
 		var custom = Layer("Custom Level Layer", container.gameObject);
 		custom.m_alpha = 0;
+		menu.customLevelLayer = custom;
 		var cg = custom.gameObject;
 		menu.titleBox = Add<blindGUITextField>(Child(cg, "Title Box"));
 		menu.titleBox.m_offset = new Vector2(1300, 150);
@@ -228,6 +229,7 @@ public static partial class Scenes
 		tc.endPositions = new[] { V(3, 2, -6), V(-3, 2, -6), V(0, 2, -4), V(0, 1, -2) };
 		tc.startRotations = new[] { V(10, 20, 0), V(10, -20, 0), V(30, 0, 0), V(0, 0, 0) };
 		tc.endRotations = new[] { V(10, -20, 0), V(10, 20, 0), V(15, 0, 0), V(0, 10, 0) };
+		Caption("(trophies: press any key)");
 	}
 
 	/// <summary>The subtitle authoring tool: a clip, marks on a track (layer-8 colliders, picked by

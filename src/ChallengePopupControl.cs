@@ -28,7 +28,8 @@ public class ChallengePopupControl : MonoBehaviour
 
 	public virtual void Update()
 	{
-		if (deleteMe)
+		// Back to the main menu takes the popup away with the list it belongs to.
+		if (deleteMe || (blindMenuControl.menuState != "challenges" && blindMenuControl.menuState != "operations"))
 		{
 			Destroy(gameObject);
 			return;

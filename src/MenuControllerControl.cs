@@ -226,13 +226,6 @@ public class MenuControllerControl : MonoBehaviour
 				konamiCodeIndex = 0;
 				TransitionControl.konamiAlpha = 1;
 				PlayerControl.cheatMode = true;
-
-				// Typed on the operations list, it also opens the hidden operation at row 12.
-				if (Application.loadedLevelName == "menu" && blindMenuControl.menuState == "operations" && blindMenuControl.buttonTexts != null && blindMenuControl.buttonTexts[11] != null)
-				{
-					UnlockControl.UnlockOperation(ChallengeControl.allOperations[11].title);
-					blindMenuControl.RenameMashySmashyButton();
-				}
 			}
 		}
 		else if (up)

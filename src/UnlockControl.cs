@@ -27,15 +27,15 @@ public class UnlockControl
 	private static int savedStories;
 
 	/// <summary>
-	/// Raised as the campaign goes: reading it in a campaign's game scene takes in the floors
-	/// completed so far.
+	/// Raised as the campaign goes: reading it during a campaign takes in the floors completed
+	/// so far.
 	/// </summary>
 	public static int currentLevel
 	{
 		get
 		{
 			Load();
-			if (Application.loadedLevelName == "game" && LevelControl.gameType == "campaign" && LevelControl.cCampaign != null && LevelControl.cCampaign.floorsCompleted > savedLevel)
+			if (LevelControl.gameType == "campaign" && LevelControl.cCampaign != null && LevelControl.cCampaign.floorsCompleted > savedLevel)
 			{
 				savedLevel = LevelControl.cCampaign.floorsCompleted;
 				JSONPlayerPrefs.SetInt("Current Level", savedLevel);
