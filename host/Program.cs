@@ -221,7 +221,7 @@ public static class HostCommands
 		{ "multiplier", 'u' }, { "sequence", 's' }, { "door", 'd' }, { "enemy", 'e' }, { "gate", '|' },
 		{ "key", 'k' }, { "player", 'b' }, { "trap", 't' }, { "roomless", 'r' } };
 
-	public const string MapLegend = "@ hero  E elevator  G guard  T thief  L laser  . floor  # wall  o/O low/high furniture  8 stacked  g gadget  + health  u upgrade  s pad  | gate  b block";
+	public const string MapLegend = "@ hero  E elevator  G guard  T thief  L laser  B boss  . floor  # wall  o/O low/high furniture  8 stacked  g gadget  + health  u upgrade  s pad  | gate  b block";
 
 	/// <summary>GodControl.map, one character a tile, +z up; the hero, elevator and enemies marked.</summary>
 	public static string Map()
@@ -248,6 +248,13 @@ public static class HostCommands
 				char c = e.tag == "Guard" ? 'G' : e.tag == "Thief" ? 'T' : e.tag == "Laser" ? 'L' : 'X';
 				Mark(grid, e.position.x, e.position.z, c);
 			}
+		if (GodControl.cBoss != null)
+		{
+			// The boss covers the 2x2 tiles around its position.
+			Vector3 b = GodControl.cBoss.transform.position;
+			for (int dx = -1; dx <= 0; dx++)
+				for (int dz = -1; dz <= 0; dz++) Mark(grid, b.x + dx + 0.5f, b.z + dz + 0.5f, 'B');
+		}
 		if (GodControl.staticHero != null)
 			Mark(grid, GodControl.staticHero.transform.position.x, GodControl.staticHero.transform.position.z, '@');
 		var sb = new StringBuilder();

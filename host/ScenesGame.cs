@@ -8,7 +8,7 @@ public static partial class Scenes
 {
 	// Layers the code uses: 8 furniture and walls (eaten, solid), 9 exterior, 14 blocks guard sight,
 	// 15 ground for the hero art, 16 the hero (15-16 and 16-17 do not collide).
-	const int Solid = 8, Exterior = 9, Ground = 15, HeroLayer = 16;
+	const int Solid = 8, Exterior = 9, Ground = 15, HeroLayer = 16, EnemyLayer = 17;
 
 	static void BuildGame()
 	{
@@ -186,7 +186,8 @@ public static partial class Scenes
 		god.guardPrefab = Guard();
 		god.thiefPrefab = Thief();
 		god.laserPrefab = Laser();
-		var hologram = SolidPrefab("Hologram", V(0.6f, 1.5f, 0.6f), V(0, 0.75f, 0), 0, "Hologram");
+		// Made on the hero's own spot: layer 17 (see Guard), so it does not shove the hero away.
+		var hologram = SolidPrefab("Hologram", V(0.6f, 1.5f, 0.6f), V(0, 0.75f, 0), EnemyLayer, "Hologram");
 		god.hologramPrefab = hologram;
 		var tileTrap = Prefab("Tile Trap");
 		Visual(tileTrap);
@@ -283,13 +284,15 @@ public static partial class Scenes
 		return p;
 	}
 
-	/// <summary>One set of furniture: single and double tile pieces, low and high.</summary>
+	/// <summary>One set of furniture: single and double tile pieces, low and high. GodControl
+	/// stacks only non-floored pieces and keeps a stacked piece on one tile (a two-tile one would
+	/// overhang, and its replay runs off the level), so the two-tile pieces are floored.</summary>
 	static Obstacle[] Furniture(int set)
 	{
 		string s = " " + set;
 		var one = new[] { new Vector2(0, 0) };
 		var two = new[] { new Vector2(0, 0), new Vector2(1, 0) };
-		var table = Piece("Table" + s, 1, 2, false, 0, two);
+		var table = Piece("Table" + s, 1, 2, true, 0, two);
 		// A doodad spot on the table top (a layer-0 collider, turned off after use).
 		var spot = Child(table.graphic, "Doodad Spot", 0, 0.55f, -0.5f);
 		Box(spot, V(0.8f, 0.05f, 1.6f), Vector3.zero);
@@ -298,7 +301,7 @@ public static partial class Scenes
 			Piece("Chair" + s, 1, 1, false, 0, one),
 			table,
 			Piece("Cabinet" + s, 2, 2, false, 2, one),
-			Piece("Sofa" + s, 1, 2, false, 0, two),
+			Piece("Sofa" + s, 1, 2, true, 0, two),
 			Piece("Bookshelf" + s, 2, 3, true, 2, two),
 			Piece("Plant Pot" + s, 1, 1, false, 3, one),
 		};
@@ -398,8 +401,10 @@ public static partial class Scenes
 		pc.doneLightCurve = AnimationCurve.Linear(0, 0, 1, 2);
 		pc.eatSounds = new[] { Add<AudioSource>(hero), Add<AudioSource>(hero) };
 
-		// Layer 17: it is dropped at the hero, who does not collide with 17; shots still hit it.
-		var trap = SolidPrefab("Stun Trap", V(0.3f, 0.3f, 0.3f), V(0, 0.15f, 0), 17, "PlayerTrap");
+		// Layer 17: it is dropped at the hero, who does not collide with 17; shots still hit it. It
+		// hangs at height 1 and reaches from 0.4 to 1.6, across both heights a guard fires at (its
+		// turrets at 0.5 and 1.5, for a crouching or a standing hero), so a shot can hit it.
+		var trap = SolidPrefab("Stun Trap", V(0.5f, 1.2f, 0.5f), V(0, 0, 0), EnemyLayer, "PlayerTrap");
 		Add<TrapControl>(trap).trapGraphic = Child(trap, "Trap Graphic").transform;
 		pc.trapPrefab = trap;
 		var bomb = Prefab("Bomb");
@@ -412,9 +417,12 @@ public static partial class Scenes
 		return hero;
 	}
 
+	// Guards and thieves walk by their transforms onto the hero's tile (a thief catches within
+	// touchDist, closer than two solid boxes allow): layer 17, which PlayerControl keeps from
+	// colliding with the hero, while shots and laser beams still hit them.
 	static GameObject Guard()
 	{
-		var p = Prefab("Guard", "Guard");
+		var p = Prefab("Guard", "Guard", EnemyLayer);
 		Box(p, V(0.6f, 1.6f, 0.6f), V(0, 0, 0));
 		var body = Child(p, "Guard Body");
 		Add<Animation>(body);
@@ -443,7 +451,7 @@ public static partial class Scenes
 
 	static GameObject Thief()
 	{
-		var p = Prefab("Thief", "Thief");
+		var p = Prefab("Thief", "Thief", EnemyLayer);
 		Box(p, V(0.6f, 1.2f, 0.6f), V(0, 0, 0));
 		var body = Child(p, "Thief Body");
 		Visual(body);
@@ -479,7 +487,8 @@ public static partial class Scenes
 			l.deferredLights[i] = Add<Light>(Child(p, "Laser Light " + i));
 		}
 		l.damageSounds = new[] { Add<AudioSource>(p), Add<AudioSource>(p) };
-		l.humSounds = new[] { Add<AudioSource>(p), Add<AudioSource>(p) };
+		// LaserControl moves each hum to the point of its beam nearest the hero: each on its own child.
+		l.humSounds = new[] { Add<AudioSource>(Child(p, "Hum 0")), Add<AudioSource>(Child(p, "Hum 1")) };
 		return p;
 	}
 

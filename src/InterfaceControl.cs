@@ -168,7 +168,7 @@ public class InterfaceControl : MonoBehaviour {
 		float lineHeight = 22;
 		
 		if (GodControl.heroScript != null)
-			GUI.Label(new Rect(10, y, 400, lineHeight), "HEALTH " + Mathf.Round(PlayerControl.health*100) + "/" + Mathf.Round(GodControl.heroScript.maxHealth*100));
+			GUI.Label(new Rect(10, y, 400, lineHeight), "HEALTH " + Mathf.Round(Mathf.Max(PlayerControl.health, 0)*100) + "/" + Mathf.Round(GodControl.heroScript.maxHealth*100));
 		y += lineHeight;
 		
 		// Inventory: one line a slot, the selected one marked.
