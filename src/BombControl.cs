@@ -1,10 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// A bomb thrown in mashy-smashy operations (PlayerControl.bombPrefab). It leaves the hero's head in
-/// the direction the hero is moving, carried by the hero's own speed, falls under gravity, and breaks
-/// the tile it lands on through GodControl.BreakTile: the furniture it hits (layer 8), or the floor
-/// tile under it.
+/// A bomb thrown in mashy-smashy operations (PlayerControl.bombPrefab). It leaves the hero's head the
+/// way the player steers (the movement keys, turned by the camera as the hero's own movement is; with
+/// no key held, the way the hero last moved), carried by the hero's own speed, falls under gravity,
+/// and breaks the tile it lands on through GodControl.BreakTile: the furniture it hits (layer 8), or
+/// the floor tile under it.
 /// </summary>
 [System.Serializable]
 public class BombControl : MonoBehaviour {
@@ -18,18 +19,29 @@ public class BombControl : MonoBehaviour {
 	
 	private Vector3 velocity;
 	private bool thrown;
+	private Vector2 dir;
+	
+	// Aimed when it is made, in the frame the throw key is down (its first Update comes a frame
+	// later, when the keys may be up).
+	public virtual void Awake() {
+		dir = PlayerControl.movementDirection;
+		float angle = 0;
+		if (CameraControl.cameraScript != null)
+			angle = CameraControl.cameraScript.goalRot*Mathf.PI/180;
+		// movementDirection trails the hero's travel by half a unit: a hero pressed against the
+		// furniture it aims at has not travelled toward it, so the keys held give the aim.
+		float steer = Mathf.Atan2(cInput.GetAxisRaw("Vertical"), cInput.GetAxisRaw("Horizontal")) - angle;
+		if (cInput.GetAxisRaw("Horizontal") != 0 || cInput.GetAxisRaw("Vertical") != 0)
+			dir = new Vector2(Mathf.Cos(steer), Mathf.Sin(steer));
+		else if (dir.magnitude < 0.5f) {
+			// Never moved: the bomb goes the way the camera faces.
+			dir = new Vector2(Mathf.Sin(angle), Mathf.Cos(angle));
+		}
+	}
 	
 	public virtual void Update() {
 		if (!thrown) {
 			thrown = true;
-			Vector2 dir = PlayerControl.movementDirection;
-			if (dir.magnitude < 0.5f) {
-				// Standing still throws the bomb the way the camera faces.
-				float angle = 0;
-				if (CameraControl.cameraScript != null)
-					angle = CameraControl.cameraScript.goalRot*Mathf.PI/180;
-				dir = new Vector2(Mathf.Sin(angle), Mathf.Cos(angle));
-			}
 			velocity = new Vector3(dir.x, 0, dir.y)*throwSpeed + Vector3.up*throwUpSpeed;
 			if (hero != null)
 				velocity += new Vector3(hero.velocity.x, 0, hero.velocity.z);
@@ -42,11 +54,10 @@ public class BombControl : MonoBehaviour {
 		Vector3 to = from + velocity*Time.deltaTime;
 		RaycastHit hit = new RaycastHit();
 		if (Physics.Linecast(from, to, out hit, 256)) {
-			// The hit point lies on the surface; a little further along lands inside the piece's tile.
-			Vector3 flat = new Vector3(velocity.x, 0, velocity.z);
-			if (flat.magnitude > 0)
-				flat = flat.normalized;
-			Land(hit.point + flat*0.15f);
+			// The hit point lies on the face it hit (the top or a side); a little way into that face is
+			// inside the piece's tile. Pushing along the flight instead carries a top hit near the far
+			// edge over into the next tile.
+			Land(hit.point - hit.normal*0.15f);
 		} else if (to.y <= 0) {
 			Land(to);
 		} else
