@@ -237,10 +237,17 @@ public class ChallengeControl
 
 		o = NewOperation("ODDITY: Mashy Smashy Bomber Bot", 1.5f);
 		o.mashySmashyMode = true;
+		// Eating is replaced by bombs, and a level is done once every enemy is tagged
+		// (GodControl's forceComplete): the tagger comes along, and there is no food goal.
+		o.mandatoryItems = new string[]{"tagger"};
 		o.levels.Add(NewLevel("none", 16, 16, 0.4f, "s", ""));
 		o.levels.Add(NewLevel("none", 16, 16, 0.5f, "s", ""));
 		o.levels.Add(NewLevel("none", 20, 18, 0.6f, "s", ""));
 		o.levels.Add(NewLevel("none", 20, 18, 0.7f, "s", ""));
+		for (int i = 0; i < o.levels.Count; i++)
+		{
+			o.levels[i].burglaryGoal = 0;
+		}
 		operations.Add(o);
 
 		o = NewOperation("ELITE: Wallless", 1.75f);

@@ -528,7 +528,7 @@ public class GadgetTests : LevelTest
 
 	// ---------------------------------------------------------------- mashy-smashy bombs
 
-	void StartMashySmashy()
+	void StartMashySmashy(bool removeEnemies = true)
 	{
 		ReadTutorials(12);
 		Start("menu");
@@ -540,8 +540,36 @@ public class GadgetTests : LevelTest
 		TransitionControl.transitionAction = "game";
 		for (int i = 0; i < 600 && Application.loadedLevelName != "game"; i++) Frames(1);
 		Spawn();
+		if (!removeEnemies) return;
 		foreach (Transform e in GodControl.enemies) if (e != null) UnityEngine.Object.Destroy(e.gameObject);
 		Frames(1);
+	}
+
+	[Fact]
+	public void AMashySmashyLevelIsDoneOnceTheCarriedTaggerHasTaggedEveryEnemy()
+	{
+		StartMashySmashy(false);
+		Assert.Equal("tagger", PlayerControl.inventory[0].type);
+		Assert.NotEmpty(GodControl.untaggedEnemies);
+		Vector3 exit = GodControl.myScript.startFlag.transform.position;
+		// Space at the exit throws a bomb: the level isn't done while an enemy is untagged.
+		HeroT.position = new Vector3(exit.x, HeroT.position.y, exit.z);
+		Press("Space");
+		Frames(5);
+		Assert.Equal("playing", GodControl.levelStatus);
+		foreach (Transform enemy in GodControl.untaggedEnemies.ToArray())
+		{
+			PutHero(Tile(enemy.position));
+			Press("Mouse0");
+		}
+		Frames(1);
+		Assert.Empty(GodControl.untaggedEnemies);
+		Assert.True(GodControl.objectiveComplete);
+		HeroT.position = new Vector3(exit.x, HeroT.position.y, exit.z);
+		Press("Space");
+		Frames(5);
+		Assert.Equal("victory", GodControl.levelStatus);
+		Assert.Null(Engine.lastException);
 	}
 
 	[Fact]
