@@ -9,7 +9,7 @@ public class CampaignProgressTests : SceneTest
 	{
 		// A story already found, as on the first building's last floor: the next building's
 		// first floor then asks nothing of the unlocks while it is made.
-		MenuRun.FreshStatics();
+		SceneTest.FreshStatics();
 		MenuRun.Profile(dataDir, "{\"shownStartupBird\":1,\"Stories Found\":1}");
 		Start("menu");
 		Frames(10);
@@ -59,7 +59,7 @@ public class CampaignProgressTests : SceneTest
 	[Fact]
 	public void TheLittleBirdShowsOnlyOnTheFirstRun()
 	{
-		MenuRun.FreshStatics();
+		SceneTest.FreshStatics();
 		Start("menu");
 		Frames(5);
 		Assert.Equal("little bird", Application.loadedLevelName);

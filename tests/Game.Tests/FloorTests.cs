@@ -8,31 +8,11 @@ using Xunit;
 /// game's code (keys and frames).</summary>
 public static class FloorRun
 {
-	/// <summary>The statics a new process has (earlier tests leave theirs behind).</summary>
-	public static void FreshStatics()
-	{
-		LevelControl.cLevel = null;
-		LevelControl.cBuilding = null;
-		LevelControl.cCampaign = null;
-		LevelControl.gameType = null;
-		LevelControl.infiniteCampaign = false;
-		ChallengeControl.selectedChallenge = null;
-		ChallengeControl.selectedOperation = null;
-		PlayerControl.inventory = null;
-		PlayerControl.loading = false;
-		PlayerControl.cheatMode = false;
-		GodControl.storyLevel = false;
-		GodControl.paused = false;
-		MenuControllerControl.konamiCodeIndex = 0;
-		TransitionControl.buildingCaption = -1;
-		ControllerControl.mouseSensitivity = 0;
-	}
-
 	/// <summary>Opens the game scene on its own (so LevelControl and TutorialControl exist), then
 	/// makes the level through LevelControl as the game does and loads it.</summary>
 	public static void Level(string dataDir, bool tutorialsRead, System.Action make)
 	{
-		FreshStatics();
+		SceneTest.FreshStatics();
 		Scenes.Start("game", dataDir);
 		HostCommands.Frames(1);
 		if (tutorialsRead) TutorialControl.MarkAllTutorialsRead();
@@ -202,7 +182,7 @@ public class FloorTests : SceneTest
 	public void ANewCampaignFloorIsPlayedFromTheElevatorToTheNextFloor()
 	{
 		// A new player's first run: the menu's Campaign button, the tutorial not yet read.
-		FloorRun.FreshStatics();
+		SceneTest.FreshStatics();
 		File.WriteAllText(Path.Combine(dataDir, "save data.txt"), "{\"shownStartupBird\":1}");
 		Start("menu");
 		Frames(60);
@@ -349,7 +329,7 @@ public class FloorTests : SceneTest
 	[Fact]
 	public void POrEscapePausesAndResumes()
 	{
-		FloorRun.FreshStatics();
+		SceneTest.FreshStatics();
 		Start("game");
 		FloorRun.Spawn();
 		Transform hero = GodControl.staticHero.transform;
@@ -388,7 +368,7 @@ public class FloorTests : SceneTest
 	[Fact]
 	public void TheCameraTurnsWithZCAndTheMouseAndTheHeroWalksTheWayItLooks()
 	{
-		FloorRun.FreshStatics();
+		SceneTest.FreshStatics();
 		Start("game");
 		FloorRun.Spawn();
 		CameraControl cam = CameraControl.cameraScript;

@@ -64,7 +64,7 @@ public class LastBuildingTests : SceneTest
 	public void TheGateFloorFlashesAtAGadgetAndIsWonAtItsPad()
 	{
 		// The game scene on its own makes the gate floor of building 6, as the campaign does.
-		FloorRun.FreshStatics();
+		SceneTest.FreshStatics();
 		Start("game");
 		Frames(1);
 		Assert.Equal(1, GodControl.endingLevel);

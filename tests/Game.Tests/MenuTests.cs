@@ -17,35 +17,11 @@ public static class MenuRun
 		File.WriteAllText(Path.Combine(dataDir, "save data.txt"), json);
 	}
 
-	/// <summary>The statics of the menu side as a new process has them (earlier tests change them).</summary>
-	public static void FreshStatics()
-	{
-		blindMenuControl.menuState = "main";
-		blindMenuControl.customTitleValue = null;
-		blindMenuControl.pickerOpen = false;
-		blindMenuControl.widthValue = 16;
-		blindMenuControl.heightValue = 16;
-		blindMenuControl.objectiveValue = 1;
-		blindMenuControl.burglaryValue = 0.75f;
-		blindMenuControl.difficultyValue = 0;
-		LevelControl.gameType = null;
-		LevelControl.cCampaign = null;
-		ChallengeControl.selectedChallenge = null;
-		ChallengeControl.selectedOperation = null;
-		PlayerControl.cheatMode = false;
-		MenuControllerControl.konamiCodeIndex = 0;
-		TransitionControl.konamiAlpha = 0;
-		TransitionControl.buildingCaption = -1;
-		StoryWindowControl.cEntry = null;
-		MusicControl.hasSpawned = false;
-	}
-
 	/// <summary>Ends the run and starts the program again on the same data folder.</summary>
 	public static void Again(string dataDir, string scene)
 	{
 		Engine.Reset();
-		FreshStatics();
-		JSONPlayerPrefs.saveData = null;
+		SceneTest.FreshStatics();
 		Scenes.Start(scene, dataDir);
 	}
 
@@ -103,7 +79,7 @@ public class MenuTests : SceneTest
 
 	void Begin(string json, string scene = "menu")
 	{
-		MenuRun.FreshStatics();
+		SceneTest.FreshStatics();
 		MenuRun.Profile(dataDir, json);
 		Start(scene);
 	}
@@ -425,7 +401,7 @@ public class MenuTests : SceneTest
 	[Fact]
 	public void UnlockRules()
 	{
-		MenuRun.FreshStatics();
+		SceneTest.FreshStatics();
 		JSONPlayerPrefs.Load();
 
 		// A new profile: the campaign only.

@@ -20,7 +20,7 @@ public class OptionsStoryTests : SceneTest
 
 	void Begin(string json)
 	{
-		MenuRun.FreshStatics();
+		SceneTest.FreshStatics();
 		MenuRun.Profile(dataDir, json);
 		Start("menu");
 		Frames(10);

@@ -21,12 +21,43 @@ public abstract class SceneTest : IDisposable
 		dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataDir);
 		Application.dataPath = dataDir;
+		FreshStatics();
+	}
+
+	/// <summary>
+	/// The game's statics as a new process has them (earlier tests leave theirs behind). No level
+	/// yet: "game" started on its own builds its default floor; the menu opens on its main list.
+	/// </summary>
+	public static void FreshStatics()
+	{
+		JSONPlayerPrefs.saveData = null;
 		MusicControl.hasSpawned = false;
 		MusicControl.extraIntensity = 0;
-		JSONPlayerPrefs.saveData = null;
-		// No level yet: "game" started on its own builds its default floor; the menu opens on its main list.
-		LevelControl.cLevel = null; LevelControl.cBuilding = null; LevelControl.cCampaign = null; LevelControl.gameType = null;
+		LevelControl.cLevel = null;
+		LevelControl.cBuilding = null;
+		LevelControl.cCampaign = null;
+		LevelControl.gameType = null;
+		LevelControl.infiniteCampaign = false;
+		ChallengeControl.selectedChallenge = null;
+		ChallengeControl.selectedOperation = null;
+		PlayerControl.inventory = null;
+		PlayerControl.loading = false;
+		PlayerControl.cheatMode = false;
+		GodControl.storyLevel = false;
+		GodControl.paused = false;
 		blindMenuControl.menuState = "main";
+		blindMenuControl.customTitleValue = null;
+		blindMenuControl.pickerOpen = false;
+		blindMenuControl.widthValue = 16;
+		blindMenuControl.heightValue = 16;
+		blindMenuControl.objectiveValue = 1;
+		blindMenuControl.burglaryValue = 0.75f;
+		blindMenuControl.difficultyValue = 0;
+		MenuControllerControl.konamiCodeIndex = 0;
+		TransitionControl.konamiAlpha = 0;
+		TransitionControl.buildingCaption = -1;
+		StoryWindowControl.cEntry = null;
+		ControllerControl.mouseSensitivity = 0;
 	}
 
 	protected void Start(string scene)
