@@ -25,7 +25,7 @@ public class BlockControl : MonoBehaviour {
 	private Collider[] colliders;
 	
 	// Height above its resting place at which the graphic waits for the hero to leave.
-	private const float hangHeight = 4;
+	private static float hangHeight = 4;
 	
 	public virtual void Start() {
 		int i;

@@ -516,6 +516,7 @@ public partial class GodControl : MonoBehaviour
 						if (TransitionControl.transitionAction == string.Empty) {
 							LevelControl.cBuilding.currentFloor += 1;
 							LevelControl.cCampaign.floorsCompleted += 1;
+							UnlockControl.RaiseLevel();
 							if (LevelControl.cBuilding.currentFloor==LevelControl.cBuilding.floors) {
 								LevelControl.cCampaign.buildingsCompleted += 1;
 								// Every finished campaign building raises the difficulty by 0.15.

@@ -31,9 +31,9 @@ public class InterfaceControl : MonoBehaviour {
 	private float itemHintTimer;
 	
 	// Enough slots for the largest inventory; more are added if a mode ever allows more.
-	private const int startingSlots = 5;
+	private static int startingSlots = 5;
 	// Seconds a bonus message stays up.
-	private const float messageTime = 3;
+	private static float messageTime = 3;
 	
 	public virtual void Awake() {
 		myScript = this;

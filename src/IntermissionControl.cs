@@ -25,9 +25,6 @@ public class IntermissionControl : MonoBehaviour
 	{
 		if (LevelControl.gameType == "campaign")
 		{
-			// The floors of the building just finished count toward the unlocks (reading
-			// currentLevel takes them in), saved with the campaign below.
-			int floorsDone = UnlockControl.currentLevel;
 			// A save from an earlier building may hold more gadgets than this one writes.
 			LevelControl.DeleteSaveData();
 			LevelControl.SaveCampaign();

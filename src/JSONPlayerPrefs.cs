@@ -55,6 +55,7 @@ public class JSONPlayerPrefs : MonoBehaviour
 			saveData = new JSONObject();
 		}
 		fileStream.Dispose();
+		UnlockControl.Load();
 	}
 
 	/// <summary>

@@ -30,30 +30,31 @@ public class StoryWindowControl : MonoBehaviour
 	private blindGUIText subtitleDisplay;
 
 	/// <summary>
-	/// Finds entry number index of all the storylines before the ending, counted in order; false
-	/// when there are not that many (story and entry are then the last one).
+	/// Finds entry number index of all the storylines before the ending, counted in order, and
+	/// sets lastStory and lastEntry to it; false when there are not that many (they are then the
+	/// last one).
 	/// </summary>
-	public static bool FindEntry(int index, out int story, out int entry)
+	public static bool FindEntry(int index)
 	{
 		Storyline[] storylines = VoiceoverControl.myScript.storylines;
 		int s;
 
-		story = 0;
-		entry = 0;
+		lastStory = 0;
+		lastEntry = 0;
 		for (s = 0; s < storylines.Length && s < endingStory; s++)
 		{
 			if (storylines[s].entries.Length == 0)
 			{
 				continue;
 			}
-			story = s;
+			lastStory = s;
 			if (index < storylines[s].entries.Length)
 			{
-				entry = index;
+				lastEntry = index;
 				return true;
 			}
 			index -= storylines[s].entries.Length;
-			entry = storylines[s].entries.Length - 1;
+			lastEntry = storylines[s].entries.Length - 1;
 		}
 		return false;
 	}
@@ -61,7 +62,7 @@ public class StoryWindowControl : MonoBehaviour
 	/// <summary>The pedestal just eaten holds the next entry (storiesFound has just been raised).</summary>
 	public virtual void AddStory()
 	{
-		FindEntry(UnlockControl.storiesFound - 1, out lastStory, out lastEntry);
+		FindEntry(UnlockControl.storiesFound - 1);
 	}
 
 	public virtual void Start()
@@ -76,8 +77,6 @@ public class StoryWindowControl : MonoBehaviour
 		GameObject row;
 		blindGUIButton button;
 		int i;
-		int story;
-		int entry;
 
 		entryButtons = new List<blindGUIButton>();
 		entryStories = new List<int>();
@@ -89,17 +88,17 @@ public class StoryWindowControl : MonoBehaviour
 
 		for (i = 0; i < UnlockControl.storiesFound; i++)
 		{
-			if (!FindEntry(i, out story, out entry))
+			if (!FindEntry(i))
 			{
 				break;
 			}
 			row = MakeRow(menu.buttonSubItemPrefab, 840 - i * 45);
 			button = (blindGUIButton)row.GetComponent(typeof(blindGUIButton));
-			((blindGUIText)row.GetComponentInChildren(typeof(blindGUIText))).m_text = VoiceoverControl.myScript.storylines[story].name + ": Entry " + (entry + 1);
+			((blindGUIText)row.GetComponentInChildren(typeof(blindGUIText))).m_text = VoiceoverControl.myScript.storylines[lastStory].name + ": Entry " + (lastEntry + 1);
 			button.m_buttonClickDelegate = EntryClick;
 			entryButtons.Add(button);
-			entryStories.Add(story);
-			entryNumbers.Add(entry);
+			entryStories.Add(lastStory);
+			entryNumbers.Add(lastEntry);
 			MenuControllerControl.AddButton(button);
 		}
 

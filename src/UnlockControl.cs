@@ -22,62 +22,31 @@ public class UnlockControl
 	private static int challengesLevel = 2;
 	private static int customLevel = 4;
 
-	private static object loadedFrom;
-	private static int savedLevel;
-	private static int savedStories;
-
-	/// <summary>
-	/// Raised as the campaign goes: reading it during a campaign takes in the floors completed
-	/// so far.
-	/// </summary>
-	public static int currentLevel
-	{
-		get
-		{
-			Load();
-			if (LevelControl.gameType == "campaign" && LevelControl.cCampaign != null && LevelControl.cCampaign.floorsCompleted > savedLevel)
-			{
-				savedLevel = LevelControl.cCampaign.floorsCompleted;
-				JSONPlayerPrefs.SetInt("Current Level", savedLevel);
-			}
-			return savedLevel;
-		}
-	}
-
+	/// <summary>The most campaign floors ever completed in one campaign ("Current Level").</summary>
+	public static int currentLevel;
 	/// <summary>Stories found so far; the game raises it and saves "Stories Found" itself.</summary>
-	public static int storiesFound
+	public static int storiesFound;
+
+	/// <summary>Reads the progress, the challenge times and the operation scores from the save data.</summary>
+	public static void Load()
 	{
-		get
-		{
-			Load();
-			return savedStories;
-		}
-		set
-		{
-			Load();
-			savedStories = value;
-		}
+		currentLevel = JSONPlayerPrefs.GetInt("Current Level");
+		storiesFound = JSONPlayerPrefs.GetInt("Stories Found");
+		ChallengeControl.LoadScores();
 	}
 
-	/// <summary>
-	/// Reads the progress again whenever the save data is a new object (a new run or a new data
-	/// folder), and the challenge times and operation scores with it.
-	/// </summary>
-	private static void Load()
+	/// <summary>Takes in the floors the campaign has completed, when they are more than ever before.</summary>
+	public static void RaiseLevel()
 	{
-		if (JSONPlayerPrefs.saveData == null || loadedFrom == JSONPlayerPrefs.saveData)
+		if (LevelControl.cCampaign.floorsCompleted > currentLevel)
 		{
-			return;
+			currentLevel = LevelControl.cCampaign.floorsCompleted;
+			JSONPlayerPrefs.SetInt("Current Level", currentLevel);
 		}
-		loadedFrom = JSONPlayerPrefs.saveData;
-		savedLevel = JSONPlayerPrefs.GetInt("Current Level");
-		savedStories = JSONPlayerPrefs.GetInt("Stories Found");
-		ChallengeControl.LoadScores();
 	}
 
 	public static void UnlockOperation(string title)
 	{
-		Load();
 		bool cheated = PlayerControl.cheatMode && Application.loadedLevelName == "game";
 		if (!JSONPlayerPrefs.HasKey("operation_unlocked_" + title))
 		{
@@ -98,13 +67,11 @@ public class UnlockControl
 
 	public static bool IsOperationUnlocked(int index)
 	{
-		Load();
 		return JSONPlayerPrefs.HasKey("operation_unlocked_" + ChallengeControl.allOperations[index].title);
 	}
 
 	public static bool IsOperationCheated(int index)
 	{
-		Load();
 		return JSONPlayerPrefs.HasKey("operation_cheated_" + ChallengeControl.allOperations[index].title);
 	}
 

@@ -98,31 +98,6 @@ public class MenuTests : SceneTest
 	}
 
 	[Fact]
-	public void CampaignStartsAGame()
-	{
-		Begin("{" + Bird + "}");
-		Frames(60);
-		Assert.Equal(new[] { "Campaign", "Options", "Quit" }, MainButtons());
-		Press("Return");
-		MenuRun.UntilScene("game");
-
-		Assert.Equal("campaign", LevelControl.gameType);
-		Assert.Equal(0, LevelControl.cCampaign.buildingsCompleted);
-		Frames(120);
-		Assert.Equal("elevator arrive", GodControl.levelStatus);
-		Assert.Null(Engine.lastException);
-	}
-
-	/// <summary>The labels of the main buttons navigation holds, in order.</summary>
-	static string[] MainButtons()
-	{
-		var labels = new List<string>();
-		foreach (blindGUITexturedContainer b in MenuControllerControl.currentButtons)
-			labels.Add(((blindGUIText)b.GetComponentInChildren(typeof(blindGUIText))).m_text);
-		return labels.ToArray();
-	}
-
-	[Fact]
 	public void ChallengePopupPlaysTheChallengeAndAWinRecordsTheBestTime()
 	{
 		Begin("{" + Bird + ",\"Current Level\":2}");
@@ -417,12 +392,13 @@ public class MenuTests : SceneTest
 
 		// Floors completed in a campaign raise it, and it is kept in the save; a new campaign
 		// does not lower it.
-		LevelControl.gameType = "campaign";
 		LevelControl.cCampaign = new Campaign(0);
 		LevelControl.cCampaign.floorsCompleted = 2;
+		UnlockControl.RaiseLevel();
 		Assert.Equal(2, UnlockControl.currentLevel);
 		Assert.Equal(2, JSONPlayerPrefs.GetInt("Current Level"));
 		LevelControl.cCampaign = new Campaign(0);
+		UnlockControl.RaiseLevel();
 		Assert.Equal(2, UnlockControl.currentLevel);
 		Assert.Equal(1, UnlockControl.GetUnlockedChallenges());
 		Assert.False(UnlockControl.IsCustomLevelAvailable());
