@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class CampaignProgressTests : SceneTest
 {
@@ -31,6 +32,9 @@ public class CampaignProgressTests : SceneTest
 		float score = LevelControl.cCampaign.score;
 		MenuRun.UntilScene("intermission");
 		Frames(2);
+		// The first scene made the objects that last, and the loads made no second copy.
+		foreach (System.Type t in new[] { typeof(JSONPlayerPrefs), typeof(MusicControl), typeof(VoiceoverControl), typeof(KongAPIControl), typeof(SteamAPIControl) })
+			Assert.Single(Object.FindObjectsOfType(t));
 
 		// The run ends here; the next one finds the save.
 		MenuRun.Again(dataDir, "menu");

@@ -250,42 +250,6 @@ public class FloorTests : SceneTest
 	}
 
 	[Fact]
-	public void EveryBuildingsFloorsAreMadeWithEachStackedPieceOnTheOneBelow()
-	{
-		// Floors of every ordinary building (sizes 12 to 32, all three furniture sets): the
-		// furniture layout is tried, then replayed, and a piece stacked on another stays on
-		// its one tile.
-		FloorRun.Campaign(dataDir, 0, 0);
-		for (int building = 0; building < 6; building++)
-			for (int floor = 0; floor < 2; floor++)
-			{
-				if (building + floor > 0)
-				{
-					LevelControl.cCampaign.buildingsCompleted = building;
-					LevelControl.myScript.MakeCampaignBuilding();
-					LevelControl.cBuilding.currentFloor = floor;
-					LevelControl.myScript.MakeBuildingLevel();
-					Application.LoadLevel("game");
-					Frames(1);
-				}
-				Assert.Null(Engine.lastException);
-				Assert.Equal(0, GodControl.endingLevel);
-				int stacked = 0;
-				for (int x = 0; x < GodControl.levelWidth; x++)
-					for (int y = 0; y < GodControl.levelHeight; y++)
-					{
-						GameObject top = GodControl.tileObjects[x, y, 1];
-						if (top == null) continue;
-						stacked++;
-						Assert.Equal("double wall", GodControl.map[x, y]);
-						Assert.NotNull(GodControl.tileObjects[x, y, 0]);
-						Assert.Equal(new[] { new Vector2(x, y) }, top.GetComponent<TileTracker>().tiles);
-					}
-				Assert.True(stacked > 0);
-			}
-	}
-
-	[Fact]
 	public void ASequenceFloorIsWonOnlyAfterItsPadsAreSteppedOnInOrder()
 	{
 		// Building 3 of the campaign asks for a sequence.

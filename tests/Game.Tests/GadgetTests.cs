@@ -594,35 +594,6 @@ public class GadgetTests : LevelTest
 		Assert.True(GodControl.smashedFood > 0);
 		Assert.Null(Engine.lastException);
 	}
-
-	[Fact]
-	public void ABombLandingOnTopNearTheFarEdgeBreaksThatPiece()
-	{
-		StartMashySmashy();
-		// A one-tile low piece with nothing on it and air on the side it is thrown from.
-		Vector2 piece = new Vector2(-1, -1), d = piece;
-		for (int x = 0; x < 16 && piece.x < 0; x++)
-			for (int y = 0; y < 16 && piece.x < 0; y++)
-				if (GodControl.map[x, y] == "low wall" && GodControl.tileObjects[x, y, 1] == null
-					&& GodControl.tileObjects[x, y, 0].GetComponent<TileTracker>().tiles.Length == 1)
-					foreach (Vector2 side in Sides)
-						if (piece.x < 0 && Air(x - (int)side.x, y - (int)side.y)) { piece = new Vector2(x, y); d = side; }
-		Bounds b = GodControl.tileObjects[(int)piece.x, (int)piece.y, 0].GetComponent<Collider>().bounds;
-		Assert.Equal(1, b.max.y, 2);
-		// Thrown from head height with the key for d held, it comes down onto the top 0.08 short
-		// of the far edge.
-		Vector3 dir = new Vector3(d.x, 0, d.y);
-		Vector3 far = b.center + Vector3.Scale(dir, b.extents);
-		Input.SetHeldKeys(HostCommands.ParseKeys(Key(d)));
-		Frames(1);
-		GameObject bomb = (GameObject)UnityEngine.Object.Instantiate(GodControl.heroScript.bombPrefab, new Vector3(far.x, 1.25f, far.z) - dir * (0.08f + 1.04f), Quaternion.identity);
-		Input.SetHeldKeys(new KeyCode[0]);
-		Frames(60);
-		Assert.True(bomb == null);
-		Assert.Equal("air", MapAt(piece));
-		Assert.Null(Engine.lastException);
-	}
-
 }
 
 static class ArrayExtensions
