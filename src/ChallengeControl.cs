@@ -110,6 +110,51 @@ public class ChallengeControl
 		c.inventoryItems.Add("sprint");
 		challenges.Add(c);
 
+		// The rest are played on the three maps above in turn, with other objectives, enemies and items.
+		string[] titles = new string[]{"Abbott", "Beatrix", "Dorian", "Esther", "Felix", "Gideon", "Harriet", "Iris", "Jasper", "Keller", "Lorna", "Marlowe", "Nadia", "Orson", "Pippa", "Quentin", "Rosalind"};
+		string[] objectives = new string[]{"sequence", "tag", "none", "tag", "none", "sequence", "none", "tag", "sequence", "tag", "sequence", "none", "sequence", "tag", "none", "tag", "sequence"};
+		string[][] enemies = new string[][]{
+			new string[]{"guard", "easy laser"},
+			new string[]{"guard", "guard"},
+			new string[]{"easy laser", "easy laser", "guard"},
+			new string[]{"guard", "easy floor"},
+			new string[]{"guard", "easy wall", "easy laser"},
+			new string[]{"guard", "spotlight"},
+			new string[]{"guard", "guard", "thief"},
+			new string[]{"hard laser", "guard", "easy floor"},
+			new string[]{"guard", "guard", "easy wall"},
+			new string[]{"guard", "thief", "spotlight"},
+			new string[]{"guard", "guard", "hard laser"},
+			new string[]{"guard", "hard floor", "easy laser"},
+			new string[]{"guard", "guard", "guard", "thief"},
+			new string[]{"guard", "hard wall", "spotlight"},
+			new string[]{"guard", "hard laser", "thief"},
+			new string[]{"guard", "guard", "hard laser", "hard floor"},
+			new string[]{"guard", "guard", "thief", "hard wall"}};
+		string[][] items = new string[][]{
+			new string[]{"blocks", "sprint"},
+			new string[]{"invisible", "dig", "sprint"},
+			new string[]{"teleport", "sprint"},
+			new string[]{"blocks", "freebie"},
+			new string[]{"stun", "sprint", "dig"},
+			new string[]{"hologram", "invisible"},
+			new string[]{"stun", "dig"},
+			new string[]{"quickcharge", "teleport", "sprint"},
+			new string[]{"armor", "sprint"},
+			new string[]{"blocks", "hologram"},
+			new string[]{"invisible", "freebie", "sprint"},
+			new string[]{"teleport", "dig"},
+			new string[]{"stun", "invisible"},
+			new string[]{"sprint", "quickcharge", "dig"},
+			new string[]{"armor", "teleport"},
+			new string[]{"blocks", "stun"},
+			new string[]{"invisible", "dig", "sprint"}};
+		for (int i = 0; i < titles.Length; i++)
+		{
+			c = challenges[i % 3];
+			challenges.Add(NewChallenge(titles[i], objectives[i], c.levelWidth, c.levelHeight, c.map, enemies[i], items[i]));
+		}
+
 		return challenges;
 	}
 

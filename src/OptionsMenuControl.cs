@@ -343,8 +343,9 @@ public class OptionsMenuControl : MonoBehaviour
 				scroll = selected - visibleRows + 1;
 			}
 		}
-		// A section title right above the first row shown is shown too.
-		if (scroll > 0 && rowSelectables[scroll - 1] == null)
+		// A section title right above the first row shown is shown too, while the selected row
+		// stays in view.
+		if (scroll > 0 && rowSelectables[scroll - 1] == null && selected < scroll - 1 + visibleRows)
 		{
 			scroll--;
 		}

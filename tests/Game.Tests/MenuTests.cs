@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -106,7 +107,8 @@ public class MenuTests : SceneTest
 		Assert.Equal("Challenges", MenuRun.Selected());
 		Press("Return");
 		Frames(300);
-		Assert.Equal(new[] { "Challenges", "1. Catherine", "2. ???", "3. ???", "Back" }, MenuRun.Texts());
+		Assert.Equal(new[] { "Challenges", "1. Catherine", "2. ???", "3. ???" }, MenuRun.Texts().GetRange(0, 4));
+		Assert.Equal(new[] { "20. ???", "Back" }, MenuRun.Texts().GetRange(20, 2));
 
 		Press("Return");
 		Frames(30);
@@ -131,6 +133,23 @@ public class MenuTests : SceneTest
 		Press("Return");
 		Frames(30);
 		Assert.Contains("Catherine\nBest time: " + (Mathf.Round(time * 100) / 100f) + " s", MenuRun.Texts());
+		Assert.Null(Engine.lastException);
+	}
+
+	[Fact]
+	public void TwentyChallengesDoneAddTheBonusRowThatOpensTheTrophyRoom()
+	{
+		string times = string.Join("", ChallengeControl.allChallenges.Select(c => ",\"challenge_" + c.title + "\":30"));
+		Begin("{" + Bird + ",\"Current Level\":2" + times + "}");
+		Frames(10);
+		Press("S");
+		Press("Return");
+		Frames(300);
+		Press("W");
+		Press("W");
+		Assert.StartsWith("21. ", MenuRun.Selected());
+		Press("Return");
+		MenuRun.UntilScene("yfyiar");
 		Assert.Null(Engine.lastException);
 	}
 
@@ -407,7 +426,7 @@ public class MenuTests : SceneTest
 		Assert.True(UnlockControl.IsTrapUnlocked("easy floor"));
 		Assert.False(UnlockControl.IsTrapUnlocked("easy wall"));
 
-		// Each challenge finished opens the next one, up to the last.
+		// Each challenge finished opens the next one.
 		JSONPlayerPrefs.SetInt("Current Level", 4);
 		JSONPlayerPrefs.SetFloat("challenge_Catherine", 30);
 		JSONPlayerPrefs.SetFloat("challenge_Zeta", 40);
@@ -419,7 +438,7 @@ public class MenuTests : SceneTest
 		JSONPlayerPrefs.Load();
 		Assert.Equal(4, UnlockControl.currentLevel);
 		Assert.True(UnlockControl.IsCustomLevelAvailable());
-		Assert.Equal(3, UnlockControl.GetUnlockedChallenges());
+		Assert.Equal(4, UnlockControl.GetUnlockedChallenges());
 		Assert.Equal(30f, ChallengeControl.allChallenges[0].fastestTime);
 
 		// An operation unlocked while cheating is marked; earned again without cheating, it no

@@ -79,6 +79,19 @@ public class OptionsStoryTests : SceneTest
 	}
 
 	[Fact]
+	public void EverySelectedRowIsOnScreen()
+	{
+		Begin("{" + Bird + "}");
+		OpenOptions();
+		for (int i = 0; i < MenuControllerControl.currentButtons.Count; i++)
+		{
+			Assert.Contains("\n> ", HostCommands.Screen());
+			Press("S");
+		}
+		Assert.Null(Engine.lastException);
+	}
+
+	[Fact]
 	public void StealBoundToAnotherKeyIsUsedByTheGameAndItsTooltips()
 	{
 		Begin("{" + Bird + "}");
