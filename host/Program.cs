@@ -162,7 +162,7 @@ public static class HostCommands
 		return sb.ToString();
 	}
 
-	/// <summary>Scene, level status, hero tile, health, score, inventory with charges.</summary>
+	/// <summary>Scene, level status (with a challenge's or custom level's title), hero tile, health, score, inventory with charges.</summary>
 	public static string Status()
 	{
 		var sb = new StringBuilder();
@@ -170,7 +170,8 @@ public static class HostCommands
 		sb.AppendLine("scene: " + Application.loadedLevelName);
 		if (Application.loadedLevelName == "game" && GodControl.map != null)
 		{
-			sb.AppendLine("level: " + GodControl.levelStatus + " (" + LevelControl.gameType + ", " + GodControl.levelWidth + "x" + GodControl.levelHeight
+			bool titled = (LevelControl.gameType == "single" || LevelControl.gameType == "challenge") && ChallengeControl.selectedChallenge != null;
+			sb.AppendLine("level: " + GodControl.levelStatus + " (" + LevelControl.gameType + (titled ? " \"" + ChallengeControl.selectedChallenge.title + "\"" : "") + ", " + GodControl.levelWidth + "x" + GodControl.levelHeight
 				+ (GodControl.endingLevel != 0 ? ", ending level " + GodControl.endingLevel : "") + ", objective " + GodControl.objective
 				+ (GodControl.objectiveComplete ? " done" : "") + ")");
 			var hero = GodControl.staticHero;

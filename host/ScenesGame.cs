@@ -8,7 +8,7 @@ public static partial class Scenes
 {
 	// Layers the code uses: 8 furniture and walls (eaten, solid), 9 exterior, 14 blocks guard sight,
 	// 15 ground for the hero art, 16 the hero (15-16 and 16-17 do not collide).
-	const int Solid = 8, Exterior = 9, Ground = 15, HeroLayer = 16, EnemyLayer = 17;
+	const int Solid = 8, Exterior = 9, SightBlock = 14, Ground = 15, HeroLayer = 16, EnemyLayer = 17;
 
 	static void BuildGame()
 	{
@@ -192,7 +192,8 @@ public static partial class Scenes
 		var tileTrap = Prefab("Tile Trap");
 		Visual(tileTrap);
 		god.tileTrapPrefab = tileTrap;
-		god.slidingWallPrefab = SolidPrefab("Sliding Wall", V(1, 2, 1), V(0, 0, 0), Solid, "Permawall");
+		// Layer 14: it blocks the hero and the guards' sight, but not the tagger's line (layer 8).
+		god.slidingWallPrefab = SolidPrefab("Sliding Wall", V(1, 2, 1), V(0, 0, 0), SightBlock, "Permawall");
 		var spot = Prefab("Spotlight");
 		Add<SpotlightControl>(spot);
 		Add<Light>(Child(spot, "Spot Light", 0, 3, 0));
@@ -463,6 +464,7 @@ public static partial class Scenes
 		t.rotationSmooth = 5; t.touchDist = 0.6f; t.colorSmooth = 5; t.questionMarkTime = 2;
 		t.barNormalColor = Color.white; t.barOverdriveColor = Color.red; t.barSuperColor = new Color(1, 0, 1);
 		t.despawnEffect = EffectPrefab("Thief Despawn");
+		t.tagLinePrefab = Resources.Load("Line Connector") as GameObject;
 		return p;
 	}
 

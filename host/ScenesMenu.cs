@@ -27,6 +27,8 @@ public static partial class Scenes
 		Tutorial();
 		Transition();
 		Add<MenuControllerControl>(Obj("Menu Controller"));
+		// The hero's script: outside the game it only draws "Cheat mode active" once the code is typed.
+		Add<PlayerControl>(Obj("Hero"));
 		var level = Add<LevelControl>(Obj("Level Control"));
 
 		var container = Layer("Menu Container");

@@ -60,8 +60,8 @@ public class MenuControllerControl : MonoBehaviour
 
 		UpdateKonamiCode();
 
-		// A key pressed to bind it to an action is not a menu key.
-		if (cInput.scanning)
+		// A key pressed to bind it to an action, or typed into a text field, is not a menu key.
+		if (cInput.scanning || blindGUITextField.focused != null)
 		{
 			return;
 		}

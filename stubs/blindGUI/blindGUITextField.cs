@@ -1,8 +1,9 @@
 // Stand-in for the blindGUI asset (retained-mode GUI), not the original: a one-line text field
-// (the custom level's title box). m_text is what it holds. While m_focused is set (a click on it,
-// in the original; here the host sets it), each frame's key presses type into it: letters (upper
-// case with a shift key held), digits, space and . , - ' ; Backspace deletes the last character;
-// Return, KeypadEnter or Escape ends the typing.
+// (the custom level's title box). m_text is what it holds. A click on it (Mouse0 with the pointer
+// in the m_size box below its position, while it is seen) gives it the keys, a click elsewhere
+// takes them away. While it has them (focused), each frame's key presses type into it: letters
+// (upper case with a shift key held), digits, space and . , - ' ; Backspace deletes the last
+// character; Return, KeypadEnter or Escape ends the typing.
 using UnityEngine;
 
 [System.Serializable]
@@ -10,8 +11,10 @@ public class blindGUITextField : blindGUIParentElement
 {
 	public string m_text = string.Empty;
 	public float m_alpha = 1;
-	/// <summary>This stand-in's own field: key presses type into the field while it is set.</summary>
-	public bool m_focused;
+	/// <summary>This stand-in's own field: the size of the box a click falls in.</summary>
+	public Vector2 m_size = new Vector2(400, 50);
+	/// <summary>The field that has the keys, or null.</summary>
+	public static blindGUITextField focused;
 
 	public override float OwnAlpha()
 	{
@@ -25,13 +28,28 @@ public class blindGUITextField : blindGUIParentElement
 
 	public virtual void Update()
 	{
-		if (!m_focused)
+		if (Input.GetKeyDown(KeyCode.Mouse0))
+		{
+			// The pointer in the 1920x1080 virtual screen, y down.
+			float x = Input.mousePosition.x * screenWidth / Screen.width;
+			float y = screenHeight - Input.mousePosition.y * screenHeight / Screen.height;
+			Vector2 position = ScreenPosition();
+			if (enabled && EffectiveAlpha() > 0 && x >= position.x && x <= position.x + m_size.x && y >= position.y && y <= position.y + m_size.y)
+			{
+				focused = this;
+			}
+			else if (focused == this)
+			{
+				focused = null;
+			}
+		}
+		if (focused != this)
 		{
 			return;
 		}
 		if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Escape))
 		{
-			m_focused = false;
+			focused = null;
 			return;
 		}
 		bool shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);

@@ -125,4 +125,22 @@ public class EnemyTests : LevelTest
 		Assert.Equal(0.5f, PlayerControl.health, 3);
 		Assert.Null(Engine.lastException);
 	}
+
+	[Fact]
+	public void ASuperThiefShovesFurnitureAwayWithALine()
+	{
+		StartCustom("b", "");
+		ThiefControl thief = Enemy<ThiefControl>("Thief");
+		// Beside a piece of furniture, away from the hero.
+		Vector2 spot = OpenTile(0, t => t.x + 1 < GodControl.levelWidth && GodControl.tileObjects[(int)t.x + 1, (int)t.y, 0] != null && GodControl.map[(int)t.x + 1, (int)t.y].EndsWith(" wall"));
+		PutHero(OpenTile(0, t => (t - spot).magnitude > 8));
+		thief.superMode = true;
+		for (int i = 0; i < 1800 && Named("Line Connector(Clone)") == 0; i++)
+		{
+			thief.transform.position = new Vector3(spot.x + 0.5f, thief.transform.position.y, spot.y + 0.5f);
+			Frames(1);
+		}
+		Assert.True(Named("Line Connector(Clone)") > 0);
+		Assert.Null(Engine.lastException);
+	}
 }

@@ -476,6 +476,24 @@ public class GadgetTests : LevelTest
 	}
 
 	[Fact]
+	public void ASlidingWallBlocksTheHeroAndIsTaggedFromBesideIt()
+	{
+		StartCustom("w", "", "tag");
+		Transform wall = GodControl.untaggedEnemies[0];
+		Vector2 tile = Tile(wall.position);
+		Vector2 side = Array.Find(Sides, d => Air((int)(tile.x + d.x), (int)(tile.y + d.y)));
+		PutHero(tile + side);
+		Hold(Key(-side), 30);
+		Assert.Equal(tile + side, Tile(HeroT.position));
+		Give("tagger");
+		Press("Mouse0");
+		Assert.Empty(GodControl.untaggedEnemies);
+		Frames(2);
+		Assert.True(GodControl.objectiveComplete);
+		Assert.Null(Engine.lastException);
+	}
+
+	[Fact]
 	public void PassiveItemsChargeProtectAndRevive()
 	{
 		StartCustom("", "");

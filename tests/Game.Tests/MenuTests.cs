@@ -292,6 +292,37 @@ public class MenuTests : SceneTest
 		Assert.Null(Engine.lastException);
 	}
 
+	[Fact]
+	public void ATitleTypedIntoTheClickedTitleBoxIsTheCustomLevelsTitle()
+	{
+		Begin("{" + Bird + ",\"Current Level\":4}");
+		Frames(10);
+		Press("S");
+		Press("S");
+		Press("Return");
+		Frames(200);
+		// A click beside the box gives it no keys: S moves the selection.
+		Input.MoveMouse(400, 300);
+		Press("Mouse0");
+		Press("S");
+		Assert.Equal("Items", MenuRun.Selected());
+		Press("W");
+		// On the box (1300, 150 from the top left of 1920x1080), the keys type; Return ends it.
+		Input.MoveMouse(0, 65);
+		Press("Mouse0");
+		foreach (string key in new[] { "LeftShift+S", "A", "F", "E", "Space", "Alpha2", "Backspace", "Alpha1", "Return" })
+			Press(key);
+		Assert.Equal("Enemies", MenuRun.Selected());
+		Assert.Contains("Safe 1", MenuRun.Texts());
+		Press("S");
+		Assert.Equal("Items", MenuRun.Selected());
+		for (int i = 0; i < 300 && MenuRun.Selected() != "Go!"; i++) Press("S");
+		Press("Return");
+		Assert.Equal("Safe 1", ChallengeControl.selectedChallenge.title);
+		MenuRun.UntilScene("game");
+		Assert.Null(Engine.lastException);
+	}
+
 	/// <summary>The name of the slider whose bar is selected, or null.</summary>
 	static string SliderName()
 	{
@@ -383,6 +414,7 @@ public class MenuTests : SceneTest
 		HostCommands.Hold(HostCommands.ParseKeys("A"), 1);
 		Assert.Equal(1f, TransitionControl.konamiAlpha);
 		Assert.True(PlayerControl.cheatMode);
+		Assert.Contains("Cheat mode active", HostCommands.Screen());
 		Frames(60);
 		Assert.Equal(0f, TransitionControl.konamiAlpha);
 
