@@ -92,7 +92,7 @@ public class EnemyTests : LevelTest
 			{
 				Vector3 from = laser.transform.position + Vector3.up * 0.5f, to = new Vector3(l.x + d.x * 1.5f + 0.5f, 0.5f, l.y + d.y * 1.5f + 0.5f);
 				bool clear = true;
-				foreach (RaycastHit h in Physics.RaycastAll(from, to - from, (to - from).magnitude))
+				foreach (RaycastHit h in Physics.SphereCastAll(from, 0, to - from, (to - from).magnitude))
 					if (h.transform != laser.transform && h.transform != HeroT) clear = false;
 				if (clear) return l + d * 1.5f;
 			}

@@ -123,13 +123,13 @@ public abstract class LevelTest : SceneTest
 	/// clear, only where nothing stands between them at the heights a guard shoots at.</summary>
 	protected static bool InFrontOf(GuardControl guard, float dist, bool clear = false)
 	{
-		Vector3 f = guard.transform.forward;
+		Vector3 f = guard.transform.rotation * Vector3.forward;
 		Vector3 p = guard.transform.position + new Vector3(f.x, 0, f.z).normalized * dist;
 		if (!Air((int)Mathf.Floor(p.x), (int)Mathf.Floor(p.z))) return false;
 		Vector3 g = guard.transform.position;
 		if (clear)
 			foreach (float y in new[] { 0.5f, 1.5f })
-				foreach (RaycastHit h in Physics.RaycastAll(new Vector3(g.x, y, g.z), new Vector3(p.x - g.x, 0, p.z - g.z), dist))
+				foreach (RaycastHit h in Physics.SphereCastAll(new Vector3(g.x, y, g.z), 0, new Vector3(p.x - g.x, 0, p.z - g.z), dist))
 					if (h.transform != guard.transform && h.transform != HeroT) return false;
 		HeroT.position = new Vector3(p.x, 0, p.z);
 		HeroT.GetComponent<Rigidbody>().velocity = Vector3.zero;

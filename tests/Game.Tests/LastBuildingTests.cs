@@ -168,7 +168,7 @@ public class LastBuildingTests : SceneTest
 	bool Lure()
 	{
 		Vector3 c = Boss();
-		foreach (var d in new[] { Vector3.right, Vector3.left, Vector3.forward, Vector3.back })
+		foreach (var d in new[] { Vector3.right, -Vector3.right, Vector3.forward, -Vector3.forward })
 		{
 			// Its way and the hero's: two tiles wide, free and inside the level.
 			Vector3 side = new Vector3(d.z, 0, d.x) * 0.5f;

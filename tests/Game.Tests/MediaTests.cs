@@ -23,7 +23,7 @@ public class MediaTests : SceneTest
 
 	static bool AllStems(string prefix) { var s = Stems(); return s.Count > 0 && s.All(a => a.clip.name.StartsWith(prefix)); }
 
-	static string Captured(Action run)
+	internal static string Captured(Action run)
 	{
 		TextWriter old = Console.Out;
 		var sw = new StringWriter();
@@ -263,7 +263,7 @@ public class MediaTests : SceneTest
 		WriteSave("{\"shownStartupBird\":1}");
 		Start("menu");
 		Frames(2);
-		var kong = GameObject.Find("Kongregate API").GetComponent<KongAPIControl>();
+		var kong = (KongAPIControl)Object.FindObjectOfType(typeof(KongAPIControl));
 		kong.OnKongregateAPILoaded("4021|zeta_b|a1b2c3");   // the page's SendMessage
 		Assert.True(KongAPIControl.isKongregate);
 		Assert.Equal(4021, kong.userId);
@@ -271,7 +271,7 @@ public class MediaTests : SceneTest
 		Assert.Equal("a1b2c3", kong.gameAuthToken);
 		Engine.LoadScene("congrats");
 		Frames(2);
-		Assert.Same(kong, GameObject.Find("Kongregate API").GetComponent<KongAPIControl>());
+		Assert.Same(kong, Object.FindObjectOfType(typeof(KongAPIControl)));
 
 		AlphaVersionControl.demoVersion = true;
 		try

@@ -28,7 +28,7 @@ public static class MenuRun
 
 	public static List<string> Texts()
 	{
-		return blindGUI.VisibleTexts();
+		return blindGUI.VisibleTextElements().ConvertAll(e => e.ShownText());
 	}
 
 	/// <summary>The text of the selected menu button (its label), or null.</summary>

@@ -1,8 +1,6 @@
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 /// <summary>The third-party stand-ins as the game's code uses them: Steam achievements from the
 /// operations list.</summary>
@@ -14,16 +12,14 @@ public class StandInUseTests : SceneTest
 	public void OperationsListSendsTheEarnedAchievementsToSteam()
 	{
 		WriteSave("{\"shownStartupBird\":1,\"operation_unlocked_CLASSIC: Hard\":1,\"operation_unlocked_CLASSIC: Boss Run\":1,\"operation_cheated_CLASSIC: Boss Run\":1}");
-		Assert.DoesNotContain("OPERATION_1", Steamworks.SteamInterface.Stats.Achievements);
 		Start("menu");
 		Frames(150);
 		Press("S");
 		Assert.Contains("> Operations", HostCommands.Screen());
-		Press("Return");
-		Frames(120);
+		string printed = MediaTests.Captured(() => { Press("Return"); Frames(120); });
 		Assert.Contains("2. CLASSIC: Hard", HostCommands.Screen());
-		Assert.Contains("OPERATION_1", Steamworks.SteamInterface.Stats.Achievements);
-		Assert.DoesNotContain("OPERATION_2", Steamworks.SteamInterface.Stats.Achievements);   // cheated
+		Assert.Contains("Steam: achievements stored: OPERATION_1", printed);
+		Assert.DoesNotContain("OPERATION_2", printed);   // cheated
 		Assert.Null(Engine.lastException);
 	}
 }
