@@ -78,16 +78,6 @@ namespace Boomlagoon.JSON
 			return new JSONValue(value);
 		}
 
-		public static implicit operator JSONValue(bool value)
-		{
-			return new JSONValue(value);
-		}
-
-		public static implicit operator JSONValue(JSONObject value)
-		{
-			return new JSONValue(value);
-		}
-
 		/// <summary>The value as JSON text.</summary>
 		public override string ToString()
 		{

@@ -15,12 +15,6 @@ namespace Steamworks
 		readonly List<string> achievements = new List<string>();
 		readonly List<string> unstored = new List<string>();
 
-		/// <summary>Every achievement set so far, in the order they were first set.</summary>
-		public IList<string> Achievements
-		{
-			get { return achievements.AsReadOnly(); }
-		}
-
 		/// <summary>Marks the achievement as reached; it is printed at the next StoreStats.</summary>
 		public bool SetAchievement(string name)
 		{

@@ -11,7 +11,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length = 1;
-		public float frameRate = 30;
 		public WrapMode wrapMode = WrapMode.Default;
 	}
 
@@ -22,9 +21,7 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public float speed = 1;
 		public float time;
-		public float weight = 1;
 		public WrapMode wrapMode;
-		public bool enabled { get { return m_playing; } set { m_playing = value; } }
 		public float length { get { return clip != null ? clip.length : 0; } }
 		public float normalizedTime
 		{
@@ -63,12 +60,6 @@ namespace UnityEngine
 			foreach (AnimationState s in src.m_order) { AnimationState c = s.Copy(); m_states[c.name] = c; m_order.Add(c); }
 		}
 
-		public WrapMode wrapMode
-		{
-			get { return m_wrapMode; }
-			set { m_wrapMode = value; foreach (AnimationState s in m_order) s.wrapMode = value; }
-		}
-
 		// The state of that name; one is made on demand (with a 1 s placeholder clip if none was added).
 		public AnimationState this[string name]
 		{
@@ -79,11 +70,6 @@ namespace UnityEngine
 				return s;
 			}
 		}
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			if (m_states.TryGetValue(newName, out AnimationState s)) { s.clip = clip; return; }
-			AddState(clip, newName);
-		}
 		AnimationState AddState(AnimationClip clip, string name)
 		{
 			AnimationState s = new AnimationState { name = name, clip = clip };
@@ -92,12 +78,8 @@ namespace UnityEngine
 			m_order.Add(s);
 			return s;
 		}
-		public AnimationClip GetClip(string name) { return m_states.TryGetValue(name, out AnimationState s) ? s.clip : null; }
-		public int GetClipCount() { return m_order.Count; }
 
 		public bool isPlaying { get { foreach (AnimationState s in m_order) if (s.m_playing) return true; return false; } }
-		public bool IsPlaying(string name) { return m_states.TryGetValue(name, out AnimationState s) && s.m_playing; }
-		public bool Play() { return clip != null && Play(clip.name); }
 		// Plays the state (without rewinding it) and stops the others.
 		public bool Play(string name)
 		{
@@ -108,10 +90,6 @@ namespace UnityEngine
 			return true;
 		}
 		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public void Stop() { foreach (AnimationState s in m_order) { s.m_playing = false; s.time = 0; } }
-		public void Stop(string name) { if (m_states.TryGetValue(name, out AnimationState s)) { s.m_playing = false; s.time = 0; } }
-		public void Rewind(string name) { if (m_states.TryGetValue(name, out AnimationState s)) s.time = 0; }
 
 		// Once a frame, after Update. The default clip starts at the first tick when playAutomatically.
 		internal void Tick(float dt)
@@ -130,7 +108,6 @@ namespace UnityEngine
 	{
 		public float time, value, inTangent, outTangent;
 		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
 	// Evaluate is linear between keys and clamped outside them.
@@ -138,19 +115,11 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		Keyframe[] m_keys;
-		public AnimationCurve() { m_keys = new Keyframe[0]; }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public Keyframe[] keys
 		{
 			get { return (Keyframe[])m_keys.Clone(); }
 			set { m_keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time)); }
-		}
-		public int length { get { return m_keys.Length; } }
-		public int AddKey(float time, float value)
-		{
-			List<Keyframe> k = new List<Keyframe>(m_keys) { new Keyframe(time, value) };
-			keys = k.ToArray();
-			return Array.FindIndex(m_keys, x => x.time == time);
 		}
 		public float Evaluate(float time)
 		{

@@ -18,9 +18,7 @@ namespace UnityEngine
 		static int s_frameCount;
 
 		public static float deltaTime { get { return s_inFixedStep ? fixedDeltaTime : s_deltaTime; } }
-		public static float unscaledDeltaTime { get { return s_frameTime; } }
 		public static float fixedDeltaTime = 0.02f;
-		public static float time { get { return s_time; } }
 		public static float realtimeSinceStartup { get { return s_realtime; } }
 		public static int frameCount { get { return s_frameCount; } }
 		public static float timeScale { get { return s_timeScale; } set { s_timeScale = Math.Max(0, value); } }
@@ -87,10 +85,7 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_held.Contains(key) && !s_prev.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !s_held.Contains(key) && s_prev.Contains(key); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static bool anyKey { get { return s_held.Count > 0; } }
 		public static bool anyKeyDown { get { foreach (KeyCode k in s_held) if (!s_prev.Contains(k)) return true; return false; } }
 		public static Vector3 mousePosition { get { return s_mouse; } }
 		// "Mouse X"/"Mouse Y": the movement the host gave for this frame; other axes are 0.
@@ -100,7 +95,6 @@ namespace UnityEngine
 			if (axisName == "Mouse Y") return s_move.y;
 			return 0;
 		}
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 	}
 
 	public struct Resolution
@@ -126,7 +120,6 @@ namespace UnityEngine
 					new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
 			}
 		}
-		public static Resolution currentResolution { get { return new Resolution { width = s_width, height = s_height, refreshRate = 60 }; } }
 		public static void SetResolution(int width, int height, bool full) { s_width = width; s_height = height; fullScreen = full; }
 		internal static void Reset() { s_width = 1920; s_height = 1080; fullScreen = true; lockCursor = false; showCursor = true; }
 	}
@@ -138,7 +131,6 @@ namespace UnityEngine
 		static string s_dataPath;
 
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
-		public static int loadedLevel { get { return s_loadedLevel; } }
 		// Loads at the end of the current frame (Engine.Frame).
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 		public static string dataPath
@@ -205,14 +197,11 @@ namespace UnityEngine
 		internal static void Reset() { s_values = null; s_loadedFrom = null; }
 
 		public static void SetInt(string key, int value) { Values[key] = value; }
-		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; }
 		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void Save()
 		{
 			StringBuilder b = new StringBuilder();
@@ -231,16 +220,12 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Out.WriteLine(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Log(message); }
 		public static void LogError(object message) { Log(message); }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 
 	public class AsyncOperation
 	{
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1; } }
 	}
 
 	// Load(name) returns what the host registered under that name.
@@ -249,8 +234,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 		public static void Register(string name, Object asset) { s_assets[name] = asset; }
 		public static Object Load(string path) { return s_assets.TryGetValue(path, out Object o) && o != null ? o : null; }
-		public static Object Load(string path, Type type) { Object o = Load(path); return o != null && type.IsInstanceOfType(o) ? o : null; }
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}
 }

@@ -10,16 +10,10 @@ namespace UnityEngine
 	{
 		int m_samples, m_channels = 1, m_frequency = 44100;
 		public int samples { get { return m_samples; } }
-		public int channels { get { return m_channels; } }
 		public int frequency { get { return m_frequency; } }
-		public float length { get { return m_frequency > 0 ? m_samples / (float)m_frequency : 0; } }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
 			return new AudioClip { name = name, m_samples = Math.Max(0, lengthSamples), m_channels = channels, m_frequency = frequency };
-		}
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
-		{
-			return Create(name, lengthSamples, channels, frequency, stream);
 		}
 	}
 
@@ -29,8 +23,6 @@ namespace UnityEngine
 		public float volume = 1;
 		public float pitch = 1;
 		public bool loop;
-		public bool mute;
-		public bool playOnAwake;
 		public bool ignoreListenerVolume, ignoreListenerPause;
 		[NonSerialized] double m_position;
 		[NonSerialized] bool m_playing, m_paused;
@@ -44,11 +36,6 @@ namespace UnityEngine
 			get { return (int)m_position; }
 			set { m_position = Math.Max(0, clip != null ? Math.Min(value, clip.samples) : value); }
 		}
-		public float time
-		{
-			get { return clip != null && clip.frequency > 0 ? (float)(m_position / clip.frequency) : 0; }
-			set { if (clip != null) timeSamples = (int)(value * clip.frequency); }
-		}
 		// Starts from the current position: 0 after Stop or the clip's end, where Pause left it,
 		// or what timeSamples was set to. Play while playing restarts the clip.
 		public void Play()
@@ -61,7 +48,6 @@ namespace UnityEngine
 		public void PlayDelayed(float delay) { Play(); m_delay = Math.Max(0, delay); }
 		public void Stop() { m_playing = false; m_paused = false; m_position = 0; m_delay = 0; }
 		public void Pause() { if (m_playing) { m_playing = false; m_paused = true; } }
-		public void UnPause() { if (m_paused) { m_paused = false; m_playing = true; } }
 		// One-shots overlap the source's own playback and do not change isPlaying.
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { m_lastOneShot = clip; m_oneShots++; }
 
@@ -86,7 +72,7 @@ namespace UnityEngine
 		public static bool pause;
 	}
 
-	public class AudioLowPassFilter : Behaviour { public float cutoffFrequency = 5000; }
-	public class AudioHighPassFilter : Behaviour { public float cutoffFrequency = 5000; }
+	public class AudioLowPassFilter : Behaviour { }
+	public class AudioHighPassFilter : Behaviour { }
 	public class AudioChorusFilter : Behaviour { }
 }

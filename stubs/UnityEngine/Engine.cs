@@ -74,7 +74,6 @@ namespace UnityEngine
 		}
 
 		// ---- frames ----
-		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 		public static void Frame()
 		{
 			Input.BeginFrame();
@@ -194,11 +193,6 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in list)
 				if (!mb.m_destroyed && mb.m_gameObject.activeInHierarchy) CallAwake(mb);
 		}
-		internal static void AwakeActivated(GameObject go)
-		{
-			if (s_building) return;
-			foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>()) CallAwake(mb);
-		}
 		static void RunStarts()
 		{
 			List<MonoBehaviour> list = s_pendingStart, waiting = new List<MonoBehaviour>();
@@ -287,11 +281,6 @@ namespace UnityEngine
 			if (obj is null || obj.m_destroyed) return;
 			if (obj is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
 			if (!s_pendingDestroy.Contains(obj)) s_pendingDestroy.Add(obj);
-		}
-		internal static void DestroyLater(Object obj, float t)
-		{
-			if (t <= 0) DestroyLater(obj);
-			else if (obj is object) s_timedDestroy.Add(new KeyValuePair<Object, float>(obj, t));
 		}
 		internal static void DestroyNow(Object obj)
 		{

@@ -9,33 +9,23 @@ namespace UnityEngine
 	[Serializable]
 	public class RectOffset
 	{
-		public int left, right, top, bottom;
+		public int left, bottom;
 		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 	}
 
 	[Serializable]
 	public class GUIStyleState
 	{
 		public Color textColor = Color.black;
-		public Texture2D background;
 	}
 
 	[Serializable]
 	public class GUIStyle
 	{
-		public string name = "";
 		public int fontSize;
 		public GUIStyleState normal = new GUIStyleState();
 		public RectOffset padding = new RectOffset();
-		public bool wordWrap;
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other)
-		{
-			name = other.name; fontSize = other.fontSize; wordWrap = other.wordWrap;
-			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
-			padding = new RectOffset(other.padding.left, other.padding.right, other.padding.top, other.padding.bottom);
-		}
 	}
 
 	public sealed class GUILayoutOption { }
@@ -54,10 +44,7 @@ namespace UnityEngine
 		internal static void Reset() { drawnText.Clear(); BeginScript(); depth = 0; }
 
 		public static void Label(Rect position, string text) { Record(text); }
-		public static void Label(Rect position, string text, GUIStyle style) { Record(text); }
-		public static void Box(Rect position, string text) { Record(text); }
 		public static void Box(Rect position, string text, GUIStyle style) { Record(text); }
-		public static string TextField(Rect position, string text) { Record(text); return text; }
 		public static string TextField(Rect position, string text, GUIStyle style) { Record(text); return text; }
 	}
 

@@ -17,14 +17,10 @@ namespace UnityEngine
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? new Vector2(x / m, y / m) : zero; } }
 		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		// Like Unity: == is "nearly equal"; Equals (used by List.IndexOf/Contains) is exact.
 		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
@@ -39,15 +35,11 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
-		public static Vector3 down { get { return new Vector3(0, -1, 0); } }
 		public static Vector3 right { get { return new Vector3(1, 0, 0); } }
-		public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-		public static Vector3 back { get { return new Vector3(0, 0, -1); } }
 		public float this[int i]
 		{
 			get { return i == 0 ? x : i == 1 ? y : z; }
@@ -56,15 +48,12 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public void Normalize() { this = normalized; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
-		public static float Angle(Vector3 a, Vector3 b) { return (float)Math.Acos(Mathf.Clamp(Dot(a.normalized, b.normalized), -1, 1)) * Mathf.Rad2Deg; }
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -99,8 +88,6 @@ namespace UnityEngine
 			float tx = 2 * (q.y * v.z - q.z * v.y), ty = 2 * (q.z * v.x - q.x * v.z), tz = 2 * (q.x * v.y - q.y * v.x);
 			return new Vector3(v.x + q.w * tx + (q.y * tz - q.z * ty), v.y + q.w * ty + (q.z * tx - q.x * tz), v.z + q.w * tz + (q.x * ty - q.y * tx));
 		}
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w); }
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
 		public override string ToString() { return "(" + Mathf.F1(x) + ", " + Mathf.F1(y) + ", " + Mathf.F1(z) + ", " + Mathf.F1(w) + ")"; }
@@ -215,17 +202,6 @@ namespace UnityEngine
 			}
 			return new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb).Normalized();
 		}
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-			return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).Normalized();
-		}
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return (float)(Math.Acos(d) * 2 * Mathf.Rad2Deg);
-		}
 	}
 
 	// Affine 4x4 matrix (rows m0x..m3x), enough for transforms and mesh combining.
@@ -269,7 +245,6 @@ namespace UnityEngine
 		{
 			return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
 		}
-		public Vector3 MultiplyPoint(Vector3 p) { return MultiplyPoint3x4(p); }
 		public Vector3 MultiplyVector(Vector3 v)
 		{
 			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
@@ -310,8 +285,6 @@ namespace UnityEngine
 		public static Color green { get { return new Color(0, 1, 0, 1); } }
 		public static Color blue { get { return new Color(0, 0, 1, 1); } }
 		public static Color yellow { get { return new Color(1, 0.921568632f, 0.0156862754f, 1); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 		public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
 		public static Color Lerp(Color x, Color y, float t)
 		{
@@ -320,10 +293,6 @@ namespace UnityEngine
 		}
 		public static Color operator *(Color x, Color y) { return new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a); }
 		public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
-		public static Color operator *(float d, Color x) { return x * d; }
-		public static Color operator /(Color x, float d) { return new Color(x.r / d, x.g / d, x.b / d, x.a / d); }
-		public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
-		public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
 		public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
 		public static bool operator !=(Color x, Color y) { return !(x == y); }
 		public override bool Equals(object o) { return o is Color c && c == this; }
@@ -337,7 +306,6 @@ namespace UnityEngine
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		static byte B(float v) { return (byte)(Mathf.Clamp01(v) * 255f + 0.5f); }
 		public static implicit operator Color32(Color c) { return new Color32(B(c.r), B(c.g), B(c.b), B(c.a)); }
-		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
 	}
 
 	public struct Rect
@@ -346,10 +314,6 @@ namespace UnityEngine
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 		public float xMin { get { return x; } set { width += x - value; x = value; } }
 		public float yMin { get { return y; } set { height += y - value; y = value; } }
-		public float xMax { get { return x + width; } set { width = value - x; } }
-		public float yMax { get { return y + height; } set { height = value - y; } }
-		public Vector2 center { get { return new Vector2(x + width / 2, y + height / 2); } }
-		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 		public override string ToString() { return "(x:" + Mathf.F1(x) + ", y:" + Mathf.F1(y) + ", width:" + Mathf.F1(width) + ", height:" + Mathf.F1(height) + ")"; }
 	}
 
@@ -362,19 +326,11 @@ namespace UnityEngine
 		public Vector3 extents { get { return m_extents; } set { m_extents = value; } }
 		public Vector3 min { get { return m_center - m_extents; } }
 		public Vector3 max { get { return m_center + m_extents; } }
-		public void SetMinMax(Vector3 min, Vector3 max) { m_extents = (max - min) * 0.5f; m_center = min + m_extents; }
 		public bool Intersects(Bounds o)
 		{
 			Vector3 a0 = min, a1 = max, b0 = o.min, b1 = o.max;
 			return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
 		}
-		public bool Contains(Vector3 p)
-		{
-			Vector3 a0 = min, a1 = max;
-			return p.x >= a0.x && p.x <= a1.x && p.y >= a0.y && p.y <= a1.y && p.z >= a0.z && p.z <= a1.z;
-		}
-		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
 		internal Vector3 Closest(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
 		public override string ToString() { return "Center: " + m_center + ", Extents: " + m_extents; }
 	}
@@ -385,50 +341,36 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
 		public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
 		public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
-		public Vector3 GetPoint(float d) { return m_origin + m_direction * d; }
 	}
 
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
-		public const float Rad2Deg = 180f / PI;
-		public const float Epsilon = float.Epsilon;
 		internal static string F1(float v) { return v.ToString("F1", CultureInfo.InvariantCulture); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int i) { return Math.Abs(i); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Tan(float f) { return (float)Math.Tan(f); }
-		public static float Asin(float f) { return (float)Math.Asin(f); }
-		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Exp(float p) { return (float)Math.Exp(p); }
-		public static float Log(float f) { return (float)Math.Log(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
-		public static float Sign(float f) { return f >= 0 ? 1 : -1; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
-		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01(float v) { return v < 0 ? 0 : v > 1 ? 1 : v; }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float Repeat(float t, float length) { return t - Floor(t / length) * length; }
 		public static float PingPong(float t, float length) { t = Repeat(t, length * 2); return length - Abs(t - length); }
-		public static float MoveTowards(float a, float b, float d) { return Abs(b - a) <= d ? b : a + Sign(b - a) * d; }
-		public static bool Approximately(float a, float b) { return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), 1.1920929E-07f * 8); }
 	}
 
 	// One System.Random behind every call; setting seed re-seeds it.
@@ -467,7 +409,6 @@ namespace UnityEngine
 				}
 			}
 		}
-		public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-4f); return v.normalized; } }
 		public static Quaternion rotationUniform
 		{
 			get

@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal bool m_destroyed;
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
-		public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		// A destroyed object compares equal to null, as in Unity.
@@ -30,10 +29,8 @@ namespace UnityEngine
 		public override bool Equals(object o) { return o is null ? m_destroyed : ReferenceEquals(this, o); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 
-		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, true, position, rotation); }
 		public static void Destroy(Object obj) { Engine.DestroyLater(obj); }
-		public static void Destroy(Object obj, float t) { Engine.DestroyLater(obj, t); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj)
 		{
@@ -62,26 +59,19 @@ namespace UnityEngine
 		public Transform transform { get { return m_gameObject.m_transform; } }
 		public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
 		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
-		public bool CompareTag(string t) { return m_gameObject.tag == t; }
 
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
 		public Component[] GetComponents(Type type) { return m_gameObject.GetComponents(type); }
-		public T[] GetComponents<T>() where T : Component { return m_gameObject.GetComponents<T>(); }
 		public Component GetComponentInChildren(Type type) { return m_gameObject.GetComponentInChildren(type); }
-		public T GetComponentInChildren<T>() where T : Component { return m_gameObject.GetComponentInChildren<T>(); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_gameObject.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 
 		// Unity 4 typed shortcuts.
 		public Renderer renderer { get { return m_gameObject.renderer; } }
 		public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
-		public Collider collider { get { return m_gameObject.collider; } }
 		public Animation animation { get { return m_gameObject.animation; } }
 		public Light light { get { return m_gameObject.light; } }
-		public Camera camera { get { return m_gameObject.camera; } }
-		public AudioSource audio { get { return m_gameObject.audio; } }
-		public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
 
 		// Called when an instance is cloned, after the fields were copied (engine types with
 		// state that must not be shared between copies).
@@ -124,8 +114,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer;
 		public string tag { get { return m_tag; } set { m_tag = value ?? "Untagged"; } }
-		public bool CompareTag(string t) { return m_tag == t; }
-		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy
 		{
 			get
@@ -134,13 +122,6 @@ namespace UnityEngine
 					if (!t.m_gameObject.m_activeSelf) return false;
 				return true;
 			}
-		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public void SetActive(bool value)
-		{
-			if (m_activeSelf == value) return;
-			m_activeSelf = value;
-			if (value && !m_prefab) Engine.AwakeActivated(this);
 		}
 
 		public Component AddComponent(Type type)
@@ -197,7 +178,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
 		{
 			List<Component> list = new List<Component>();
@@ -226,28 +206,12 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public static GameObject FindWithTag(string tag)
 		{
 			foreach (GameObject go in Engine.s_objects)
 				if (!go.m_destroyed && go.m_tag == tag && go.activeInHierarchy) return go;
-			return null;
-		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.s_objects)
-				if (!go.m_destroyed && go.m_tag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
-		}
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in Engine.s_objects)
-				if (!go.m_destroyed && go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
 	}

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Vector3 normal { get { return m_normal; } set { m_normal = value; } }
 		public float distance { get { return m_distance; } set { m_distance = value; } }
 		public Collider collider { get { return m_collider; } }
-		public Rigidbody rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
 		// As in Unity: the rigidbody's transform when the collider belongs to one.
 		public Transform transform
 		{
@@ -33,8 +32,6 @@ namespace UnityEngine
 		internal Vector3 m_point, m_normal;
 		internal Collider m_this, m_other;
 		public Vector3 point { get { return m_point; } }
-		public Vector3 normal { get { return m_normal; } }
-		public Collider thisCollider { get { return m_this; } }
 		public Collider otherCollider { get { return m_other; } }
 	}
 
@@ -43,12 +40,9 @@ namespace UnityEngine
 		internal Collider m_collider;
 		internal ContactPoint[] m_contacts;
 		internal Vector3 m_relativeVelocity;
-		public Collider collider { get { return m_collider; } }
 		public GameObject gameObject { get { return m_collider.gameObject; } }
-		public Rigidbody rigidbody { get { return m_collider.attachedRigidbody; } }
 		public Transform transform { get { Rigidbody rb = m_collider.attachedRigidbody; return rb != null ? rb.transform : m_collider.transform; } }
 		public ContactPoint[] contacts { get { return m_contacts; } }
-		public Vector3 relativeVelocity { get { return m_relativeVelocity; } }
 	}
 
 	public abstract class Collider : Component
@@ -99,13 +93,6 @@ namespace UnityEngine
 		internal override Bounds LocalBox() { return new Bounds(center, size); }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		internal override Bounds LocalBox() { return new Bounds(center, Vector3.one * (2 * radius)); }
-	}
-
 	public class CapsuleCollider : Collider
 	{
 		public Vector3 center = Vector3.zero;
@@ -123,11 +110,8 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public bool isKinematic;
 		public bool useGravity;
-		public float mass = 1;
-		public float drag;
 
 		// Casts this body's collider boxes along direction against the other solid colliders.
 		// The boxes are shrunk by a small skin, so what merely touches them is not hit.
@@ -162,14 +146,11 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int IgnoreRaycastLayer = 1 << 2;
-		public const int AllLayers = -1;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		internal const float Skin = 0.01f, SweepSkin = 0.02f;
 		static readonly bool[,] s_ignore = new bool[32, 32];
 
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { s_ignore[layer1, layer2] = s_ignore[layer2, layer1] = ignore; }
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return s_ignore[layer1, layer2]; }
 		internal static void Reset() { Array.Clear(s_ignore, 0, s_ignore.Length); gravity = new Vector3(0, -9.81f, 0); }
 
 		// ---- queries ----
@@ -177,26 +158,16 @@ namespace UnityEngine
 		{ return Raycast(origin, direction, out RaycastHit _, maxDistance, layerMask); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{ return Cast(origin, direction, 0, maxDistance, layerMask, out hitInfo, null); }
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{ return Raycast(ray.origin, ray.direction, out RaycastHit _, maxDistance, layerMask); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{ return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{ List<RaycastHit> all = new List<RaycastHit>(); Cast(origin, direction, 0, maxDistance, layerMask, out RaycastHit _, all); return all.ToArray(); }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
 		{ return Linecast(start, end, out RaycastHit _, layerMask); }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
 		{ return Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask); }
 		public static bool SphereCast(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{ return Cast(ray.origin, ray.direction, radius, maxDistance, layerMask, out RaycastHit _, null); }
-		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{ return Cast(ray.origin, ray.direction, radius, maxDistance, layerMask, out hitInfo, null); }
-		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{ return Cast(origin, direction, radius, maxDistance, layerMask, out hitInfo, null); }
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{ List<RaycastHit> all = new List<RaycastHit>(); Cast(origin, direction, radius, maxDistance, layerMask, out RaycastHit _, all); return all.ToArray(); }
-		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{ return SphereCastAll(ray.origin, radius, ray.direction, maxDistance, layerMask); }
 
 		// A ray (or a sphere: the ray against boxes grown by the radius) against every live collider
 		// on a layer in the mask. Boxes the ray starts inside are ignored, as Unity does.

@@ -9,7 +9,6 @@ using System.IO.Compression;
 namespace UnityEngine
 {
 	public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2 }
-	public enum LightType { Spot = 0, Directional = 1, Point = 2 }
 	public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
 	public enum ShadowProjection { CloseFit = 0, StableFit = 1 }
 	public enum AnisotropicFiltering { Disable = 0, Enable = 1, ForceEnable = 2 }
@@ -19,10 +18,7 @@ namespace UnityEngine
 		public float fieldOfView = 60;
 		public bool orthographic;
 		public float orthographicSize = 5;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000;
-		public float depth;
-		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
+		public float nearClipPlane = 0.3f;
 		public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
 
 		// The first enabled camera tagged "MainCamera" in the scene.
@@ -36,8 +32,6 @@ namespace UnityEngine
 			}
 		}
 		public float aspect { get { return Screen.width / (float)Screen.height; } }
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 
 		// Screen points are in pixels from the bottom-left corner; z is the depth in front of the camera.
 		public Vector3 WorldToScreenPoint(Vector3 position)
@@ -113,10 +107,8 @@ namespace UnityEngine
 		public void SetColor(string property, Color c) { m_colors[property] = c; }
 		public Color GetColor(string property) { return m_colors.TryGetValue(property, out Color c) ? c : Color.white; }
 		public void SetFloat(string property, float v) { m_floats[property] = v; }
-		public float GetFloat(string property) { return m_floats.TryGetValue(property, out float v) ? v : 0; }
 		public void SetTexture(string property, Texture t) { m_textures[property] = t; }
 		public Texture GetTexture(string property) { return m_textures.TryGetValue(property, out Texture t) ? t : null; }
-		public bool HasProperty(string property) { return m_colors.ContainsKey(property) || m_floats.ContainsKey(property) || m_textures.ContainsKey(property); }
 	}
 
 	public class Renderer : Component
@@ -156,7 +148,6 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public bool useWorldSpace = true;
 		public Vector3[] positions = new Vector3[0];
 		public float startWidth = 1, endWidth = 1;
 		public void SetVertexCount(int count) { Array.Resize(ref positions, Math.Max(0, count)); }
@@ -170,20 +161,6 @@ namespace UnityEngine
 		public Vector3[] normals = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
-		public int vertexCount { get { return vertices.Length; } }
-		public Bounds bounds
-		{
-			get
-			{
-				if (vertices.Length == 0) return new Bounds();
-				Bounds b = new Bounds(vertices[0], Vector3.zero);
-				foreach (Vector3 v in vertices) b.Encapsulate(v);
-				return b;
-			}
-		}
-		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
-		public void RecalculateNormals() { }
-		public void RecalculateBounds() { }
 		// Appends every instance's vertices (moved by its matrix), uvs and triangles.
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
 		{
@@ -209,7 +186,6 @@ namespace UnityEngine
 	public struct CombineInstance
 	{
 		public Mesh mesh;
-		public int subMeshIndex;
 		public Matrix4x4 transform;
 	}
 
@@ -333,27 +309,21 @@ namespace UnityEngine
 
 	public class Light : Behaviour
 	{
-		public LightType type = LightType.Point;
 		public Color color = Color.white;
 		public float intensity = 1;
 		public float range = 10;
-		public float spotAngle = 30;
 		public LightShadows shadows = LightShadows.None;
-		public float shadowStrength = 1;
 		public float shadowSoftness = 4;
 	}
 
 	public class LensFlare : Behaviour
 	{
 		public float brightness = 1;
-		public Color color = Color.white;
 	}
 
 	public static class RenderSettings
 	{
 		public static bool fog;
-		public static Color fogColor = Color.gray;
-		public static Color ambientLight = Color.black;
 	}
 
 	public static class QualitySettings
@@ -380,15 +350,8 @@ namespace UnityEngine
 		public bool enableEmission = true;
 		public Color startColor = Color.white;
 		public float startSize = 1, startLifetime = 5;
-		public bool loop = true, playOnAwake = true;
-		[NonSerialized] bool m_playing;
 		[NonSerialized] List<Particle> m_particles = new List<Particle>();
 
-		public int particleCount { get { return m_particles.Count; } }
-		public bool isPlaying { get { return m_playing; } }
-		public void Play() { m_playing = true; }
-		public void Stop() { m_playing = false; }
-		public void Clear() { m_particles.Clear(); }
 		public void Emit(int count)
 		{
 			Vector3 at = transform.position;

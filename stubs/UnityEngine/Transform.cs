@@ -62,12 +62,9 @@ namespace UnityEngine
 		public Matrix4x4 localToWorldMatrix { get { Refresh(); return m_localToWorld; } }
 		public Matrix4x4 worldToLocalMatrix { get { Refresh(); return m_localToWorld.inverse; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 
 		// Setting the parent keeps the world position, rotation and (as far as it can) scale.
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (ReferenceEquals(newParent, m_parent)) return;
@@ -94,9 +91,6 @@ namespace UnityEngine
 			MarkDirty();
 		}
 
-		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-		public int childCount { get { return m_children.Count; } }
-		public Transform GetChild(int index) { return m_children[index]; }
 		public Transform Find(string name)
 		{
 			foreach (Transform c in m_children) if (c.name == name) return c;
@@ -105,8 +99,6 @@ namespace UnityEngine
 
 		public Vector3 TransformPoint(Vector3 p) { Refresh(); return m_localToWorld.MultiplyPoint3x4(p); }
 		public Vector3 InverseTransformPoint(Vector3 p) { Refresh(); return m_localToWorld.inverse.MultiplyPoint3x4(p); }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
@@ -115,15 +107,10 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
 			else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
 		{
 			if (relativeTo == Space.Self) localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
-		public void Translate(Vector3 translation) { position = position + rotation * translation; }
-		public void LookAt(Vector3 worldPosition) { Vector3 d = worldPosition - position; if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 	}
 }

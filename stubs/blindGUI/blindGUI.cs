@@ -34,10 +34,4 @@ public static class blindGUI
 		// OrderBy is stable, so equal positions keep creation order.
 		return visible.OrderBy(e => e.m_screenPosition.y).ThenBy(e => e.m_screenPosition.x).ToList();
 	}
-
-	/// <summary>The strings of VisibleTextElements, in the same order.</summary>
-	public static List<string> VisibleTexts()
-	{
-		return VisibleTextElements().Select(e => e.ShownText()).ToList();
-	}
 }

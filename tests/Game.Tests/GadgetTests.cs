@@ -483,7 +483,7 @@ public class GadgetTests : LevelTest
 		Vector2 tile = Tile(wall.position);
 		Vector2 side = Array.Find(Sides, d => Air((int)(tile.x + d.x), (int)(tile.y + d.y)));
 		PutHero(tile + side);
-		Hold(Key(-side), 30);
+		Hold(Key(Vector2.zero - side), 30);
 		Assert.Equal(tile + side, Tile(HeroT.position));
 		Give("tagger");
 		Press("Mouse0");
