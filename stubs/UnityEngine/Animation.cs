@@ -47,7 +47,6 @@ namespace UnityEngine
 	{
 		public AnimationClip clip;
 		public bool playAutomatically = true;
-		WrapMode m_wrapMode = WrapMode.Default;
 		[NonSerialized] bool m_autoPlayed;
 		[NonSerialized] Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
 		[NonSerialized] List<AnimationState> m_order = new List<AnimationState>();
@@ -73,7 +72,7 @@ namespace UnityEngine
 		AnimationState AddState(AnimationClip clip, string name)
 		{
 			AnimationState s = new AnimationState { name = name, clip = clip };
-			s.wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : m_wrapMode;
+			s.wrapMode = clip.wrapMode;
 			m_states[name] = s;
 			m_order.Add(s);
 			return s;
@@ -106,8 +105,8 @@ namespace UnityEngine
 
 	public struct Keyframe
 	{
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
 	// Evaluate is linear between keys and clamped outside them.

@@ -14,7 +14,7 @@ namespace UnityEngine
 		internal const float s_frameTime = 1f / 60f;
 		internal static float s_deltaTime = s_frameTime;
 		internal static bool s_inFixedStep;
-		static float s_time, s_realtime, s_timeScale = 1;
+		static float s_realtime, s_timeScale = 1;
 		static int s_frameCount;
 
 		public static float deltaTime { get { return s_inFixedStep ? fixedDeltaTime : s_deltaTime; } }
@@ -25,14 +25,13 @@ namespace UnityEngine
 
 		internal static void EndFrame()
 		{
-			s_time += s_deltaTime;
 			s_realtime += s_frameTime;
 			s_frameCount++;
 			s_deltaTime = s_frameTime * s_timeScale;
 		}
 		internal static void Reset()
 		{
-			s_time = 0; s_realtime = 0; s_frameCount = 0; s_timeScale = 1;
+			s_realtime = 0; s_frameCount = 0; s_timeScale = 1;
 			s_deltaTime = s_frameTime; fixedDeltaTime = 0.02f; s_inFixedStep = false;
 		}
 	}
@@ -99,7 +98,7 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
+		public int width, height;
 	}
 
 	public static class Screen
@@ -109,19 +108,18 @@ namespace UnityEngine
 		public static int height { get { return s_height; } }
 		public static bool fullScreen = true;
 		public static bool lockCursor;
-		public static bool showCursor = true;
 		public static Resolution[] resolutions
 		{
 			get
 			{
 				return new[] {
-					new Resolution { width = 1280, height = 720, refreshRate = 60 },
-					new Resolution { width = 1600, height = 900, refreshRate = 60 },
-					new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
+					new Resolution { width = 1280, height = 720 },
+					new Resolution { width = 1600, height = 900 },
+					new Resolution { width = 1920, height = 1080 } };
 			}
 		}
 		public static void SetResolution(int width, int height, bool full) { s_width = width; s_height = height; fullScreen = full; }
-		internal static void Reset() { s_width = 1920; s_height = 1080; fullScreen = true; lockCursor = false; showCursor = true; }
+		internal static void Reset() { s_width = 1920; s_height = 1080; fullScreen = true; lockCursor = false; }
 	}
 
 	public static class Application

@@ -8,12 +8,12 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		int m_samples, m_channels = 1, m_frequency = 44100;
+		int m_samples, m_frequency = 44100;
 		public int samples { get { return m_samples; } }
 		public int frequency { get { return m_frequency; } }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, m_samples = Math.Max(0, lengthSamples), m_channels = channels, m_frequency = frequency };
+			return new AudioClip { name = name, m_samples = Math.Max(0, lengthSamples), m_frequency = frequency };
 		}
 	}
 
@@ -25,10 +25,8 @@ namespace UnityEngine
 		public bool loop;
 		public bool ignoreListenerVolume, ignoreListenerPause;
 		[NonSerialized] double m_position;
-		[NonSerialized] bool m_playing, m_paused;
+		[NonSerialized] bool m_playing;
 		[NonSerialized] float m_delay;
-		[NonSerialized] internal AudioClip m_lastOneShot;
-		[NonSerialized] internal int m_oneShots;
 
 		public bool isPlaying { get { return m_playing; } }
 		public int timeSamples
@@ -42,14 +40,13 @@ namespace UnityEngine
 		{
 			if (m_playing) m_position = 0;
 			m_delay = 0;
-			m_paused = false;
 			m_playing = clip != null;
 		}
 		public void PlayDelayed(float delay) { Play(); m_delay = Math.Max(0, delay); }
-		public void Stop() { m_playing = false; m_paused = false; m_position = 0; m_delay = 0; }
-		public void Pause() { if (m_playing) { m_playing = false; m_paused = true; } }
+		public void Stop() { m_playing = false; m_position = 0; m_delay = 0; }
+		public void Pause() { if (m_playing) { m_playing = false; } }
 		// One-shots overlap the source's own playback and do not change isPlaying.
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { m_lastOneShot = clip; m_oneShots++; }
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
 
 		internal void Tick(float dt)
 		{

@@ -25,7 +25,6 @@ namespace UnityEngine
 		static List<MonoBehaviour> s_pendingStart = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> s_deferredAwake = new List<MonoBehaviour>();
 		static readonly List<Object> s_pendingDestroy = new List<Object>();
-		static readonly List<KeyValuePair<Object, float>> s_timedDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
 		static readonly List<string> s_sceneOrder = new List<string>();
 		static string s_pendingLevel;
@@ -101,12 +100,6 @@ namespace UnityEngine
 			foreach (AudioSource s in s_audio.ToArray()) if (!s.m_destroyed) s.Tick(Time.s_frameTime);
 
 			// end of frame
-			for (int i = s_timedDestroy.Count - 1; i >= 0; i--)
-			{
-				KeyValuePair<Object, float> p = s_timedDestroy[i];
-				if (p.Value - Time.s_deltaTime <= 0) { s_timedDestroy.RemoveAt(i); s_pendingDestroy.Add(p.Key); }
-				else s_timedDestroy[i] = new KeyValuePair<Object, float>(p.Key, p.Value - Time.s_deltaTime);
-			}
 			Object[] doomed = s_pendingDestroy.ToArray();
 			s_pendingDestroy.Clear();
 			foreach (Object o in doomed) DestroyNow(o);
@@ -132,7 +125,7 @@ namespace UnityEngine
 			s_objects.Clear(); s_behaviours.Clear(); s_colliders.Clear(); s_bodies.Clear();
 			s_audio.Clear(); s_animations.Clear(); s_cameras.Clear();
 			s_pendingStart = new List<MonoBehaviour>();
-			s_deferredAwake.Clear(); s_pendingDestroy.Clear(); s_timedDestroy.Clear();
+			s_deferredAwake.Clear(); s_pendingDestroy.Clear();
 			s_pendingLevel = null; s_building = false; s_fixedAccumulator = 0;
 			quit = false; lastException = null;
 			Application.s_loadedLevelName = ""; Application.s_loadedLevel = -1;

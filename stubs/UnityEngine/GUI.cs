@@ -35,12 +35,11 @@ namespace UnityEngine
 		// Non-empty texts given to Label/Box/TextField (and GUILayout.Button) this frame, in draw order.
 		public static readonly List<string> drawnText = new List<string>();
 		public static Color color = Color.white;
-		public static Color backgroundColor = Color.white;
 		public static int depth;
 
 		internal static void Record(string text) { if (!string.IsNullOrEmpty(text)) drawnText.Add(text); }
 		// Unity starts every OnGUI call with the default colour.
-		internal static void BeginScript() { color = Color.white; backgroundColor = Color.white; }
+		internal static void BeginScript() { color = Color.white; }
 		internal static void Reset() { drawnText.Clear(); BeginScript(); depth = 0; }
 
 		public static void Label(Rect position, string text) { Record(text); }

@@ -1,5 +1,5 @@
-// Part of the engine stand-in (UnityEngine): physics (Physics, Collider, BoxCollider, SphereCollider,
-// CapsuleCollider, Rigidbody, RaycastHit, Collision, ContactPoint). Colliders are axis-aligned boxes
+// Part of the engine stand-in (UnityEngine): physics (Physics, Collider, BoxCollider, CapsuleCollider,
+// Rigidbody, RaycastHit, Collision, ContactPoint). Colliders are axis-aligned boxes
 // (the world bounds of their shape); rigidbodies move by their velocity and are pushed out of solids.
 using System;
 using System.Collections.Generic;
@@ -29,8 +29,8 @@ namespace UnityEngine
 
 	public struct ContactPoint
 	{
-		internal Vector3 m_point, m_normal;
-		internal Collider m_this, m_other;
+		internal Vector3 m_point;
+		internal Collider m_other;
 		public Vector3 point { get { return m_point; } }
 		public Collider otherCollider { get { return m_other; } }
 	}
@@ -39,7 +39,6 @@ namespace UnityEngine
 	{
 		internal Collider m_collider;
 		internal ContactPoint[] m_contacts;
-		internal Vector3 m_relativeVelocity;
 		public GameObject gameObject { get { return m_collider.gameObject; } }
 		public Transform transform { get { Rigidbody rb = m_collider.attachedRigidbody; return rb != null ? rb.transform : m_collider.transform; } }
 		public ContactPoint[] contacts { get { return m_contacts; } }
@@ -269,7 +268,7 @@ namespace UnityEngine
 						{
 							if (!touching.TryGetValue(b, out List<ContactPoint> list)) { touching[b] = list = new List<ContactPoint>(); order.Add(b); }
 							Vector3 p = bb.Closest(ab.center);
-							list.Add(new ContactPoint { m_point = p, m_normal = (ab.center - p).normalized, m_this = a, m_other = b });
+							list.Add(new ContactPoint { m_point = p, m_other = b });
 						}
 					}
 				}
@@ -277,7 +276,7 @@ namespace UnityEngine
 				MonoBehaviour[] scripts = rb.gameObject.GetComponents<MonoBehaviour>();
 				foreach (Collider b in order)
 				{
-					Collision c = new Collision { m_collider = b, m_contacts = touching[b].ToArray(), m_relativeVelocity = rb.velocity };
+					Collision c = new Collision { m_collider = b, m_contacts = touching[b].ToArray() };
 					foreach (MonoBehaviour mb in scripts)
 					{
 						if (mb.m_destroyed || !mb.m_awoken) continue;

@@ -149,10 +149,9 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		public Vector3[] positions = new Vector3[0];
-		public float startWidth = 1, endWidth = 1;
 		public void SetVertexCount(int count) { Array.Resize(ref positions, Math.Max(0, count)); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetWidth(float start, float end) { }
 	}
 
 	public class Mesh : Object
@@ -344,19 +343,17 @@ namespace UnityEngine
 		{
 			public Vector3 position, velocity;
 			public Color32 color;
-			public float size, lifetime, startLifetime;
 		}
 		public float emissionRate = 10;
 		public bool enableEmission = true;
 		public Color startColor = Color.white;
-		public float startSize = 1, startLifetime = 5;
 		[NonSerialized] List<Particle> m_particles = new List<Particle>();
 
 		public void Emit(int count)
 		{
 			Vector3 at = transform.position;
 			for (int i = 0; i < count; i++)
-				m_particles.Add(new Particle { position = at, color = startColor, size = startSize, lifetime = startLifetime, startLifetime = startLifetime });
+				m_particles.Add(new Particle { position = at, color = startColor });
 		}
 		public int GetParticles(Particle[] particles)
 		{

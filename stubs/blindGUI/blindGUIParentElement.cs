@@ -1,7 +1,7 @@
 // Stand-in for the blindGUI asset (retained-mode GUI), not the original: the base of every
 // element. Elements nest by Transform parenting; an element's parent element is the first blindGUI
 // element on the nearest ancestor object that has one. Nothing is drawn: positions and alphas are
-// worked out so that the host can list the texts that would be seen (blindGUI.VisibleTexts).
+// worked out so that the host can list the texts that would be seen (blindGUI.VisibleTextElements).
 //
 // Layout (this stand-in's own rule): the virtual screen is 1920x1080, x to the right, y down.
 // An element sits at m_offset from an anchor point of its parent's frame. The frame of a layer
@@ -36,7 +36,7 @@ public class blindGUIParentElement : MonoBehaviour
 	/// <summary>This stand-in's own field: where m_offset is measured from (see the top of the file).</summary>
 	public blindGUIAnchor m_anchor = blindGUIAnchor.TopLeft;
 
-	/// <summary>Absolute position on the virtual screen, as last laid out (UpdateLayout, VisibleTexts).</summary>
+	/// <summary>Absolute position on the virtual screen, as last laid out (UpdateLayout, VisibleTextElements).</summary>
 	[System.NonSerialized]
 	public Vector2 m_screenPosition;
 

@@ -12,7 +12,6 @@ public static class cInput
 	{
 		public string negative;
 		public string positive;
-		public float sensitivity;
 	}
 
 	/// <summary>Analog dead zone; kept, not used (only raw axes are read).</summary>
@@ -77,7 +76,6 @@ public static class cInput
 		Axis a = new Axis();
 		a.negative = negativeAction;
 		a.positive = positiveAction;
-		a.sensitivity = sensitivity;
 		axes[axis] = a;
 	}
 
