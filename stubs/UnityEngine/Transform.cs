@@ -65,7 +65,7 @@ namespace UnityEngine
 
 		// Setting the parent keeps the world position, rotation and (as far as it can) scale.
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			if (ReferenceEquals(newParent, m_parent)) return;
 			for (Transform p = newParent; p != null; p = p.m_parent)
@@ -98,7 +98,7 @@ namespace UnityEngine
 		}
 
 		public Vector3 TransformPoint(Vector3 p) { Refresh(); return m_localToWorld.MultiplyPoint3x4(p); }
-		public Vector3 InverseTransformPoint(Vector3 p) { Refresh(); return m_localToWorld.inverse.MultiplyPoint3x4(p); }
+		Vector3 InverseTransformPoint(Vector3 p) { Refresh(); return m_localToWorld.inverse.MultiplyPoint3x4(p); }
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
