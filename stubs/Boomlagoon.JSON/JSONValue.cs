@@ -1,7 +1,6 @@
 // Stand-in for the Boomlagoon JSON asset (Boomlagoon.JSON), not the original: a value of a JSON
-// object, made implicitly from strings, numbers, booleans and objects, as JSONPlayerPrefs does
-// with `obj[key] = value` and `obj.Add(key, value)`.
-using System.Collections.Generic;
+// object, made implicitly from strings and numbers, as JSONPlayerPrefs does with
+// `obj[key] = value` and `obj.Add(key, value)`.
 using System.Text.Json;
 
 namespace Boomlagoon.JSON
@@ -11,8 +10,6 @@ namespace Boomlagoon.JSON
 		String,
 		Number,
 		Object,
-		Array,
-		Boolean,
 		Null
 	}
 
@@ -22,8 +19,6 @@ namespace Boomlagoon.JSON
 		public string Str { get; private set; }
 		public double Number { get; private set; }
 		public JSONObject Obj { get; private set; }
-		public bool Boolean { get; private set; }
-		internal List<JSONValue> items;   // the elements of an Array value
 
 		public JSONValue(string value)
 		{
@@ -42,12 +37,6 @@ namespace Boomlagoon.JSON
 		{
 			Type = JSONValueType.Number;
 			Number = value;
-		}
-
-		public JSONValue(bool value)
-		{
-			Type = JSONValueType.Boolean;
-			Boolean = value;
 		}
 
 		public JSONValue(JSONObject value)
@@ -92,20 +81,6 @@ namespace Boomlagoon.JSON
 					return new JSONValue(element.GetString());
 				case JsonValueKind.Number:
 					return new JSONValue(element.GetDouble());
-				case JsonValueKind.True:
-					return new JSONValue(true);
-				case JsonValueKind.False:
-					return new JSONValue(false);
-				case JsonValueKind.Object:
-					return new JSONValue(JSONObject.FromElement(element));
-				case JsonValueKind.Array:
-					JSONValue array = new JSONValue(JSONValueType.Array);
-					array.items = new List<JSONValue>();
-					foreach (JsonElement item in element.EnumerateArray())
-					{
-						array.items.Add(FromElement(item));
-					}
-					return array;
 				default:
 					return new JSONValue(JSONValueType.Null);
 			}
@@ -136,19 +111,8 @@ namespace Boomlagoon.JSON
 					}
 					writer.WriteNumberValue(number);
 					break;
-				case JSONValueType.Boolean:
-					writer.WriteBooleanValue(Boolean);
-					break;
 				case JSONValueType.Object:
 					Obj.WriteTo(writer);
-					break;
-				case JSONValueType.Array:
-					writer.WriteStartArray();
-					foreach (JSONValue item in items)
-					{
-						item.WriteTo(writer);
-					}
-					writer.WriteEndArray();
 					break;
 				default:
 					writer.WriteNullValue();
