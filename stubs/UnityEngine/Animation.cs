@@ -59,7 +59,7 @@ namespace UnityEngine
 			foreach (AnimationState s in src.m_order) { AnimationState c = s.Copy(); m_states[c.name] = c; m_order.Add(c); }
 		}
 
-		// The state of that name; one is made on demand (with a 1 s placeholder clip if none was added).
+		// The state of that name; one is made on demand (with a 1 s placeholder clip).
 		public AnimationState this[string name]
 		{
 			get
