@@ -216,8 +216,8 @@ public class MusicControl : MonoBehaviour
 		int index = default(int);
 		int index2 = default(int);
 		List<string> tags = null;
-		// Old layers are flagged as replaced before being discarded so Update frees their audio
-		// rather than leaving it to a delayed destroy.
+		// The playing stems of the old layers are flagged as replaced before the layers are
+		// discarded so Update frees their audio rather than leaving it to a delayed destroy.
 		if (musicLayers != null)
 		{
 			index = 0;
@@ -226,7 +226,10 @@ public class MusicControl : MonoBehaviour
 				index2 = 0;
 				while (index2 < musicLayers[index].myStemInfo.Count)
 				{
-					musicLayers[index].myStemInfo[index2].replaced = true;
+					if (activeStems.IndexOf(musicLayers[index].myStems[index2]) != -1)
+					{
+						activeStemInfo[activeStems.IndexOf(musicLayers[index].myStems[index2])].replaced = true;
+					}
 					index2++;
 				}
 				index++;
@@ -305,7 +308,7 @@ public class MusicControl : MonoBehaviour
 		index = 0;
 		// Stems are taken alternately from the two layers, one index at a time, until the budgets
 		// run out or maximumStems is reached.
-		while (index < firstLayer.myStems.Count + secondLayer.myStems.Count)
+		while (index < 2 * Mathf.Max(firstLayer.myStems.Count, secondLayer.myStems.Count))
 		{
 			if (targetStems.Count >= maximumStems)
 			{
@@ -424,7 +427,8 @@ public class MusicControl : MonoBehaviour
 		{
 			globalVolume += 0.1f;
 		}
-		// Global volume stays in 0..1 after the keyboard nudges.
+		// Global volume stays in 0..1 after the keyboard nudges, and the music volume option keeps
+		// it for the next frame.
 		if (globalVolume < 0)
 		{
 			globalVolume = 0f;
@@ -433,6 +437,7 @@ public class MusicControl : MonoBehaviour
 		{
 			globalVolume = 1f;
 		}
+		AudioOptionsControl.musicVolume = globalVolume;
 		if (Application.loadedLevelName == "game")
 		{
 			if (GodControl.levelStatus != "playing")
