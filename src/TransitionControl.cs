@@ -110,7 +110,12 @@ public class TransitionControl : MonoBehaviour {
 								Application.LoadLevel(transitionAction);
 								JSONPlayerPrefs.Save();
 							} else if (buildingCaption == 0 || buildingCaption == 2 || buildingCaption == 3) {
-								buildingPauseTimer += Time.deltaTime;
+								// In the game scene the hold runs on real time, as the fade does.
+								if (Application.loadedLevelName == "game") {
+									buildingPauseTimer += GodControl.realDeltaTime;
+								} else {
+									buildingPauseTimer += Time.deltaTime;
+								}
 								transitionAlpha = 0.999f;
 								if (buildingPauseTimer > 1.5f) {
 									buildingPauseTimer = 0;
