@@ -24,7 +24,7 @@ public class TrophyCameraControl : MonoBehaviour
         // The timer runs from -0.15 to 1.15, so a 0.15 fade sits on each side of the 0..1 pan.
         this.animTimer = -0.15f;
         this.animTime = UnityEngine.Random.Range(5f, 10f);
-        this.cAnimation = UnityEngine.Random.Range(0, this.startPositions.Length) * 0 + 2;
+        this.cAnimation = UnityEngine.Random.Range(0, this.startPositions.Length);
         this.transform.position = this.startPositions[this.cAnimation];
         this.transform.rotation = Quaternion.Euler(this.startRotations[this.cAnimation]);
     }
