@@ -105,8 +105,6 @@ public class WallpaperControl : MonoBehaviour {
 	/// </summary>
 	public virtual float JuliaSet( float startX,   float startY,   float u,   float v,   float AASizeX,   float AASizeY ) {
     	var sizeInstLength = 1;
-    	// iterations is not reset per sample, so each sample adds the running total; the average
-    	// therefore grows with sample order rather than staying per-sample.
     	var iterations = 0;
     	var x = startX;
         var y = startY;
@@ -114,6 +112,7 @@ public class WallpaperControl : MonoBehaviour {
         
         for (var sizeInstMult = -sizeInstLength; sizeInstMult <= sizeInstLength; sizeInstMult++) {
             for (var  sizeInstIter = -sizeInstLength; sizeInstIter <= sizeInstLength; sizeInstIter++) {
+                iterations = 0;
                 x = startX + (sizeInstMult * AASizeX);
                 y = startY + (sizeInstIter * AASizeY);
                 var result = new Vector2(x, y).magnitude;
