@@ -257,9 +257,12 @@ public class TutorialControl : MonoBehaviour {
 				currentTooltip.timer-=Time.deltaTime;
 				if(currentTooltip.timer<=0){
 					currentTooltip.deleteMe=true;
-					// A repeatable tooltip that times out is not marked seen in memory, though
-					// ShowTutorial already wrote its key to storage.
-					if(currentTooltip.repeatable)currentTooltip.dontMarkRead=true;
+					// A repeatable tooltip that times out is not marked seen, so the key
+					// ShowTutorial wrote is taken back.
+					if(currentTooltip.repeatable){
+						currentTooltip.dontMarkRead=true;
+						JSONPlayerPrefs.DeleteKey("tutorial_"+currentTooltip.topic);
+					}
 				}
 			}
 			if(!currentTooltip.deleteMe){
