@@ -47,8 +47,7 @@ using System.Collections.Generic;
 		float curr;
 		float factor;
 		
-		// Names not listed add no weight, but still overwrite the last entry; if the first item is
-		// unlisted the list is empty.
+		// Names not listed add no weight and no entry.
 		for(i=0; i<godScript.currentItems.Count; i++) {
 			curr = maxWeight;
 			if(godScript.currentItems[i]=="invisible") {
@@ -130,7 +129,8 @@ using System.Collections.Generic;
 					factor *= 0.6f;
 			
 			maxWeight = curr+factor;
-			weights[weights.Count-1] = maxWeight;;
+			if(factor>0)
+				weights[weights.Count-1] = maxWeight;;
 		}
 		
 		// Returns an empty string if nothing had weight.
@@ -162,7 +162,7 @@ using System.Collections.Generic;
 			myItem = WeightedRandom();
 			
 			// A "+" item is downgraded to its plain form half the time.
-			if(myItem.Substring(myItem.Length-1, 1)=="+" && UnityEngine.Random.value<0.5f)
+			if(myItem.Length>0 && myItem.Substring(myItem.Length-1, 1)=="+" && UnityEngine.Random.value<0.5f)
 				myItem = myItem.Substring(0, myItem.Length-1);
 		}
 	}

@@ -226,6 +226,27 @@ public class GadgetTests : LevelTest
 		Assert.Null(Engine.lastException);
 	}
 
+	// A box made on a gadget tile draws its item from the level's current items as it wakes.
+	static string Draw(params string[] items)
+	{
+		GodControl god = GameObject.FindWithTag("God").GetComponent<GodControl>();
+		god.currentItems = new List<string>(items);
+		Vector2 t = OpenTile(0);
+		GodControl.map[(int)t.x, (int)t.y] = "gadget";
+		GameObject box = (GameObject)UnityEngine.Object.Instantiate(god.gadgetBoxPrefab, new Vector3(t.x + 0.5f, 0.5f, t.y + 0.5f), Quaternion.identity);
+		Assert.Null(Engine.lastException);
+		return box.GetComponent<GadgetBoxControl>().myItem;
+	}
+
+	[Fact]
+	public void ABoxPassesOverUnweighedItemsAndIsEmptyWithNone()
+	{
+		StartCustom("", "");
+		// An unweighed name (the tagger) first is passed over; with nothing to draw the box is empty.
+		Assert.Equal("sprint", Draw("tagger", "sprint"));
+		Assert.Equal("", Draw());
+	}
+
 	[Fact]
 	public void ATaggerIsDroppedAsABoxAndPickedUpAgain()
 	{
