@@ -122,10 +122,10 @@ using System.Collections.Generic;
 			
 			factor = maxWeight-curr;
 			
-			// Recent picks are stored by list index, so every repeat of the same index in the last
-			// ten picks multiplies its weight by 0.6.
+			// Recent picks are stored by weight-list index, so every repeat of this item's index in
+			// the last ten picks multiplies its weight by 0.6.
 			for(j=0; j<recentSpawns.Count; j++)
-				if(recentSpawns[j]==i)
+				if(recentSpawns[j]==weights.Count-1)
 					factor *= 0.6f;
 			
 			maxWeight = curr+factor;
