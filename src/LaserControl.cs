@@ -441,9 +441,8 @@ public class LaserControl : MonoBehaviour {
                     }
                 }
                 else {
-                    // While stunned the beams shrink to zero length; slot 0 exists only in hard
-                    // mode.
-                    if (!(easyMode)) {
+                    // While stunned the beams shrink to zero length.
+                    if (beams[0] != null) {
                         length = 0;
                         scale = beams[0].localScale;
                         scale.x = length;

@@ -64,6 +64,12 @@ public class EnemyTests : LevelTest
 		Assert.NotNull(low);
 		foreach (Transform e in GodControl.enemies)
 			if (e != null && e != high.transform && e != low.transform) Object.Destroy(e.gameObject);
+		// Stunned (half a second here), either beam shrinks to nothing.
+		low.stunTimer = high.stunTimer = 0.5f;
+		Frames(2);
+		Assert.Equal(0f, low.transform.Find("Laser Beam(Clone)").localScale.x);
+		Assert.Equal(0f, high.transform.Find("Laser Beam(Clone)").localScale.x);
+		Frames(40);
 
 		// Crouched: the low beam burns...
 		Press("LeftShift");
