@@ -13,7 +13,12 @@ public class BuildingEdgeControl : MonoBehaviour
     public float viewDot;
     private bool fpsMode;
     public BuildingEdgeControl() => this.viewDot = 1;
-    public virtual void Start() => this.renderers = new List<Renderer>();
+    public virtual void Start()
+    {
+        this.renderers = new List<Renderer>();
+        // Each edge fades its own copy of the fade material, set in place every frame.
+        this.fadeMaterial = new Material(this.fadeMaterial);
+    }
     public virtual void Update() 
     {
         if (LevelControl.gameType == "operation" && ChallengeControl.selectedOperation.fpsMode) this.fpsMode = true;
@@ -64,7 +69,7 @@ public class BuildingEdgeControl : MonoBehaviour
             else
             {
                 this.renderers[num].material = this.fadeMaterial;
-                this.renderers[num].material.SetFloat("_Alpha", this.viewDot);
+                this.fadeMaterial.SetFloat("_Alpha", this.viewDot);
                 // Fully transparent edges are hidden rather than drawn at alpha 0.
                 if (!(this.viewDot > 0)) this.renderers[num].enabled = false; else this.renderers[num].enabled = true;
             }

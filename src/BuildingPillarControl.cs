@@ -10,7 +10,8 @@ public class BuildingPillarControl : MonoBehaviour
     public BuildingPillarControl() 
     {
     }
-    public virtual void Start() => ((Component) this).renderer.material = this.fadeMaterial;
+    // Each pillar fades its own copy of the fade material, set in place every frame.
+    public virtual void Start() => ((Component) this).renderer.material = this.fadeMaterial = new Material(this.fadeMaterial);
     public virtual void Update() 
     {
         float num = Vector3.Dot((((Component) Camera.main).transform.position - ((Component) this).transform.position).normalized, this.myNormal.normalized);
@@ -28,7 +29,7 @@ public class BuildingPillarControl : MonoBehaviour
         else
         {
             ((Component) this).renderer.material = this.fadeMaterial;
-            ((Component) this).renderer.material.SetFloat("_Alpha", num);
+            this.fadeMaterial.SetFloat("_Alpha", num);
             if (!(num > 0)) ((Component) this).renderer.enabled = false; else ((Component) this).renderer.enabled = true;
         }
     }

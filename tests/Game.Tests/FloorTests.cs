@@ -376,6 +376,26 @@ public class FloorTests : SceneTest
 	}
 
 	[Fact]
+	public void FadedBuildingPillarsAndEdgesKeepOneMaterialEach()
+	{
+		FloorRun.Campaign(dataDir, 1, 0);
+		FloorRun.Spawn();
+		Hold("C", 90);
+		Frames(60);
+		// The renderers the camera fades (a pillar among them) are faded in place, frame after frame.
+		var faded = new Dictionary<Renderer, Material>();
+		foreach (BuildingPillarControl p in Object.FindObjectsOfType(typeof(BuildingPillarControl)))
+			if (p.renderer.sharedMaterial != p.solidMaterial) faded[p.renderer] = p.renderer.sharedMaterial;
+		Assert.NotEmpty(faded);
+		foreach (BuildingEdgeControl e in Object.FindObjectsOfType(typeof(BuildingEdgeControl)))
+			foreach (Renderer r in e.renderers)
+				if (r.sharedMaterial != e.solidMaterial) faded[r] = r.sharedMaterial;
+		Frames(2);
+		foreach (KeyValuePair<Renderer, Material> f in faded) Assert.Same(f.Value, f.Key.sharedMaterial);
+		Assert.Null(Engine.lastException);
+	}
+
+	[Fact]
 	public void TheTutorialFloorsAreWonInTurnAndEndAtTheMenu()
 	{
 		FloorRun.Level(dataDir, false, () =>
