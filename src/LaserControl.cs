@@ -245,9 +245,9 @@ public class LaserControl : MonoBehaviour {
         if (AlphaVersionControl.alphaVersion) {
             superMode = false;
         }
-        // Strictly above 1: the frame the rise finishes leaves the timer at or just past 1, and
-        // the live branch runs from the next frame.
-        if (!(bossSpawnTimer <= 1f)) {
+        // Live from 1 up: the frame the rise finishes leaves the timer at or just past 1, and the
+        // live branch runs from the next frame.
+        if (!(bossSpawnTimer < 1f)) {
             if (superMode) {
                 if (!(hasSuperFlashed)) {
                     hasSuperFlashed = true;
