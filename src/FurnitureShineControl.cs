@@ -62,7 +62,7 @@ using Boo.Lang;
 				myAlpha = Mathf.Lerp(myAlpha, 0.75f, Time.deltaTime*8);
 			myOriginalRenderer.materials[1].SetColor("_Highlight", cColor*myAlpha);
 		}
-		failTimer -= Time.fixedDeltaTime*1.5f;
+		failTimer -= Time.deltaTime*1.5f;
 		if(failTimer<0)
 			failTimer=0;
 		// The highlight is removed at once under vertex-lit rendering.
