@@ -361,9 +361,9 @@ public class GuardControl : MonoBehaviour
 					}
 					else
 					{
-						// Hologram bearing relative to the guard's facing, wrapped into ±π. Unlike
-						// the player check, this one has no -π/2 offset.
-						goalLook = Mathf.Atan2(goalY, goalX) + transform.localEulerAngles.y * 3.1415927f / 180f;
+						// Hologram bearing relative to the guard's facing, wrapped into ±π, as in
+						// the player check.
+						goalLook = Mathf.Atan2(goalY, goalX) - 3.1415927f / 2 + transform.localEulerAngles.y * 3.1415927f / 180f;
 						if(goalLook > 3.1415927) goalLook -= 3.1415927f * 2f;
 						if(goalLook < -3.1415927f) goalLook += 3.1415927f * 2f;
 						if((goalLook > -this.lineOfSightAngle * 3.1415927f / 180) && (goalLook < this.lineOfSightAngle * 3.1415927f / 180) && this.CheckLineOfSight(hologram))

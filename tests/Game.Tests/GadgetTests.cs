@@ -382,6 +382,29 @@ public class GadgetTests : LevelTest
 	}
 
 	[Fact]
+	public void AHologramInFrontOfAGuardDrawsItsEyeFromTheHeroBesideIt()
+	{
+		StartCustom("s", "");
+		GuardControl guard = Enemy<GuardControl>("Guard");
+		Give("invisible", "hologram");
+		Press("Mouse0");
+		Frames(50);
+		// Hidden, the hero goes 6 units ahead of the guard, shows itself and leaves a hologram
+		// where it stands.
+		for (int i = 0; i < 300 && !InFrontOf(guard, 6, true); i++) Frames(3);
+		Frames(2);
+		Press("Mouse0");
+		Assert.Equal(0, PlayerControl.invisibility);
+		Press("2");
+		Press("Mouse0");
+		Assert.Single(GodControl.holograms);
+		// Seeing the hologram, the guard does not look for the hero in the same spot.
+		Frames(60);
+		Assert.False(guard.hasSpottedPlayer);
+		Assert.Null(Engine.lastException);
+	}
+
+	[Fact]
 	public void TeleportsLandAwayAndEatTheLandingTile()
 	{
 		StartCustom("sl", "");
