@@ -382,31 +382,32 @@ public class GuardControl : MonoBehaviour
 								goalLook += Random.Range(-4f, 4f);
 								myTracer = ((GameObject)(Object.Instantiate(GuardControl.losIndicatorPrivate, gun, Quaternion.Euler(0, goalLook, 0))));
 								myMuzzleFlash = (GameObject)Object.Instantiate(GuardControl.muzzleFlashPrivate, gun, Quaternion.Euler(0, goalLook + 90, 0));
-								Physics.Raycast(gun, new Vector3(Mathf.Cos(goalLook * 3.1415927f / 180), 0, -Mathf.Sin(goalLook * 3.1415927f / 180)), out hit);
-								// The hit is used without checking the Raycast result.
-								if(hit.transform.tag == "Hologram")
+								if(Physics.Raycast(gun, new Vector3(Mathf.Cos(goalLook * 3.1415927f / 180), 0, -Mathf.Sin(goalLook * 3.1415927f / 180)), out hit))
 								{
-									GodControl.DestroyHologram(hit.transform);
-									Object.Instantiate(bulletHitPlayerEffect, hit.point, Quaternion.Euler(0, goalLook - 90, 180));
-								}
-								else
-								{
-									Object.Instantiate(bulletHitEffect, hit.point, Quaternion.Euler(0, goalLook - 90, 180));
-								}
+									if(hit.transform.tag == "Hologram")
+									{
+										GodControl.DestroyHologram(hit.transform);
+										Object.Instantiate(bulletHitPlayerEffect, hit.point, Quaternion.Euler(0, goalLook - 90, 180));
+									}
+									else
+									{
+										Object.Instantiate(bulletHitEffect, hit.point, Quaternion.Euler(0, goalLook - 90, 180));
+									}
 								
-								dist = (gun - hit.point).magnitude;
+									dist = (gun - hit.point).magnitude;
 								
-								Vector3 trailScale = myTracer.transform.localScale;
-								trailScale.x = dist;
-								myTracer.transform.localScale = trailScale;
+									Vector3 trailScale = myTracer.transform.localScale;
+									trailScale.x = dist;
+									myTracer.transform.localScale = trailScale;
 								
-								// The tracer is stretched to the hit distance along x and made
-								// thin along z.
-								dist = 0.05f;
+									// The tracer is stretched to the hit distance along x and made
+									// thin along z.
+									dist = 0.05f;
 
-								trailScale = myTracer.transform.localScale;
-								trailScale.z = dist;
-								myTracer.transform.localScale = trailScale;
+									trailScale = myTracer.transform.localScale;
+									trailScale.z = dist;
+									myTracer.transform.localScale = trailScale;
+								}
 							}
 						} // end if
 					} // end if
