@@ -1960,6 +1960,7 @@ public class PlayerControl : MonoBehaviour
                     {
                         // Always-sprint challenges re-arm sprint every frame, so it never expires.
                         sprint = 1;
+                        sprintTimer = sprintTime;
                     }
                 }
                 teleportX.renderer.enabled = false;

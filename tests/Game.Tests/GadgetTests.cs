@@ -495,6 +495,19 @@ public class GadgetTests : LevelTest
 	}
 
 	[Fact]
+	public void AlwaysSprintKeepsTheSprintAndItsTimerUp()
+	{
+		StartCustom("", "");
+		// What the custom level's Infinite Sprint toggle sets. A spent timer would end the sprint
+		// (and play its end sound) every frame before it is set again.
+		ChallengeControl.selectedChallenge.alwaysSprint = true;
+		Frames(30);
+		Assert.Equal(1, PlayerControl.sprint);
+		Assert.True(PlayerControl.sprintTimer > 0);
+		Assert.Null(Engine.lastException);
+	}
+
+	[Fact]
 	public void TheTaggerTagsANearEnemyAndCompletesTheTagObjective()
 	{
 		StartCustom("s", "", "tag");
