@@ -280,10 +280,11 @@ public class ThiefControl : MonoBehaviour
 					}
 				}
 			}
-			// Crushing is a countdown. It is set outside this file, counted up each step, and the
-			// thief explodes when the count reaches 2. Because crushed is nonzero, the movement
-			// block above is skipped, so this check only runs on the step the count is still zero.
-			// Changing the gate above changes when this fires.
+		}
+		if (!PlayerControl.teleporting) {
+			// Crushing is a countdown. Once crushed is set, it is counted up each step, and the
+			// thief explodes when the count reaches 2. The movement block above skips a crushed
+			// thief, so this check stands outside it.
 			if (crushed > 0) {
 				if (crushed == 2) {
 					if (!superMode) {
