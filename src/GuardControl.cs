@@ -723,7 +723,7 @@ public class GuardControl : MonoBehaviour
 						if (this.cPath.Count < target && this.cPath.Count < 6) this.confined = true;
 						if (this.cPath.Count > 0)
 						{
-							if (this.overdriveTimer == 0) this.goalRot = Mathf.Atan2(this.cPath[0].y - this.cTile.y, this.cPath[0].x - this.cTile.x) * 180 / 3.1415927f;
+							if (this.overdriveTimer == 0) this.goalRot = Mathf.Atan2(this.cPath[0].y - this.cTile.y, this.cTile.x - this.cPath[0].x) * 180 / 3.1415927f;
 						}
 						else this.goalRot = Random.Range(0, 4) * 90;
 					}
