@@ -2239,7 +2239,7 @@ public class PlayerControl : MonoBehaviour
             {
                 Vector3 offSet = Vector3.zero;
                 offSet.x = new [] { -0.1f, -0.1f, 0.1f, 0.1f }[i];
-                offSet.y = new [] { -0.1f, 0.1f, -0.1f, 0.1f }[i];
+                offSet.z = new [] { -0.1f, 0.1f, -0.1f, 0.1f }[i];
                 // Mask 32768 is layer 15. The highest of the four hits becomes the floor the art
                 // stands on.
                 if (Physics.Raycast(new Vector3(transform.position.x, 1, transform.position.z) + offSet, -Vector3.up, out hitInfo, 2, 32768))
