@@ -231,12 +231,11 @@ public partial class GodControl : MonoBehaviour
 					if (vector.magnitude<1) {//if enemy is close enough to setoff trap
 						trapSuper = false;
 						numberOfTriggeredThieves = 0;
-						// This inner list is not null-checked. It relies on the outer loop having
-						// already pruned any destroyed entries before index i.
+						// Entries after index i are not pruned yet, so a destroyed one is skipped.
 						for (ixx =0; ixx<enemies.Count; ixx++) {//checking for other nearby enemies to setoff muliple traps
 							tempEnemy = (Transform)enemies[ixx];
 	
-							if (tempEnemy.tag=="Guard" || tempEnemy.tag=="Thief") {
+							if (tempEnemy!=null && (tempEnemy.tag=="Guard" || tempEnemy.tag=="Thief")) {
 								vector2.x = tempEnemy.position.x-trap.position.x;
 								vector2.y = tempEnemy.position.z-trap.position.z;
 						 		 

@@ -315,6 +315,33 @@ public class GadgetTests : LevelTest
 	}
 
 	[Fact]
+	public void ATrapGoesOffTheFrameAfterALaterThiefBlewUp()
+	{
+		StartCustom("bb", "");
+		List<ThiefControl> thieves = new List<ThiefControl>();
+		foreach (Transform e in GodControl.enemies) thieves.Add(e.GetComponent<ThiefControl>());
+		Give("stun", "stun");
+		Vector2 c = OpenTile(2, t => (t - Tile(thieves[0].transform.position)).magnitude > 6 && (t - Tile(thieves[1].transform.position)).magnitude > 6);
+		PutHero(c - Vector2.right);
+		Press("Mouse0");
+		PutHero(c + Vector2.right);
+		Press("2");
+		Press("Mouse0");
+		PutHero(OpenTile(0, t => (t - c).magnitude > 8));
+		Vector3 p1 = GodControl.traps[0].position, p2 = GodControl.traps[1].position;
+		// The later thief in the list blows up on the first trap; the next frame, before the list
+		// is pruned past it, the earlier one sets off the second.
+		thieves[1].transform.position = new Vector3(p1.x + 0.5f, thieves[1].transform.position.y, p1.z);
+		for (int i = 0; i < 10 && thieves[1] != null; i++) Frames(1);
+		Assert.True(thieves[1] == null);
+		thieves[0].transform.position = new Vector3(p2.x + 0.8f, thieves[0].transform.position.y, p2.z);
+		Frames(2);
+		Assert.True(thieves[0] == null);
+		Assert.Empty(GodControl.traps);
+		Assert.Null(Engine.lastException);
+	}
+
+	[Fact]
 	public void InvisibleHidesTheHeroFromAGuardUntilUsedAgain()
 	{
 		StartCustom("s", "");
