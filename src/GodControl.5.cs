@@ -163,7 +163,9 @@ public partial class GodControl : MonoBehaviour {
 						//changing model to low wall if previously high wall
 						if (movers[0].transform.position.y > 1.0f) {
 							movers[0].transform.position = new Vector3(movers[0].transform.position.x,0.5f,movers[0].transform.position.z);
+							// The source keeps the piece below, and the lowered piece lands alone.
 							map[(int) moverTiles[0].x,(int) moverTiles[0].y] = "low wall";
+							map[(int) (moverTiles[0].x+dir.x),(int) (moverTiles[0].y+dir.y)] = "low wall";
 							((TeleportBlockControl) teleporter.GetComponent(typeof(TeleportBlockControl))).targetOffset.y -= 1.0f;
 						}
 						tileObjects[(int) (moverTiles[l].x + dir.x),(int) (moverTiles[l].y + dir.y),0] = movers[j];

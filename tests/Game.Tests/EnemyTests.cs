@@ -149,4 +149,39 @@ public class EnemyTests : LevelTest
 		Assert.True(Named("Line Connector(Clone)") > 0);
 		Assert.Null(Engine.lastException);
 	}
+
+	[Fact]
+	public void AShovedStackedPieceLandsAsALowWallAndLeavesOneBehind()
+	{
+		StartCustom("b", "");
+		ThiefControl thief = Enemy<ThiefControl>("Thief");
+		// Beside a stacked piece, with nothing else around that could be shoved.
+		Vector2 from = new Vector2(-1, -1);
+		Vector2 spot = OpenTile(0, t =>
+		{
+			int stacked = 0, other = 0;
+			foreach (Vector2 d in new[] { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) })
+			{
+				Vector2 n = t + d;
+				if (n.x < 0 || n.y < 0 || n.x >= GodControl.levelWidth || n.y >= GodControl.levelHeight) continue;
+				if (GodControl.tileObjects[(int)n.x, (int)n.y, 1] != null) { stacked++; from = n; }
+				else if (GodControl.tileObjects[(int)n.x, (int)n.y, 0] != null) other++;
+			}
+			return stacked == 1 && other == 0;
+		});
+		GameObject piece = GodControl.tileObjects[(int)from.x, (int)from.y, 1];
+		Assert.Equal("double wall", MapAt(from));
+		PutHero(OpenTile(0, t => (t - spot).magnitude > 8));
+		thief.superMode = true;
+		for (int i = 0; i < 1800 && Tile(piece.transform.position) == from; i++)
+		{
+			thief.transform.position = new Vector3(spot.x + 0.5f, thief.transform.position.y, spot.y + 0.5f);
+			Frames(1);
+		}
+		Vector2 to = Tile(piece.transform.position);
+		Assert.NotEqual(from, to);
+		Assert.Equal("low wall", MapAt(from));
+		Assert.Equal("low wall", MapAt(to));
+		Assert.Null(Engine.lastException);
+	}
 }
