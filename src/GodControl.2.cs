@@ -973,6 +973,8 @@ public partial class GodControl : MonoBehaviour
         for (attempt = 0; attempt < 5; attempt++)
         {
             tileTrapCount = 0;
+            guardCount = 0;
+            floorTrapCount = 0;
             positions = new List<EnemyPosition>();
             takenTiles = new List<Vector2>();
             usedColumns = new List<int>();
