@@ -236,7 +236,7 @@ public partial class GodControl : MonoBehaviour {
 			for (int i = 0; i < locations.Length; i++) {
 				// The candidate also needs a clear layer 256 line to the hero and must lie inside
 				// the level.
-				if (!Physics.Linecast(new Vector3(tile.x + 0.5f + locations[i].x, 0.5f, tile.y + 0.5f + locations[i].y), new Vector3(myScript.hero.transform.position.x, 0.5f, myScript.hero.transform.position.z), 256) && !Physics.Linecast(new Vector3(tile.x + 0.5f, 0.5f, tile.y + 0.5f), new Vector3(tile.x + 0.5f + locations[i].x, 5.0f, tile.y + 0.5f + locations[i].y), 8192) && (tile + locations[i] + Vector2.one * 0.5f - heroSpawnPosition).magnitude > 0.1f && Mathf.Floor(tile.x + locations[i].x) >= 0 && Mathf.Floor(tile.x + locations[i].x) < levelWidth && Mathf.Floor(tile.y + locations[i].y) >= 0 && Mathf.Floor(tile.y + locations[i].y) < levelHeight) {
+				if (!Physics.Linecast(new Vector3(tile.x + 0.5f + locations[i].x, 0.5f, tile.y + 0.5f + locations[i].y), new Vector3(myScript.hero.transform.position.x, 0.5f, myScript.hero.transform.position.z), 256) && !Physics.Linecast(new Vector3(tile.x + 0.5f + locations[i].x, 0.5f, tile.y + 0.5f + locations[i].y), new Vector3(tile.x + 0.5f + locations[i].x, 5.0f, tile.y + 0.5f + locations[i].y), 8192) && (tile + locations[i] + Vector2.one * 0.5f - heroSpawnPosition).magnitude > 0.1f && Mathf.Floor(tile.x + locations[i].x) >= 0 && Mathf.Floor(tile.x + locations[i].x) < levelWidth && Mathf.Floor(tile.y + locations[i].y) >= 0 && Mathf.Floor(tile.y + locations[i].y) < levelHeight) {
 					if (map[(int) (tile.x + locations[i].x),(int) (tile.y + locations[i].y)] == "air") {
 						tile += locations[i];
 						success = true;
