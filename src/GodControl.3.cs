@@ -672,9 +672,9 @@ public partial class GodControl : MonoBehaviour
                 // The random index is drawn again on every try, so after 40 tries the last draw is
                 // used without the neighbour check, even if it touches a wall.
                 n = Random.Range(0, cLevelFloors.Count);
+                tile = cLevelFloors[n];
                 if (l < 40)
                 {
-                    tile = cLevelFloors[n];
                     i = (int) (tile.x - 1);
                     while (i <= (tile.x + 1))
                     {
