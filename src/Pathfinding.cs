@@ -86,6 +86,7 @@ public class Pathfinding : MonoBehaviour {
 		TilePath pathSelected2 = null;
 		
 		completePaths.Add( new TilePath( startPoint ) );
+		visitedList.Add( startPoint );
 		var doNotLoop = 0;
 		while ( completePaths.Count > 0 ) {
 			doNotLoop++;
@@ -168,7 +169,7 @@ public class Pathfinding : MonoBehaviour {
 			if ( wanderLength != -1 ) if ( doNotLoop == wanderLength || completePaths.Count == 0 ) {
 				if ( completePaths.Count > 0 ) {
 					return completePaths[Random.Range(0,completePaths.Count)].tiles;
-				} else if ( visitedList.Count > 0 ) {
+				} else if ( visitedList.Count > 1 ) {
 					// With furnitureFitness set, the caller gets a list of doNotLoop zero vectors,
 					// so only its Count, the number of rings searched, carries information.
 					if ( !furnitureFitness ) {
