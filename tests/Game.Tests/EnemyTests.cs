@@ -93,7 +93,7 @@ public class EnemyTests : LevelTest
 	static Vector2 Beside(LaserControl laser)
 	{
 		Vector2 l = Tile(laser.transform.position);
-		foreach (Vector2 d in new[] { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) })
+		foreach (Vector2 d in Sides)
 			if (Air((int)(l.x + d.x), (int)(l.y + d.y)) && Air((int)(l.x + 2 * d.x), (int)(l.y + 2 * d.y)))
 			{
 				Vector3 from = laser.transform.position + Vector3.up * 0.5f, to = new Vector3(l.x + d.x * 1.5f + 0.5f, 0.5f, l.y + d.y * 1.5f + 0.5f);
@@ -160,7 +160,7 @@ public class EnemyTests : LevelTest
 		Vector2 spot = OpenTile(0, t =>
 		{
 			int stacked = 0, other = 0;
-			foreach (Vector2 d in new[] { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) })
+			foreach (Vector2 d in Sides)
 			{
 				Vector2 n = t + d;
 				if (n.x < 0 || n.y < 0 || n.x >= GodControl.levelWidth || n.y >= GodControl.levelHeight) continue;

@@ -64,6 +64,8 @@ public abstract class LevelTest : SceneTest
 		Frames(2);
 	}
 
+	protected static readonly Vector2[] Sides = { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) };
+
 	protected static Vector2 Tile(Vector3 p) { return new Vector2(Mathf.Floor(p.x), Mathf.Floor(p.z)); }
 
 	protected static string MapAt(Vector2 t) { return GodControl.map[(int)t.x, (int)t.y]; }
@@ -157,8 +159,6 @@ public abstract class LevelTest : SceneTest
 /// </summary>
 public class GadgetTests : LevelTest
 {
-	static readonly Vector2[] Sides = { new Vector2(1, 0), new Vector2(-1, 0), new Vector2(0, 1), new Vector2(0, -1) };
-
 	[Fact]
 	public void BoxesArePickedUpSelectedUsedAndDiscarded()
 	{
