@@ -186,7 +186,7 @@ if(listIndex != -1){
 /// </summary>
 public static void StealTile(Vector2 tile){
 ObstacleSteal scr = null;
-TileTracker temp2 = null;
+TileTracker tracker = null;
 int dc;
 Collider[] objs = null;
 float totalValue = 0;
@@ -199,10 +199,10 @@ int invSlots;
 
         // Only one layer is taken per call. A covered tile needs a second steal to clear its base.
         if(tileObjects[(int)tile.x, (int)tile.y, 1] != null){
-            temp2 = tileObjects[(int)tile.x, (int)tile.y, 1].GetComponent<TileTracker>();
-            if(temp2 != null && (map[(int)tile.x, (int)tile.y] == "low wall" || map[(int)tile.x, (int)tile.y] == "high wall" || map[(int)tile.x, (int)tile.y] == "double wall")){
-                stolenObstacles = (int)(stolenObstacles + temp2.value);
-                totalValue += temp2.value;
+            tracker = tileObjects[(int)tile.x, (int)tile.y, 1].GetComponent<TileTracker>();
+            if(tracker != null && (map[(int)tile.x, (int)tile.y] == "low wall" || map[(int)tile.x, (int)tile.y] == "high wall" || map[(int)tile.x, (int)tile.y] == "double wall")){
+                stolenObstacles = (int)(stolenObstacles + tracker.value);
+                totalValue += tracker.value;
             }
 
             BreakCluster(tileObjects[(int)tile.x, (int)tile.y, 1]);
@@ -312,9 +312,9 @@ int invSlots;
             // Tiles tagged Permawall are never removed here, though earlier pickup effects may
             // already have fired.
             if(actuallySteal && tileObjects[(int)tile.x, (int)tile.y, 0].tag != "Permawall"){
-                temp2 = tileObjects[(int)tile.x, (int)tile.y, 0].GetComponent<TileTracker>();
-                if(temp2 != null){
-                    if(temp2.storyPedestal){
+                tracker = tileObjects[(int)tile.x, (int)tile.y, 0].GetComponent<TileTracker>();
+                if(tracker != null){
+                    if(tracker.storyPedestal){
                         UnlockControl.storiesFound++;
                         Debug.Log("found story: " + UnlockControl.storiesFound);
                         JSONPlayerPrefs.SetInt("Stories Found", UnlockControl.storiesFound);
@@ -328,19 +328,19 @@ int invSlots;
                     }
 
                     if(map[(int)tile.x, (int)tile.y] == "low wall" || map[(int)tile.x, (int)tile.y] == "high wall" || map[(int)tile.x, (int)tile.y] == "double wall"){
-                        stolenObstacles = (int)(stolenObstacles + temp2.value);
-                        totalValue += temp2.value;
+                        stolenObstacles = (int)(stolenObstacles + tracker.value);
+                        totalValue += tracker.value;
                     }
                     // Multi-tile objects clear every tile they cover. Recursion first strips any
                     // top-layer items on those tiles, and newly freed tiles are added to openTiles
                     // once each.
-                    for(dc = 0; dc < temp2.tiles.Length; dc++){
-                        if(tileObjects[(int)temp2.tiles[dc].x, (int)temp2.tiles[dc].y, 1] != null) StealTile(new Vector2(temp2.tiles[dc].x, temp2.tiles[dc].y));
+                    for(dc = 0; dc < tracker.tiles.Length; dc++){
+                        if(tileObjects[(int)tracker.tiles[dc].x, (int)tracker.tiles[dc].y, 1] != null) StealTile(new Vector2(tracker.tiles[dc].x, tracker.tiles[dc].y));
 
-                        if(map[(int)temp2.tiles[dc].x, (int)temp2.tiles[dc].y] != "air"){
-                            map[(int)temp2.tiles[dc].x, (int)temp2.tiles[dc].y] = "air";
+                        if(map[(int)tracker.tiles[dc].x, (int)tracker.tiles[dc].y] != "air"){
+                            map[(int)tracker.tiles[dc].x, (int)tracker.tiles[dc].y] = "air";
 
-                            if(openTiles.IndexOf(temp2.tiles[dc]) == -1) openTiles.Add(temp2.tiles[dc]);
+                            if(openTiles.IndexOf(tracker.tiles[dc]) == -1) openTiles.Add(tracker.tiles[dc]);
                         }
                     }
                 }
@@ -415,7 +415,7 @@ if(tile.x >= 0 && tile.x < levelWidth && tile.y >= 0 && tile.y < levelHeight && 
 /// </summary>
 public static bool BreakTile(Vector2 tile){
 ObstacleSmash scr2 = null;
-TileTracker temp2 = null;
+TileTracker tracker = null;
 int dc;
 Collider[] objs = null;
 GadgetBoxControl tempGadgetScript;
@@ -423,9 +423,9 @@ GadgetBoxControl tempGadgetScript;
     if(tile.x >= 0 && tile.x < levelWidth && tile.y >= 0 && tile.y < levelHeight && tileObjects[(int)tile.x, (int)tile.y, 0] != null && map[(int)tile.x, (int)tile.y] != "permawall"){
 
         if(tileObjects[(int)tile.x, (int)tile.y, 1] != null){
-            temp2 = tileObjects[(int)tile.x, (int)tile.y, 1].GetComponent<TileTracker>();
+            tracker = tileObjects[(int)tile.x, (int)tile.y, 1].GetComponent<TileTracker>();
 
-            smashedFood = (int)(smashedFood + temp2.value);
+            smashedFood = (int)(smashedFood + tracker.value);
             // This check excludes the boss level, but the base-layer check further down does not.
             if(smashedFood == totalFood && endingLevel != 2){
                 gotFoodBonus = true;
@@ -484,9 +484,9 @@ GadgetBoxControl tempGadgetScript;
                 return false;
             }else{
 
-                temp2 = tileObjects[(int)tile.x, (int)tile.y, 0].GetComponent<TileTracker>();
+                tracker = tileObjects[(int)tile.x, (int)tile.y, 0].GetComponent<TileTracker>();
                 if(map[(int)tile.x, (int)tile.y] == "low wall" || map[(int)tile.x, (int)tile.y] == "high wall" || map[(int)tile.x, (int)tile.y] == "double wall"){
-                    smashedFood = (int)(smashedFood + temp2.value);
+                    smashedFood = (int)(smashedFood + tracker.value);
                     if(smashedFood == totalFood){
                         gotFoodBonus = true;
                         LevelControl.cCampaign.bonuses += (0.25F);
@@ -513,14 +513,14 @@ GadgetBoxControl tempGadgetScript;
 
                 tileObjects[(int)tile.x, (int)tile.y, 0] = null;
 
-                if(temp2 != null){
-                    for(dc = 0; dc < temp2.tiles.Length; dc++){
-                        if(tileObjects[(int)temp2.tiles[dc].x, (int)temp2.tiles[dc].y, 1] != null) BreakTile(new Vector2(temp2.tiles[dc].x, temp2.tiles[dc].y));
+                if(tracker != null){
+                    for(dc = 0; dc < tracker.tiles.Length; dc++){
+                        if(tileObjects[(int)tracker.tiles[dc].x, (int)tracker.tiles[dc].y, 1] != null) BreakTile(new Vector2(tracker.tiles[dc].x, tracker.tiles[dc].y));
 
-                        if(map[(int)temp2.tiles[dc].x, (int)temp2.tiles[dc].y] != "air"){
-                            map[(int)temp2.tiles[dc].x, (int)temp2.tiles[dc].y] = "air";
+                        if(map[(int)tracker.tiles[dc].x, (int)tracker.tiles[dc].y] != "air"){
+                            map[(int)tracker.tiles[dc].x, (int)tracker.tiles[dc].y] = "air";
 
-                            if(openTiles.IndexOf(temp2.tiles[dc]) == -1) openTiles.Add(temp2.tiles[dc]);
+                            if(openTiles.IndexOf(tracker.tiles[dc]) == -1) openTiles.Add(tracker.tiles[dc]);
                         }
                     }
                 }
