@@ -119,7 +119,8 @@ public partial class GodControl : MonoBehaviour
         UnityEngine.Time.timeScale = 1;
         realDeltaTime = 0;
         this.lastFrameTime = UnityEngine.Time.realtimeSinceStartup;
-        bool flag = false;
+        bool fits = false;
+        bool blocked = false;
         stolenObstacles = 0;
         levelStatus = "elevator arrive";
         objectiveComplete = false;
@@ -255,14 +256,14 @@ public partial class GodControl : MonoBehaviour
         this.PickObstacles(obstacleCount);
         for (g = 0; g < this.unlockedItems.Length; g++)
         {
-            flag = true;
+            fits = true;
             // Digging is not offered on levels with no walls, and quickcharge is not offered with
             // only one inventory slot.
-            if (this.numberOfWalls == 0) if (this.unlockedItems[g] == "dig" || this.unlockedItems[g] == "dig+") flag = false;
-            if (PlayerControl.inventorySlots == 1) if (this.unlockedItems[g] == "quickcharge" || this.unlockedItems[g] == "quickcharge+") flag = false;
+            if (this.numberOfWalls == 0) if (this.unlockedItems[g] == "dig" || this.unlockedItems[g] == "dig+") fits = false;
+            if (PlayerControl.inventorySlots == 1) if (this.unlockedItems[g] == "quickcharge" || this.unlockedItems[g] == "quickcharge+") fits = false;
             // When an item's full entry is locked, dropping its last character (such as "+")
             // offers the base item if that is unlocked.
-            if (flag) if (UnlockControl.IsItemUnlocked(this.unlockedItems[g])) this.currentItems.Add(this.unlockedItems[g]); else if (UnlockControl.IsItemUnlocked(this.unlockedItems[g].Substring(0, this.unlockedItems[g].Length - 1))) this.currentItems.Add(this.unlockedItems[g].Substring(0, this.unlockedItems[g].Length - 1));
+            if (fits) if (UnlockControl.IsItemUnlocked(this.unlockedItems[g])) this.currentItems.Add(this.unlockedItems[g]); else if (UnlockControl.IsItemUnlocked(this.unlockedItems[g].Substring(0, this.unlockedItems[g].Length - 1))) this.currentItems.Add(this.unlockedItems[g].Substring(0, this.unlockedItems[g].Length - 1));
         }
         if (LevelControl.gameType == "tutorial" && LevelControl.cBuilding.currentFloor == 1)
         {
@@ -1051,16 +1052,16 @@ public partial class GodControl : MonoBehaviour
                         for (; ; )
                         {
                             wallAttempts++;
-                            flag = false;
+                            blocked = false;
                             h = UnityEngine.Random.Range(0, openTiles.Count);
                             tile = openTiles[h];
                             // Sliding walls avoid rows and columns already used by another wall,
                             // and avoid tiles between two walls. After 20 tries the last tile
                             // drawn is taken anyway.
-                            if (usedColumns.IndexOf((int)tile.x) != -1) flag = true; else if (usedRows.IndexOf((int)tile.y) != -1) flag = true;
-                            if (this.checkWallTile(tile + Vector2.right, map) && this.checkWallTile(tile - Vector2.right, map)) flag = true;
-                            if (this.checkWallTile(tile + Vector2.up, map) && this.checkWallTile(tile - Vector2.up, map)) flag = true;
-                            if (flag != true || wallAttempts >= 20)
+                            if (usedColumns.IndexOf((int)tile.x) != -1) blocked = true; else if (usedRows.IndexOf((int)tile.y) != -1) blocked = true;
+                            if (this.checkWallTile(tile + Vector2.right, map) && this.checkWallTile(tile - Vector2.right, map)) blocked = true;
+                            if (this.checkWallTile(tile + Vector2.up, map) && this.checkWallTile(tile - Vector2.up, map)) blocked = true;
+                            if (blocked != true || wallAttempts >= 20)
                             {
                                 break;
                             }
@@ -1081,19 +1082,19 @@ public partial class GodControl : MonoBehaviour
                     do
                     {
                         attempts++;
-                        flag = false;
+                        blocked = false;
                         h = UnityEngine.Random.Range(0, openTiles.Count);
                         tile = openTiles[h];
                         // A spotlight needs a 3x3 block with no wall and is dropped after 20
                         // failed tries. Its tile stays in openTiles and is not marked on the map.
-                        if (this.checkWallTile(tile, map)) flag = true;
-                        if (flag) continue;
+                        if (this.checkWallTile(tile, map)) blocked = true;
+                        if (blocked) continue;
                         for (i = (int)(tile.x - 1); i <= tile.x + 1; i++)
                         {
-                            for (k = (int)(tile.y - 1); k <= tile.y + 1; k++) if (this.checkWallTile(new Vector2(i, k), map)) flag = true;
+                            for (k = (int)(tile.y - 1); k <= tile.y + 1; k++) if (this.checkWallTile(new Vector2(i, k), map)) blocked = true;
                         }
                     }
-                    while (flag == true && attempts < 20);
+                    while (blocked == true && attempts < 20);
                     if (attempts < 20)
                     {
                         enemyPosition = new EnemyPosition();
@@ -1871,17 +1872,17 @@ public partial class GodControl : MonoBehaviour
                 if (attempt != layoutTries || bestLayout == null) for (; ; )
                     {
                         attempts++;
-                        flag = false;
+                        blocked = false;
                         r = UnityEngine.Random.Range(0, openTiles.Count);
                         tile = openTiles[r];
                         for (h = (int)(tile.x - 1); h <= tile.x + 1; h++)
                         {
-                            for (i = (int)(tile.y - 1); i <= tile.y + 1; i++) if (this.checkWallTile(new Vector2(h, i), map)) flag = true;
+                            for (i = (int)(tile.y - 1); i <= tile.y + 1; i++) if (this.checkWallTile(new Vector2(h, i), map)) blocked = true;
                         }
                         // An upgrade needs a 3x3 block with no wall. Outside the tutorial, the
                         // search gives up after 20 tries. In the tutorial it keeps trying until it
                         // finds one.
-                        if (flag != true || attempts >= 20 && !(LevelControl.gameType == "tutorial"))
+                        if (blocked != true || attempts >= 20 && !(LevelControl.gameType == "tutorial"))
                         {
                             break;
                         }
@@ -1989,7 +1990,7 @@ public partial class GodControl : MonoBehaviour
                                 for (i = 0; i < this.allRooms[this.roomMap[g, h]].furniturePieces.Count; i++)
                                 {
                                     piece = this.allRooms[this.roomMap[g, h]].furniturePieces[i];
-                                    flag = true;
+                                    fits = true;
                                     // maxInstances of 0 means no limit. The count is indexed by
                                     // the piece's slot in availableObstacles, so every room's
                                     // pieces must come from that list.
@@ -2006,21 +2007,21 @@ public partial class GodControl : MonoBehaviour
                                             tile.y = UnityEngine.Mathf.Round(h + UnityEngine.Mathf.Sin(angle) * piece.tiles[k].x + UnityEngine.Mathf.Sin(angle + 3.1415927f / 2) * piece.tiles[k].y);
                                             if (tile.x < 0 || !(tile.x < levelWidth))
                                             {
-                                                flag = false;
+                                                fits = false;
                                                 break;
                                             }
                                             if (tile.y < 0 || !(tile.y < levelHeight))
                                             {
-                                                flag = false;
+                                                fits = false;
                                                 break;
                                             }
                                             if (map[(int)tile.x, (int)tile.y] != "air")
                                             {
-                                                flag = false;
+                                                fits = false;
                                                 break;
                                             }
                                         }
-                                        if (flag) candidates.Add(piece);
+                                        if (fits) candidates.Add(piece);
                                     }
                                 }
                             }
@@ -2177,7 +2178,7 @@ public partial class GodControl : MonoBehaviour
                                     {
                                         for (k = 0; k < doodadSpots.Length; k++)
                                         {
-                                            flag = true;
+                                            fits = true;
                                             if (doodadSpots[k].checkTile)
                                             {
                                                 doodadTile = new Vector3(UnityEngine.Mathf.Floor(doodadSpots[k].transform.position.x), UnityEngine.Mathf.Floor(doodadSpots[k].transform.position.y + 0.1f), UnityEngine.Mathf.Floor(doodadSpots[k].transform.position.z));
@@ -2187,17 +2188,17 @@ public partial class GodControl : MonoBehaviour
                                                 // dropped.
                                                 if (doodadTile.y == 1) if (!(doodadTile.x < 0) && !(doodadTile.x >= levelWidth) && !(doodadTile.z < 0) && !(doodadTile.z >= levelHeight))
                                                     {
-                                                        if (map[(int)doodadTile.x, (int)doodadTile.z] == "double wall") flag = false;
+                                                        if (map[(int)doodadTile.x, (int)doodadTile.z] == "double wall") fits = false;
                                                     }
-                                                    else flag = false;
+                                                    else fits = false;
                                             }
-                                            if (flag)
+                                            if (fits)
                                             {
                                                 spotBounds = doodadSpots[k].gameObject.collider.bounds;
                                                 placedBounds = new List<Bounds>();
                                                 for (s = 0; s < 10; s++)
                                                 {
-                                                    flag = true;
+                                                    fits = true;
                                                     // Up to ten random doodads are tried per spot, each
                                                     // inset 0.1 from the spot's edges. Any doodad that
                                                     // sticks out of the spot or overlaps one already
@@ -2205,13 +2206,13 @@ public partial class GodControl : MonoBehaviour
                                                     doodadOffset = new Vector3(UnityEngine.Random.Range(-spotBounds.extents.x + 0.1f, spotBounds.extents.x - 0.1f), 0, UnityEngine.Random.Range(-spotBounds.extents.z + 0.1f, spotBounds.extents.z - 0.1f));
                                                     if (doodadSpots[k].smallDoodad) doodadPrefab = this.smallDoodads[UnityEngine.Random.Range(0, this.smallDoodads.Length)]; else doodadPrefab = this.doodads[UnityEngine.Random.Range(0, this.doodads.Length)];
                                                     doodad = (GameObject)UnityEngine.Object.Instantiate(doodadPrefab, doodadSpots[k].transform.position + doodadOffset, UnityEngine.Quaternion.Euler(-90, UnityEngine.Random.Range(0.0f, 360.0f), 0));
-                                                    if (doodad.collider.bounds.min.x < spotBounds.min.x || !(doodad.collider.bounds.min.z >= spotBounds.min.z)) flag = false;
-                                                    if (doodad.collider.bounds.max.x > spotBounds.max.x || !(doodad.collider.bounds.max.z <= spotBounds.max.z)) flag = false;
-                                                    if (flag)
+                                                    if (doodad.collider.bounds.min.x < spotBounds.min.x || !(doodad.collider.bounds.min.z >= spotBounds.min.z)) fits = false;
+                                                    if (doodad.collider.bounds.max.x > spotBounds.max.x || !(doodad.collider.bounds.max.z <= spotBounds.max.z)) fits = false;
+                                                    if (fits)
                                                     {
-                                                        for (u = 0; u < placedBounds.Count; u++) if (doodad.collider.bounds.Intersects(placedBounds[u])) flag = false;
+                                                        for (u = 0; u < placedBounds.Count; u++) if (doodad.collider.bounds.Intersects(placedBounds[u])) fits = false;
                                                     }
-                                                    if (flag)
+                                                    if (fits)
                                                     {
                                                         placedBounds.Add(doodad.collider.bounds);
                                                         doodad.transform.parent = placed.transform;
