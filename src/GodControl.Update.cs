@@ -41,8 +41,8 @@ public partial class GodControl : MonoBehaviour
 		realDeltaTime = Time.realtimeSinceStartup - lastFrameTime;
 		lastFrameTime = Time.realtimeSinceStartup;
 		
-		Vector2 vector;
-		Vector2 vector2;
+		Vector2 offset;
+		Vector2 nearbyOffset;
 		
 		
 		
@@ -197,9 +197,9 @@ public partial class GodControl : MonoBehaviour
 			for (i=0; i<traps.Count; i++) {
 				trap = (Transform)traps[i];
 				
-				vector.x = cBoss.transform.position.x-trap.position.x;
-				vector.y = cBoss.transform.position.z-trap.position.z;
-				if (vector.magnitude<1.5f || (((TrapControl)trap.GetComponent(typeof(TrapControl))).killTimer>7)) {//if trap should be killed and the enemy is close by, kill it before it harms anything (otherwise it will be explode via pie event).
+				offset.x = cBoss.transform.position.x-trap.position.x;
+				offset.y = cBoss.transform.position.z-trap.position.z;
+				if (offset.magnitude<1.5f || (((TrapControl)trap.GetComponent(typeof(TrapControl))).killTimer>7)) {//if trap should be killed and the enemy is close by, kill it before it harms anything (otherwise it will be explode via pie event).
 					traps.RemoveAt(i);
 					Instantiate(TrapControl.explodeEffect, trap.position, Quaternion.identity);
 					Destroy(trap.gameObject);
@@ -224,11 +224,11 @@ public partial class GodControl : MonoBehaviour
 				for (ix=0; ix<traps.Count; ix++) {//loop through traps for each enemy to compare 
 					trap = (Transform)traps[ix];
 			
-					vector.x = enemy.position.x-trap.position.x;
-					vector.y = enemy.position.z-trap.position.z;
+					offset.x = enemy.position.x-trap.position.x;
+					offset.y = enemy.position.z-trap.position.z;
 					// A guard or thief within 1 unit of a trap on the XZ plane sets it off. Every
 					// guard and thief within 2.5 units is then affected by the blast.
-					if (vector.magnitude<1) {//if enemy is close enough to setoff trap
+					if (offset.magnitude<1) {//if enemy is close enough to setoff trap
 						trapSuper = false;
 						numberOfTriggeredThieves = 0;
 						// Entries after index i are not pruned yet, so a destroyed one is skipped.
@@ -236,13 +236,13 @@ public partial class GodControl : MonoBehaviour
 							tempEnemy = (Transform)enemies[ixx];
 	
 							if (tempEnemy!=null && (tempEnemy.tag=="Guard" || tempEnemy.tag=="Thief")) {
-								vector2.x = tempEnemy.position.x-trap.position.x;
-								vector2.y = tempEnemy.position.z-trap.position.z;
+								nearbyOffset.x = tempEnemy.position.x-trap.position.x;
+								nearbyOffset.y = tempEnemy.position.z-trap.position.z;
 						 		 
 								// A guard is stunned for 10 and gets a pie timer. A thief is
 								// flagged as having hit the trap, and any thief in super mode
 								// makes the trap count as super.
-								if (vector2.magnitude < 2.5) {//checking nearby units
+								if (nearbyOffset.magnitude < 2.5) {//checking nearby units
 									if (tempEnemy.tag=="Guard") {
 										guardScript = (GuardControl)tempEnemy.gameObject.GetComponent(typeof(GuardControl));
 										guardScript.stunTimer = 10;
@@ -283,8 +283,8 @@ public partial class GodControl : MonoBehaviour
 					
 						// The trap position is floored to whole tiles, e.g. (3.7, 5.2) becomes (3,
 						// 5), and compared against the floor-trap tile list.
-						vector = new Vector2 ( (Mathf.Floor(trap.transform.position.x)),(Mathf.Floor(trap.transform.position.z)) );
-						if (TileTrapControl.trapTiles.IndexOf(vector) != -1) {
+						Vector2 trapTile = new Vector2 ( (Mathf.Floor(trap.transform.position.x)),(Mathf.Floor(trap.transform.position.z)) );
+						if (TileTrapControl.trapTiles.IndexOf(trapTile) != -1) {
 							if (AlphaVersionControl.alphaVersion == false) {
 								UnlockControl.UnlockOperation("SQUAD: Floor Trap + Sensor Bomb");
 								TileTrapControl.superMode = true;
@@ -314,10 +314,10 @@ public partial class GodControl : MonoBehaviour
 		if (!objectiveComplete && (objective!="none" || forceComplete)) {//If it's an objective not yet completed, determine if the player has completed it
 				
 				if (objective=="key") {
-					vector.x = hero.transform.position.x-key.transform.position.x;
-					vector.y = hero.transform.position.z-key.transform.position.z;
+					offset.x = hero.transform.position.x-key.transform.position.x;
+					offset.y = hero.transform.position.z-key.transform.position.z;
 					
-					if (vector.magnitude<1) {
+					if (offset.magnitude<1) {
 						if (!PlayerControl.teleporting && PlayerControl.spawned
 							&& PlayerControl.grabbingKey) {
 							
@@ -328,11 +328,11 @@ public partial class GodControl : MonoBehaviour
 					}
 				} else if (objective=="sequence") {
 					if (sequenceSpawnPositions.Count>0 && PlayerControl.spawned && !PlayerControl.teleporting) {
-						vector2 = new Vector2((Mathf.Floor(hero.transform.position.x)),(Mathf.Floor(hero.transform.position.z)));
+						Vector2 heroTile = new Vector2((Mathf.Floor(hero.transform.position.x)),(Mathf.Floor(hero.transform.position.z)));
 						
 						// Pads are stepped on in order from the end of the list. Reaching the last
 						// one turns it off and pops both lists; the new last pad is then lit red.
-						if (vector2 == sequenceSpawnPositions[((int)(sequenceSpawnPositions.Count-1))]) {
+						if (heroTile == sequenceSpawnPositions[((int)(sequenceSpawnPositions.Count-1))]) {
 							TutorialControl.CloseTutorial("sequence start");
 							
 							((SequencePadControl)sequenceTargets[((int)(sequenceTargets.Count-1))].GetComponent(typeof(SequencePadControl))).mode = "off";
@@ -360,10 +360,10 @@ public partial class GodControl : MonoBehaviour
 				// Once the objective is complete, or without one, the player must reach the burglary goal,
 				// or boss stage 5 in the boss level, then press Steal within 0.7 of the start flag.
 				if ((stolenObstacles>=totalObstacles*burglaryGoal && endingLevel != 2) || (endingLevel==2 && BossControl.currentStage == 5)) {//or if there isn't an objective, there's another way to complete
-					vector.x = hero.transform.position.x-startFlag.transform.position.x;
-					vector.y = hero.transform.position.z-startFlag.transform.position.z;
+					offset.x = hero.transform.position.x-startFlag.transform.position.x;
+					offset.y = hero.transform.position.z-startFlag.transform.position.z;
 				
-					if (vector.magnitude<0.7f && levelStatus == "playing" && PlayerControl.spawned
+					if (offset.magnitude<0.7f && levelStatus == "playing" && PlayerControl.spawned
 						&& PlayerControl.invisibility==0 && !PlayerControl.teleporting 
 						&& PlayerControl.droppedMandatories == 0 && cInput.GetButtonDown("Steal") && endingLevel != 3) {//if player is near enough and has finished the steal
 						
