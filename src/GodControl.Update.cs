@@ -195,7 +195,7 @@ public partial class GodControl : MonoBehaviour
 		// whose killTimer is past 7, is blown up here. i-- keeps the index in step after RemoveAt.
 		if (endingLevel == 2 && cBoss!=null && BossControl.currentStage!=2 && BossControl.currentStage!=5) { 
 			for (i=0; i<traps.Count; i++) {
-				trap = (Transform)traps[i];
+				trap = traps[i];
 				
 				offset.x = cBoss.transform.position.x-trap.position.x;
 				offset.y = cBoss.transform.position.z-trap.position.z;
@@ -212,7 +212,7 @@ public partial class GodControl : MonoBehaviour
 		
 		// Null entries are pruned as they are found. i-- stops the next entry from being skipped.
 		for (i=0; i<enemies.Count; i++) {//creep through array enemy in outer loop
-			enemy = (Transform)enemies[i];
+			enemy = enemies[i];
 			
 			if (enemy==null) {
 				enemies.RemoveAt(i);
@@ -222,7 +222,7 @@ public partial class GodControl : MonoBehaviour
 			
 			if (enemy.tag=="Guard" || enemy.tag=="Thief") {
 				for (ix=0; ix<traps.Count; ix++) {//loop through traps for each enemy to compare 
-					trap = (Transform)traps[ix];
+					trap = traps[ix];
 			
 					offset.x = enemy.position.x-trap.position.x;
 					offset.y = enemy.position.z-trap.position.z;
@@ -233,7 +233,7 @@ public partial class GodControl : MonoBehaviour
 						numberOfTriggeredThieves = 0;
 						// Entries after index i are not pruned yet, so a destroyed one is skipped.
 						for (ixx =0; ixx<enemies.Count; ixx++) {//checking for other nearby enemies to setoff muliple traps
-							tempEnemy = (Transform)enemies[ixx];
+							tempEnemy = enemies[ixx];
 	
 							if (tempEnemy!=null && (tempEnemy.tag=="Guard" || tempEnemy.tag=="Thief")) {
 								nearbyOffset.x = tempEnemy.position.x-trap.position.x;
@@ -283,7 +283,7 @@ public partial class GodControl : MonoBehaviour
 					
 						// The trap position is floored to whole tiles, e.g. (3.7, 5.2) becomes (3,
 						// 5), and compared against the floor-trap tile list.
-						Vector2 trapTile = new Vector2 ( (Mathf.Floor(trap.transform.position.x)),(Mathf.Floor(trap.transform.position.z)) );
+						Vector2 trapTile = new Vector2 ( (Mathf.Floor(trap.position.x)),(Mathf.Floor(trap.position.z)) );
 						if (TileTrapControl.trapTiles.IndexOf(trapTile) != -1) {
 							if (AlphaVersionControl.alphaVersion == false) {
 								UnlockControl.UnlockOperation("SQUAD: Floor Trap + Sensor Bomb");
@@ -332,18 +332,18 @@ public partial class GodControl : MonoBehaviour
 						
 						// Pads are stepped on in order from the end of the list. Reaching the last
 						// one turns it off and pops both lists; the new last pad is then lit red.
-						if (heroTile == sequenceSpawnPositions[((int)(sequenceSpawnPositions.Count-1))]) {
+						if (heroTile == sequenceSpawnPositions[sequenceSpawnPositions.Count-1]) {
 							TutorialControl.CloseTutorial("sequence start");
 							
-							((SequencePadControl)sequenceTargets[((int)(sequenceTargets.Count-1))].GetComponent(typeof(SequencePadControl))).mode = "off";
+							((SequencePadControl)sequenceTargets[sequenceTargets.Count-1].GetComponent(typeof(SequencePadControl))).mode = "off";
 							
-							sequenceTargets.RemoveAt(((int)(sequenceTargets.Count-1)));
-							sequenceSpawnPositions.RemoveAt(((int)(sequenceSpawnPositions.Count-1)));
+							sequenceTargets.RemoveAt(sequenceTargets.Count-1);
+							sequenceSpawnPositions.RemoveAt(sequenceSpawnPositions.Count-1);
 							
 							if (sequenceSpawnPositions.Count == 0) {
 								objectiveComplete = true;
 							} else {
-								((SequencePadControl)sequenceTargets[((int)(sequenceTargets.Count-1))].GetComponent(typeof(SequencePadControl))).mode = "red";
+								((SequencePadControl)sequenceTargets[sequenceTargets.Count-1].GetComponent(typeof(SequencePadControl))).mode = "red";
 							}
 						}
 					}
