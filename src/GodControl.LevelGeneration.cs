@@ -32,8 +32,8 @@ public partial class GodControl : MonoBehaviour
         {
             List<int> sets = new List<int>();
             sets.Add(1);
-            // Outside the campaign, a set is offered only after it has been seen once. Lines 49
-            // and 61 record that.
+            // Outside the campaign, a set is offered only after it has been seen once. The SetInt
+            // calls below record that.
             if (JSONPlayerPrefs.HasKey("Furniture Set")) sets.Add(2);
             if (JSONPlayerPrefs.HasKey("Another Furniture Set")) sets.Add(3);
             furnitureSet = sets[UnityEngine.Random.Range(0, sets.Count)];
@@ -271,7 +271,7 @@ public partial class GodControl : MonoBehaviour
             this.currentItems.Add("sprint");
         }
         // Seeding with the building's chunk seed makes the setup and shape drawn next repeat for
-        // the same building. Line 325 reseeds from the clock, so everything after the corner pick
+        // the same building. A later reseed from the clock means everything after the corner pick
         // varies from run to run.
         if (LevelControl.gameType == "building" || LevelControl.gameType == "tutorial" || LevelControl.gameType == "campaign" || LevelControl.gameType == "operation") if (endingLevel != 1 && endingLevel != 3) UnityEngine.Random.seed = LevelControl.cBuilding.chunkSeed;
         if (LevelControl.gameType == "campaign" && !AlphaVersionControl.alphaVersion && !AlphaVersionControl.betaVersion && !LevelControl.infiniteCampaign && LevelControl.cCampaign.buildingsCompleted == 6)
@@ -368,7 +368,7 @@ public partial class GodControl : MonoBehaviour
                 for (g = 0; g < 4; g++)
                 {
                     caves[g, 0] = UnityEngine.Random.Range(3f, ChallengeControl.selectedChallenge.levelWidth - 4f);
-                    // Cave radii grow from 2.5 to 5 along the chain. Line 346 spreads their rows
+                    // Cave radii grow from 2.5 to 5 along the chain. The distance check spreads their rows
                     // from 4 to 25.
                     caves[g, 1] = UnityEngine.Mathf.Lerp(2.5f, 5.0f, UnityEngine.Mathf.Pow(g / 3.0f, 1.4f));
                 }
@@ -401,7 +401,7 @@ public partial class GodControl : MonoBehaviour
                         }
                         else ChallengeControl.selectedChallenge.map = ChallengeControl.selectedChallenge.map + "|";
                     }
-                    // No newline follows the last row, so the parser at line 376 never moves past
+                    // No newline follows the last row, so the map parser below never moves past
                     // the final row.
                     if (h < ChallengeControl.selectedChallenge.levelHeight - 1) ChallengeControl.selectedChallenge.map = ChallengeControl.selectedChallenge.map + "\n";
                 }
@@ -733,7 +733,7 @@ public partial class GodControl : MonoBehaviour
             if (endingLevel == 1 || endingLevel == 3)
             {
                 // Ending levels 1 and 3 spawn the hero at (3,8). That tile must be in openTiles,
-                // or the RemoveAt at line 692 fails.
+                // or the RemoveAt below fails.
                 heroSpawnPosition = new Vector2(3, 8);
                 h = openTiles.IndexOf(heroSpawnPosition);
                 heroSpawnPosition += new Vector2(0.5f, 0.5f);
@@ -1161,7 +1161,7 @@ public partial class GodControl : MonoBehaviour
                 enemies.Add(spawned.transform);
                 untaggedEnemies.Add(spawned.transform);
                 map[(int)tile.x, (int)tile.y] = "enemy";
-                // Spawned enemies occupy their tile until line 2085 turns "enemy" back to air, so
+                // Spawned enemies occupy their tile until "enemy" turns back to air after furniture, so
                 // furniture and pickups are kept off them.
                 i = openTiles.IndexOf(tile);
                 if (i != -1) openTiles.RemoveAt(i);
@@ -1952,8 +1952,8 @@ public partial class GodControl : MonoBehaviour
                         r--;
                         // Replay walks the best layout's furniture list from the end. Stacked
                         // pieces were appended after their base piece, so each stacked piece is
-                        // placed before the piece under it. That order is why the base pass at
-                        // line 1964 must not overwrite "double wall".
+                        // placed before the piece under it. That order is why the replayed base piece
+                        // below must not overwrite "double wall".
                         potential = bestLayout.furnitureObjects[bestLayout.furnitureObjects.Count - 1 - replayIndex];
                         g = UnityEngine.Mathf.FloorToInt(potential.myPosition.x);
                         h = UnityEngine.Mathf.FloorToInt(potential.myPosition.z);
@@ -2000,7 +2000,7 @@ public partial class GodControl : MonoBehaviour
                                         {
                                             // Rotates the piece's tile offset (x, y) by angle and
                                             // rounds to the grid. At a quarter turn, offset (1,0)
-                                            // lands one tile up, at (g, h+1). Lines 1901-1902 must
+                                            // lands one tile up, at (g, h+1). The claiming loop below must
                                             // use the same formula, or the tiles checked here
                                             // differ from the tiles claimed there.
                                             tile.x = UnityEngine.Mathf.Round(g + UnityEngine.Mathf.Cos(angle) * piece.tiles[k].x + UnityEngine.Mathf.Cos(angle + 3.1415927f / 2) * piece.tiles[k].y);
@@ -2128,8 +2128,8 @@ public partial class GodControl : MonoBehaviour
                                                         candidateLayout.furnitureObjects.Add(potential);
                                                     }
                                                     // "double wall" marks a tile holding a low piece
-                                                    // with a stacked piece on top. The doodad check at
-                                                    // line 2001 relies on this mark.
+                                                    // with a stacked piece on top. The doodad spot check
+                                                    // below relies on this mark.
                                                     map[(int)tile.x, (int)tile.y] = "double wall";
                                                 }
                                                 else map[(int)tile.x, (int)tile.y] = "low wall";
