@@ -11,26 +11,26 @@ public class BuildingPillarControl : MonoBehaviour
     {
     }
     // Each pillar fades its own copy of the fade material, set in place every frame.
-    public virtual void Start() => ((Component) this).renderer.material = this.fadeMaterial = new Material(this.fadeMaterial);
+    public virtual void Start() => this.renderer.material = this.fadeMaterial = new Material(this.fadeMaterial);
     public virtual void Update() 
     {
-        float num = Vector3.Dot((((Component) Camera.main).transform.position - ((Component) this).transform.position).normalized, this.myNormal.normalized);
-        num += 0.35f;
+        float alpha = Vector3.Dot((Camera.main.transform.position - this.transform.position).normalized, this.myNormal.normalized);
+        alpha += 0.35f;
         // A dot product of -0.1 gives (0.25)*4 = 1, fully solid; -0.35 or below gives 0.
-        num *= 4;
-        if (num > 1) num = 1;
-        if (num < 0) num = 0;
-        num = 3 * num * num - 2 * num * num * num;
-        if (num >= 1)
+        alpha *= 4;
+        if (alpha > 1) alpha = 1;
+        if (alpha < 0) alpha = 0;
+        alpha = 3 * alpha * alpha - 2 * alpha * alpha * alpha;
+        if (alpha >= 1)
         {
-            ((Component) this).renderer.material = this.solidMaterial;
-            ((Component) this).renderer.enabled = true;
+            this.renderer.material = this.solidMaterial;
+            this.renderer.enabled = true;
         }
         else
         {
-            ((Component) this).renderer.material = this.fadeMaterial;
-            this.fadeMaterial.SetFloat("_Alpha", num);
-            if (!(num > 0)) ((Component) this).renderer.enabled = false; else ((Component) this).renderer.enabled = true;
+            this.renderer.material = this.fadeMaterial;
+            this.fadeMaterial.SetFloat("_Alpha", alpha);
+            if (!(alpha > 0)) this.renderer.enabled = false; else this.renderer.enabled = true;
         }
     }
     public virtual void Main()
