@@ -22,32 +22,32 @@ public class BuildingEdgeControl : MonoBehaviour
     public virtual void Update() 
     {
         if (LevelControl.gameType == "operation" && ChallengeControl.selectedOperation.fpsMode) this.fpsMode = true;
-        int num;
+        int i;
         // Renderers are gathered lazily and only from meshes whose name contains "Combined"; if
         // none match, the search repeats every frame.
         if (this.renderers.Count == 0)
         {
             this.renderers = new List<Renderer>();
-            var componentsInChildren = (MeshFilter[]) ((Component) this).gameObject.GetComponentsInChildren<MeshFilter>();
-            num = 0;
-            for (; num < componentsInChildren.Length; num++)
+            var meshFilters = this.gameObject.GetComponentsInChildren<MeshFilter>();
+            i = 0;
+            for (; i < meshFilters.Length; i++)
             {
-                if (componentsInChildren[num].mesh.name.Contains("Combined"))
+                if (meshFilters[i].mesh.name.Contains("Combined"))
                 {
-                    this.renderers.Add(((Component) componentsInChildren[num]).gameObject.renderer);
-                    ((Component) componentsInChildren[num]).gameObject.renderer.material = this.fadeMaterial;
+                    this.renderers.Add(meshFilters[i].gameObject.renderer);
+                    meshFilters[i].gameObject.renderer.material = this.fadeMaterial;
                 }
             }
         }
         // A normal pointing mostly down (ceiling) fades by camera height instead of view angle.
         if (Vector3.Dot(this.myNormal, Vector3.up) < -0.9f)
         {
-            if (GodControl.endingLevel != 2) this.viewDot = this.myPosition.y - ((Component) Camera.main).transform.position.y; else this.viewDot = -((Component) CameraControl.cameraScript.bossCam).transform.localPosition.y;
+            if (GodControl.endingLevel != 2) this.viewDot = this.myPosition.y - Camera.main.transform.position.y; else this.viewDot = -CameraControl.cameraScript.bossCam.transform.localPosition.y;
             this.viewDot *= 3f;
         }
         else
         {
-            this.viewDot = Vector3.Dot((((Component) Camera.main).transform.position - this.myPosition).normalized, this.myNormal.normalized);
+            this.viewDot = Vector3.Dot((Camera.main.transform.position - this.myPosition).normalized, this.myNormal.normalized);
             this.viewDot *= 5f;
             // During the boss intro the fade is pushed toward fully solid as bossIntroTimer goes
             // from 0.75 down to 0.5.
@@ -57,21 +57,21 @@ public class BuildingEdgeControl : MonoBehaviour
         if (this.viewDot < 0) this.viewDot = 0;
         // Smoothstep on the clamped value: 0.5 stays 0.5, 0.25 becomes about 0.16.
         this.viewDot = 3 * this.viewDot * this.viewDot - 2 * this.viewDot * this.viewDot * this.viewDot;
-        num = 0;
-        for (; num < this.renderers.Count; num++)
+        i = 0;
+        for (; i < this.renderers.Count; i++)
         {
             // First-person mode always keeps edges solid.
             if (this.viewDot >= 1 || this.fpsMode)
             {
-                this.renderers[num].material = this.solidMaterial;
-                this.renderers[num].enabled = true;
+                this.renderers[i].material = this.solidMaterial;
+                this.renderers[i].enabled = true;
             }
             else
             {
-                this.renderers[num].material = this.fadeMaterial;
+                this.renderers[i].material = this.fadeMaterial;
                 this.fadeMaterial.SetFloat("_Alpha", this.viewDot);
                 // Fully transparent edges are hidden rather than drawn at alpha 0.
-                if (!(this.viewDot > 0)) this.renderers[num].enabled = false; else this.renderers[num].enabled = true;
+                if (!(this.viewDot > 0)) this.renderers[i].enabled = false; else this.renderers[i].enabled = true;
             }
         }
     }
