@@ -48,10 +48,10 @@ public class UpgradeBoxControl : MonoBehaviour
             {
                 this.myRenderer.material = this.normalMaterial;
                 this.myLight.color = this.normalLightColor;
-                TutorialControl.ShowTutorial("upgrade unlock", ((Component) this).transform);
+                TutorialControl.ShowTutorial("upgrade unlock", this.transform);
                 // Removes only this component, leaving the box in its final unlocked state and
                 // ending the checks.
-                UnityEngine.Object.Destroy((UnityEngine.Object) this);
+                UnityEngine.Object.Destroy(this);
             }
         }
     }
