@@ -34,7 +34,7 @@ using Boo.Lang;
 		if(this.renderer != null)
 			myOriginalRenderer = this.renderer;
 		else
-			myOriginalRenderer = GetComponentInChildren(typeof(Renderer) as Type) as Renderer;
+			myOriginalRenderer = GetComponentInChildren(typeof(Renderer)) as Renderer;
 		
 		// Slot 1 is the highlight; Update always addresses it by index 1 and later strips back to
 		// slot 0 only.

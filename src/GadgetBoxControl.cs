@@ -142,7 +142,7 @@ using System.Collections.Generic;
 				// Only the last ten picks are kept.
 				if(recentSpawns.Count>10)
 					recentSpawns.RemoveAt(0);
-				return items[i] as string;
+				return items[i];
 			}
 		
 		return string.Empty;
@@ -152,12 +152,12 @@ using System.Collections.Generic;
 	/// Start.
 	/// </summary>
 	public void  Awake (){
-		string curTile = GodControl.map[(int)Mathf.Floor(this.transform.position.x), (int)Mathf.Floor(this.transform.position.z)] as string;
+		string curTile = GodControl.map[(int)Mathf.Floor(this.transform.position.x), (int)Mathf.Floor(this.transform.position.z)];
 		
 		if(recentSpawns==null)
 			recentSpawns = new List<int>();
 		
-		godScript = GameObject.FindWithTag("God").GetComponent(typeof(GodControl) as Type) as GodControl;
+		godScript = GameObject.FindWithTag("God").GetComponent(typeof(GodControl)) as GodControl;
 		if(myItem!="tagger" && curTile=="gadget") {
 			myItem = WeightedRandom();
 			
@@ -167,7 +167,7 @@ using System.Collections.Generic;
 		}
 	}
 	public void  Start (){
-		string curTile = GodControl.map[(int)Mathf.Floor(this.transform.position.x), (int)Mathf.Floor(this.transform.position.z)] as string;
+		string curTile = GodControl.map[(int)Mathf.Floor(this.transform.position.x), (int)Mathf.Floor(this.transform.position.z)];
 		
 		if(curTile=="gadget") {
 			if(myItem!="tagger")

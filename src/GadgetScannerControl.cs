@@ -17,10 +17,10 @@ using Boo.Lang;
 	public Color shadowColor;
 	
 	public void  Start (){
-		gadgetScript = this.gameObject.GetComponent(typeof(GadgetBoxControl) as Type) as GadgetBoxControl;
+		gadgetScript = this.gameObject.GetComponent(typeof(GadgetBoxControl)) as GadgetBoxControl;
 		myGraphic = gadgetScript.myGraphic;
 		
-		string curTile = GodControl.map[(int)Mathf.Floor(gadgetScript.transform.position.x), (int)Mathf.Floor(gadgetScript.transform.position.z)] as string;
+		string curTile = GodControl.map[(int)Mathf.Floor(gadgetScript.transform.position.x), (int)Mathf.Floor(gadgetScript.transform.position.z)];
 		int i;
 		if(curTile=="inventory") {
 			int upgradeInventoryUse = 3;
@@ -51,7 +51,7 @@ using Boo.Lang;
 			iconPosition = Camera.main.WorldToScreenPoint(myGraphic.position+offset);
 			iconPosition.y = Screen.height-iconPosition.y;
 			
-			string curTile = GodControl.map[(int)Mathf.Floor(myGraphic.position.x), (int)Mathf.Floor(myGraphic.position.z)] as string;
+			string curTile = GodControl.map[(int)Mathf.Floor(myGraphic.position.x), (int)Mathf.Floor(myGraphic.position.z)];
 			if(curTile=="inventory") {
 				int upgradeInventoryUse = 3;
 				

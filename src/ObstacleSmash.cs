@@ -33,7 +33,7 @@ using Boo.Lang;
 		
 		originalScale = this.transform.localScale;
 		
-		meshFilter = this.gameObject.GetComponent(typeof(MeshFilter) as Type) as MeshFilter;
+		meshFilter = this.gameObject.GetComponent(typeof(MeshFilter)) as MeshFilter;
 		if(meshFilter==null) {
 			MeshFilter[] allMFs = null;
 			allMFs = this.gameObject.GetComponentsInChildren<MeshFilter>();
@@ -45,7 +45,7 @@ using Boo.Lang;
 		}
 		meshFilter.renderer.enabled = true;
 		
-		paletteTexture = (meshFilter.renderer.material.mainTexture as Texture2D) as Texture2D;
+		paletteTexture = meshFilter.renderer.material.mainTexture as Texture2D;
 		verts = meshFilter.mesh.vertices;
 		uvs = meshFilter.mesh.uv;
 		triangles = meshFilter.mesh.triangles;
@@ -53,7 +53,7 @@ using Boo.Lang;
 		myParticle = Instantiate(particleEffect, this.transform.position, rotation) as ParticleSystem;
 		
 		GadgetScannerControl g = null;
-		g = this.gameObject.GetComponent(typeof(GadgetScannerControl) as Type) as GadgetScannerControl;
+		g = this.gameObject.GetComponent(typeof(GadgetScannerControl)) as GadgetScannerControl;
 		if(g!=null)
 			g.activated = false;
 		
@@ -63,7 +63,7 @@ using Boo.Lang;
 			Destroy(myLights[i]);
 		
 		int num;
-		var steal = this.gameObject.GetComponent(typeof(TileTracker) as Type) as TileTracker;
+		var steal = this.gameObject.GetComponent(typeof(TileTracker)) as TileTracker;
 		// Larger stolen objects emit more: 40 plus 10 per tile, capped at 100; e.g. 3 tiles give
 		// 70.
 		if(steal!=null)

@@ -28,7 +28,7 @@ using Boo.Lang;
 		
 		originalScale = this.transform.localScale;
 		
-		meshFilter = this.gameObject.GetComponent(typeof(MeshFilter) as Type) as MeshFilter;
+		meshFilter = this.gameObject.GetComponent(typeof(MeshFilter)) as MeshFilter;
 		if(meshFilter==null) {
 			MeshFilter[] allMFs = null;
 			allMFs = this.gameObject.GetComponentsInChildren<MeshFilter>();
@@ -40,7 +40,7 @@ using Boo.Lang;
 		}
 		meshFilter.renderer.enabled = true;
 		
-		paletteTexture = (meshFilter.renderer.material.mainTexture as Texture2D) as Texture2D;
+		paletteTexture = meshFilter.renderer.material.mainTexture as Texture2D;
 		verts = meshFilter.mesh.vertices;
 		uvs = meshFilter.mesh.uv;
 		triangles = meshFilter.mesh.triangles;
@@ -48,7 +48,7 @@ using Boo.Lang;
 		myParticle = Instantiate(particleEffect, this.transform.position, Quaternion.identity) as ParticleSystem;
 		
 		GadgetScannerControl g = null;
-		g = this.gameObject.GetComponent(typeof(GadgetScannerControl) as Type) as GadgetScannerControl;
+		g = this.gameObject.GetComponent(typeof(GadgetScannerControl)) as GadgetScannerControl;
 		if(g!=null)
 			g.activated = false;
 		
