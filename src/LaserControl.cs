@@ -485,9 +485,9 @@ public class LaserControl : MonoBehaviour {
                 transform.position = position;
                 // When the rise ends the trap faces away from the hero (Atan2 plus pi, z flipped
                 // to match Unity yaw) and starts with no spin.
-                angle = (Mathf.Atan2((transform.position.z - hero.position.z), (hero.position.x - transform.position.x)) + 3.1415927f);
+                angle = (Mathf.Atan2((transform.position.z - hero.position.z), (hero.position.x - transform.position.x)) + Mathf.PI);
                 angles = transform.eulerAngles;
-                angles.y = ((angle * 180) / 3.1415927f);
+                angles.y = ((angle * 180) / Mathf.PI);
                 transform.eulerAngles = angles;
                 spin = 0;
             }
