@@ -128,29 +128,29 @@ public class LevelControl : MonoBehaviour
 	public virtual void MakeCampaignBuilding()
 	{
 		GodControl.storyLevel = false;
-		float b = default(float);
-		float a = default(float);
-		b = cCampaign.currentDifficulty - 0.15f;
-		a = cCampaign.currentDifficulty + 0.15f;
-		if (b < 0)
+		float startDiff = default(float);
+		float finalDiff = default(float);
+		startDiff = cCampaign.currentDifficulty - 0.15f;
+		finalDiff = cCampaign.currentDifficulty + 0.15f;
+		if (startDiff < 0)
 		{
-			b = 0;
+			startDiff = 0;
 		}
-		if (a > 1)
+		if (finalDiff > 1)
 		{
-			a = 1;
+			finalDiff = 1;
 		}
 		// The side grows by 4 per building, capped at 32, then varies by ±15%. With 0 buildings,
 		// 12 gives 10 to 13.
 		int width = (int)(Mathf.Min(12 + cCampaign.buildingsCompleted * 4, 32) * UnityEngine.Random.Range(0.85f, 1.15f));
 		int height = (int)(Mathf.Min(12 + cCampaign.buildingsCompleted * 4, 32) * UnityEngine.Random.Range(0.85f, 1.15f));
-		int num4 = 2;
+		int floorCount = 2;
 		// Building 6 gets a third floor unless the campaign is infinite.
 		if (cCampaign.buildingsCompleted == 6 && infiniteCampaign == false)
 		{
-			num4 = 3;
+			floorCount = 3;
 		}
-		MakeBuilding(width, height, b, a, num4);
+		MakeBuilding(width, height, startDiff, finalDiff, floorCount);
 	}
 	
 	public static void MakeOperation()
@@ -249,12 +249,12 @@ public class LevelControl : MonoBehaviour
 		GodControl.storyLevel = false;
 		if (gameType != "operation")
 		{
-			float b = default(float);
+			float difficulty = default(float);
 			// Share of the way through the building, from 0 to 1. With one floor this is 0/0,
 			// which gives NaN.
-			float a = cBuilding.currentFloor / (cBuilding.floors - 1f);
-			b = cBuilding.startDifficulty + (cBuilding.finalDifficulty - cBuilding.startDifficulty) * a;
-			MakeLevelDifficulty(cBuilding.levelWidth, cBuilding.levelHeight, b);
+			float floorShare = cBuilding.currentFloor / (cBuilding.floors - 1f);
+			difficulty = cBuilding.startDifficulty + (cBuilding.finalDifficulty - cBuilding.startDifficulty) * floorShare;
+			MakeLevelDifficulty(cBuilding.levelWidth, cBuilding.levelHeight, difficulty);
 		}
 		else
 		{
@@ -276,8 +276,8 @@ public class LevelControl : MonoBehaviour
 		cLevel.difficulty = difficulty;
 		// Maps difficulty 0..1 to 0.1..2.0 enemies per 100 cells, then scales by 0.7. For example,
 		// 20x20 at difficulty 0.5 gives ceil(4 * 1.05) = 5, then ceil(3.5) = 4.
-		float num = difficulty * 1.9f + 0.1f;
-		cLevel.spawnEnemies = (int)Mathf.Ceil((w * h) / 100f * num);
+		float enemyDensity = difficulty * 1.9f + 0.1f;
+		cLevel.spawnEnemies = (int)Mathf.Ceil((w * h) / 100f * enemyDensity);
 		cLevel.spawnEnemies = (int)Mathf.Ceil(cLevel.spawnEnemies * 0.7f);
 		// Walls are the enemy count with a jitter of -1 to 2, clamped at 0.
 		cLevel.numberOfWalls = (int)Mathf.Round(cLevel.spawnEnemies * 1f + UnityEngine.Random.Range(-1, 3));
@@ -287,27 +287,27 @@ public class LevelControl : MonoBehaviour
 		}
 		cLevel.burglaryGoal = Mathf.Lerp(0.6f, 0.8f, difficulty);
 		// Size factor reaches 1 at an area of 1600 cells; a larger area is capped there.
-		float num2 = Mathf.Pow((w * h) / 1600f, 0.75f);
-		if (num2 > 1)
+		float sizeFactor = Mathf.Pow((w * h) / 1600f, 0.75f);
+		if (sizeFactor > 1)
 		{
-			num2 = 1;
+			sizeFactor = 1;
 		}
-		float num3 = Mathf.Lerp(2f, 6f, num2);
+		float maxGadgets = Mathf.Lerp(2f, 6f, sizeFactor);
 		// Until the pick-up tutorial is read, only one gadget may be placed.
 		if (TutorialControl.HasReadTutorial("pick up gadget") == false)
 		{
-			num3 = 1;
+			maxGadgets = 1;
 		}
 		if (gameType != "operation")
 		{
-			cLevel.objectSpawnChance = Mathf.Lerp(0.4f, 0.25f, num2);
+			cLevel.objectSpawnChance = Mathf.Lerp(0.4f, 0.25f, sizeFactor);
 			cLevel.targetGadgets = Mathf.Lerp(1f, 4f, difficulty);
 			// Float Range includes both ends, so this adds -1 to 2; the result is then clamped to
-			// 1..num3.
+			// 1..maxGadgets.
 			cLevel.targetGadgets = cLevel.targetGadgets + UnityEngine.Random.Range(-1f, 2f);
-			if (cLevel.targetGadgets > num3)
+			if (cLevel.targetGadgets > maxGadgets)
 			{
-				cLevel.targetGadgets = num3;
+				cLevel.targetGadgets = maxGadgets;
 			}
 			if (cLevel.targetGadgets < 1)
 			{
