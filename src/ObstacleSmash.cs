@@ -62,19 +62,19 @@ using Boo.Lang;
 		for(i=0; i<myLights.Length; i++)
 			Destroy(myLights[i]);
 		
-		int num;
+		int particleCount;
 		var steal = this.gameObject.GetComponent(typeof(TileTracker)) as TileTracker;
 		// Larger stolen objects emit more: 40 plus 10 per tile, capped at 100; e.g. 3 tiles give
 		// 70.
 		if(steal!=null)
-			num = Mathf.Min(40+steal.tiles.Length*10, 100);
+			particleCount = Mathf.Min(40+steal.tiles.Length*10, 100);
 		else
-			num = UnityEngine.Random.Range(40, 80);
+			particleCount = UnityEngine.Random.Range(40, 80);
 		
 		// Particles are emitted hidden; their colours and positions are set on the next Update
 		// before they are shown.
-		myParticle.Emit(num);
-		particles = new ParticleSystem.Particle[num];
+		myParticle.Emit(particleCount);
+		particles = new ParticleSystem.Particle[particleCount];
 		myParticle.renderer.enabled = false;
 		myParticle.enableEmission = false;
 	}
@@ -91,10 +91,10 @@ using Boo.Lang;
 		spawned++;
 		
 		if(spawned==1) {
-			int num = myParticle.GetParticles(particles);
+			int particleCount = myParticle.GetParticles(particles);
 			Color newColor = new Color();
 			
-			for(i=0; i<num; i++) {
+			for(i=0; i<particleCount; i++) {
 				if(meshFilter!=null) {
 					// Each particle lands on a random triangle at a point made from two successive
 					// lerps, and takes the texture colour at the matching UV, darkened by up to
@@ -118,7 +118,7 @@ using Boo.Lang;
 				particles[i].position = meshFilter.transform.TransformPoint(pointPos);
 			}
 			myParticle.renderer.enabled = true;
-			myParticle.SetParticles(particles, num);
+			myParticle.SetParticles(particles, particleCount);
 		} else if(spawned==2)
 			Destroy(this.gameObject);
 	}

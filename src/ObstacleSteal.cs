@@ -75,10 +75,10 @@ using Boo.Lang;
 		
 		// Particles are repositioned on the second Update, one frame later than in ObstacleSmash.
 		if(spawned==2) {
-			int num = myParticle.GetParticles(particles);
+			int particleCount = myParticle.GetParticles(particles);
 			Color newColor = new Color();
 			
-			for(i=0; i<num; i++) {
+			for(i=0; i<particleCount; i++) {
 				j = (int)Mathf.Floor(Mathf.Pow(UnityEngine.Random.value, 1)*triangles.Length/3);
 				nextTri = new int[] {triangles[j*3], triangles[j*3+1], triangles[j*3+2]};
 				
@@ -97,7 +97,7 @@ using Boo.Lang;
 				particles[i].color = newColor;
 				particles[i].position = meshFilter.transform.TransformPoint(pointPos);
 			}
-			myParticle.SetParticles(particles, num);
+			myParticle.SetParticles(particles, particleCount);
 			myParticle.renderer.enabled = true;
 		}
 		

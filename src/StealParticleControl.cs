@@ -19,16 +19,16 @@ using Boo.Lang;
 	}
 	public void  FixedUpdate (){
 		int i;
-		int num = particleObject.GetParticles(particles);
+		int particleCount = particleObject.GetParticles(particles);
 		attractTimer += Time.deltaTime;
 		Vector3 dir = new Vector3();
-		for(i=0; i<num; i++) {
+		for(i=0; i<particleCount; i++) {
 			particles[i].velocity = particles[i].velocity + UnityEngine.Random.insideUnitSphere*0.2f;
 			if(attractTimer>0.3f) {
 				dir = PlayerControl.headLocation.position - particles[i].position;
 				particles[i].velocity += dir*2.5f*UnityEngine.Random.value + UnityEngine.Random.insideUnitSphere*0.2f;
 			}
-		} if(num>0)
-			particleObject.SetParticles(particles, num);
+		} if(particleCount>0)
+			particleObject.SetParticles(particles, particleCount);
 	}
 }
