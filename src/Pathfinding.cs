@@ -506,7 +506,7 @@ public class Pathfinding : MonoBehaviour {
 		openList_O.Add( new TilePath(startPoint) );
 		int currentSource;
 		int countTemp;
-		int versionE;
+		int openCountBefore;
 		
 		
 		if ( (startPoint-endPoint).magnitude < endRadius ) {
@@ -621,14 +621,14 @@ public class Pathfinding : MonoBehaviour {
 				}
 				// Appends the new children to the open list. The heuristic is set but never used
 				// for ordering, so expansion is first in, first out.
-				versionE = openList_O.Count;
+				openCountBefore = openList_O.Count;
 				for ( a = 0; a < openList.Count; a++ ) {
 					openList_O.Add( openList[a] );
 				}
 				// openList_O shrinks by one each pass, so this trim only removes entries in a
 				// range that is already empty.
-				if ( openList.Count < versionE ) {
-					for ( a = versionE-1; a >= openList.Count; a-- ) {
+				if ( openList.Count < openCountBefore ) {
+					for ( a = openCountBefore-1; a >= openList.Count; a-- ) {
 						openList_O.RemoveAt(a);
 					}
 				}
