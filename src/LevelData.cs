@@ -147,10 +147,10 @@ public class LevelData
 		targetGadgets = 2f;
 		// Roll: below 0.25 gives none, 0.25 to 0.75 gives sequence, and 0.75 or more gives tag.
 		// The campaign overrides this for its first six buildings.
-		float num2 = UnityEngine.Random.value;
-		if (num2 >= 0.25f)
+		float roll = UnityEngine.Random.value;
+		if (roll >= 0.25f)
 		{
-			if (num2 >= 0.75f)
+			if (roll >= 0.75f)
 			{
 				objective = "tag";
 			}
