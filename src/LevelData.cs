@@ -204,72 +204,72 @@ public class LevelData
 			// case, and other characters are skipped.
 			for (i = 0; i < ChallengeControl.selectedOperation.cLevel.itemString.Length; i++)
 			{
-				string text = ChallengeControl.selectedOperation.cLevel.itemString.Substring(i, 1);
-				if (text == "i")
+				string letter = ChallengeControl.selectedOperation.cLevel.itemString.Substring(i, 1);
+				if (letter == "i")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("invisible");
 				}
-				else if (text == "I")
+				else if (letter == "I")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("invisible+");
 				}
-				else if (text == "s")
+				else if (letter == "s")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("sprint");
 				}
-				else if (text == "S")
+				else if (letter == "S")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("sprint+");
 				}
-				else if (text == "b")
+				else if (letter == "b")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("blocks");
 				}
-				else if (text == "B")
+				else if (letter == "B")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("blocks+");
 				}
-				else if (text == "t")
+				else if (letter == "t")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("teleport");
 				}
-				else if (text == "T")
+				else if (letter == "T")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("teleport+");
 				}
-				else if (text == "d")
+				else if (letter == "d")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("dig");
 				}
-				else if (text == "D")
+				else if (letter == "D")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("dig+");
 				}
-				else if (text == "x" || text == "X")
+				else if (letter == "x" || letter == "X")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("stun");
 				}
-				else if (text == "f")
+				else if (letter == "f")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("freebie");
 				}
-				else if (text == "F")
+				else if (letter == "F")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("freebie+");
 				}
-				else if (text == "q")
+				else if (letter == "q")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("quickcharge");
 				}
-				else if (text == "Q")
+				else if (letter == "Q")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("quickcharge+");
 				}
-				else if (text == "a" || text == "A")
+				else if (letter == "a" || letter == "A")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("armor");
 				}
-				else if (text == "r" || text == "R")
+				else if (letter == "r" || letter == "R")
 				{
 					ChallengeControl.selectedOperation.cLevel.items.Add("random");
 				}
@@ -292,38 +292,38 @@ public class LevelData
 				{
 					// Lowercased, so enemy letters ignore case; unknown letters add nothing and do
 					// not count toward spawnEnemies.
-					string text2 = ChallengeControl.selectedChallenge.enemyString.Substring(i, 1).ToLower();
-					if (text2 == "s")
+					string letter = ChallengeControl.selectedChallenge.enemyString.Substring(i, 1).ToLower();
+					if (letter == "s")
 					{
 						ChallengeControl.selectedChallenge.enemies.Add("guard");
 					}
 					else
 					{
-						if (text2 == "l")
+						if (letter == "l")
 						{
 							ChallengeControl.selectedChallenge.enemies.Add("easy laser");
 						}
 						else
 						{
-							if (text2 == "f")
+							if (letter == "f")
 							{
 								ChallengeControl.selectedChallenge.enemies.Add("easy floor");
 							}
 							else
 							{
-								if (text2 == "w")
+								if (letter == "w")
 								{
 									ChallengeControl.selectedChallenge.enemies.Add("easy wall");
 								}
 								else
 								{
-									if (text2 == "o")
+									if (letter == "o")
 									{
 										ChallengeControl.selectedChallenge.enemies.Add("spotlight");
 									}
 									else
 									{
-										if (text2 == "b")
+										if (letter == "b")
 										{
 											ChallengeControl.selectedChallenge.enemies.Add("thief");
 										}
@@ -336,72 +336,72 @@ public class LevelData
 				ChallengeControl.selectedChallenge.items = new List<string>();
 				for (i = 0; i < ChallengeControl.selectedChallenge.itemString.Length; i++)
 				{
-					string text3 = ChallengeControl.selectedChallenge.itemString.Substring(i, 1);
-					if (text3 == "i")
+					string letter = ChallengeControl.selectedChallenge.itemString.Substring(i, 1);
+					if (letter == "i")
 					{
 						ChallengeControl.selectedChallenge.items.Add("invisible");
 					}
-					else if (text3 == "I")
+					else if (letter == "I")
 					{
 						ChallengeControl.selectedChallenge.items.Add("invisible+");
 					}
-					else if (text3 == "s")
+					else if (letter == "s")
 					{
 						ChallengeControl.selectedChallenge.items.Add("sprint");
 					}
-					else if (text3 == "S")
+					else if (letter == "S")
 					{
 						ChallengeControl.selectedChallenge.items.Add("sprint+");
 					}
-					else if (text3 == "b")
+					else if (letter == "b")
 					{
 						ChallengeControl.selectedChallenge.items.Add("blocks");
 					}
-					else if (text3 == "B")
+					else if (letter == "B")
 					{
 						ChallengeControl.selectedChallenge.items.Add("blocks+");
 					}
-					else if (text3 == "t")
+					else if (letter == "t")
 					{
 						ChallengeControl.selectedChallenge.items.Add("teleport");
 					}
-					else if (text3 == "T")
+					else if (letter == "T")
 					{
 						ChallengeControl.selectedChallenge.items.Add("teleport+");
 					}
-					else if (text3 == "d")
+					else if (letter == "d")
 					{
 						ChallengeControl.selectedChallenge.items.Add("dig");
 					}
-					else if (text3 == "D")
+					else if (letter == "D")
 					{
 						ChallengeControl.selectedChallenge.items.Add("dig+");
 					}
-					else if (text3 == "x" || text3 == "X")
+					else if (letter == "x" || letter == "X")
 					{
 						ChallengeControl.selectedChallenge.items.Add("stun");
 					}
-					else if (text3 == "f")
+					else if (letter == "f")
 					{
 						ChallengeControl.selectedChallenge.items.Add("freebie");
 					}
-					else if (text3 == "F")
+					else if (letter == "F")
 					{
 						ChallengeControl.selectedChallenge.items.Add("freebie+");
 					}
-					else if (text3 == "q")
+					else if (letter == "q")
 					{
 						ChallengeControl.selectedChallenge.items.Add("quickcharge");
 					}
-					else if (text3 == "Q")
+					else if (letter == "Q")
 					{
 						ChallengeControl.selectedChallenge.items.Add("quickcharge+");
 					}
-					else if (text3 == "a" || text3 == "A")
+					else if (letter == "a" || letter == "A")
 					{
 						ChallengeControl.selectedChallenge.items.Add("armor");
 					}
-					else if (text3 == "r" || text3 == "R")
+					else if (letter == "r" || letter == "R")
 					{
 						ChallengeControl.selectedChallenge.items.Add("random");
 					}
