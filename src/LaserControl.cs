@@ -203,7 +203,6 @@ public class LaserControl : MonoBehaviour {
         bool spawnedDamageEffect = false;
         bool reportedIntensity = false;
         Vector3 headPoint = default(Vector3);
-        RaycastHit emptyHit = default(RaycastHit);
         Vector3 hitOffset = default(Vector3);
         float textureScaleX = 0;
         float textureOffsetX = 0;
@@ -308,8 +307,7 @@ public class LaserControl : MonoBehaviour {
                                     }
                                 }
                             }
-                            emptyHit = default(RaycastHit);
-                            hit = emptyHit;
+                            hit = default(RaycastHit);
                             Physics.Raycast(beams[i].position, beams[i].right, out hit, maxDist);
                             // A zero distance means the ray hit nothing, so it goes to the
                             // full-length branch along with hits at maxDist.
