@@ -43,12 +43,11 @@ public class JSONPlayerPrefs : MonoBehaviour
 		string path = Application.dataPath + "/save data.txt";
 		// OpenOrCreate makes an empty save file on the first run.
 		fileStream = File.Open(path, FileMode.OpenOrCreate);
-		byte[] array = new byte[(int)fileStream.Length];
-		int num = fileStream.Read(array, 0, (int)fileStream.Length);
-		if (num > 0)
+		byte[] bytes = new byte[(int)fileStream.Length];
+		int bytesRead = fileStream.Read(bytes, 0, (int)fileStream.Length);
+		if (bytesRead > 0)
 		{
-			string @string = Encoding.UTF8.GetString(array);
-			saveData = JSONObject.Parse(@string);
+			saveData = JSONObject.Parse(Encoding.UTF8.GetString(bytes));
 		}
 		else
 		{
@@ -64,20 +63,19 @@ public class JSONPlayerPrefs : MonoBehaviour
 	/// </summary>
 	public static void Save()
 	{
-		string path = Application.dataPath + "/save data_new.txt";
-		string path2 = Application.dataPath + "/save data.txt";
-		string s = saveData.ToString();
-		byte[] bytes = Encoding.UTF8.GetBytes(s);
-		fileStream = File.Open(path, FileMode.Create);
+		string newPath = Application.dataPath + "/save data_new.txt";
+		string savePath = Application.dataPath + "/save data.txt";
+		byte[] bytes = Encoding.UTF8.GetBytes(saveData.ToString());
+		fileStream = File.Open(newPath, FileMode.Create);
 		fileStream.Write(bytes, 0, bytes.Length);
 		fileStream.Flush();
 		fileStream.Dispose();
 		// File.Move throws if the target exists, so the old file must be deleted first.
-		if (File.Exists(path2))
+		if (File.Exists(savePath))
 		{
-			File.Delete(path2);
+			File.Delete(savePath);
 		}
-		File.Move(path, path2);
+		File.Move(newPath, savePath);
 	}
 
 	public static bool HasKey(string key)
