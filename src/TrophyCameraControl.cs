@@ -8,12 +8,12 @@ public class TrophyCameraControl : MonoBehaviour
     /// The four arrays are parallel, one entry per shot. Each must be at least as long as
     /// startPositions, because they are indexed by the same cAnimation.
     /// </summary>
-    public Vector3[] startPositions = default(Vector3[]);
-    public Vector3[] startRotations = default(Vector3[]);
-    public Vector3[] endPositions = default(Vector3[]);
-    public Vector3[] endRotations = default(Vector3[]);
-    public GUIStyle transitionStyle = default(GUIStyle);
-    public TrophyControl trophyScript = default(TrophyControl);
+    public Vector3[] startPositions;
+    public Vector3[] startRotations;
+    public Vector3[] endPositions;
+    public Vector3[] endRotations;
+    public GUIStyle transitionStyle;
+    public TrophyControl trophyScript;
     private int cAnimation;
     private float animTime;
     private float animTimer;
@@ -31,7 +31,6 @@ public class TrophyCameraControl : MonoBehaviour
 
     public virtual void Update()
     {
-        float a = default(float);
         // The timer gains one unit every animTime seconds, so an 8-second shot pans from 0 to 1 in
         // 8 seconds.
         this.animTimer += Time.deltaTime / this.animTime;
@@ -49,7 +48,7 @@ public class TrophyCameraControl : MonoBehaviour
         }
         else
         {
-            a = this.animTimer;
+            float a = this.animTimer;
             if (!(a <= 1f)) a = 1f;
             if (!(a >= 0)) a = 0;
             // Smoothstep easing turns 0.25 into 0.156 and 0.5 into 0.5.

@@ -4,7 +4,7 @@ using UnityEngine;
 [Serializable]
 public class TrophyControl : MonoBehaviour
 {
-    public Renderer[] plaques = default(Renderer[]);
+    public Renderer[] plaques;
     private int selectedPlaque;
 
     public virtual void Start()
