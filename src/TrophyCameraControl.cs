@@ -70,16 +70,14 @@ public class TrophyCameraControl : MonoBehaviour
         if (!(this.transitionAlpha <= 0))
         {
             if (!(this.transitionAlpha <= 1f)) this.transitionAlpha = 1f;
-            float a = this.transitionAlpha;
-            Color b = GUI.color;
-            float g; Color h; float i; b.a = i = a;
-            Color k; GUI.color = k = b;
-            GUI.Box(new Rect(0, 0, (float)Screen.width, (float)Screen.height), string.Empty, this.transitionStyle);
+            Color color = GUI.color;
+            color.a = this.transitionAlpha;
+            GUI.color = color;
+            GUI.Box(new Rect(0, 0, Screen.width, Screen.height), string.Empty, this.transitionStyle);
             // Restores full opacity so later GUI drawing is not faded.
-            g = 1f;
-            h = GUI.color;
-            float r; Color s; h.a = r = g;
-            GUI.color = s = h;
+            color = GUI.color;
+            color.a = 1f;
+            GUI.color = color;
         }
     }
 }
