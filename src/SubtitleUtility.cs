@@ -19,10 +19,9 @@ public class TrackMark
 
 	public virtual void ApplyPosition()
 	{
-		float percent = default(float);
 		// Position is a sample index; the fraction of clip length maps onto x from -10 to 10.
 		// Example: sample 250,000 of 1,000,000 gives x = -5.
-		percent = subtitle.position * 1f / SubtitleUtility.myScript.audioSource.clip.samples;
+		float percent = subtitle.position * 1f / SubtitleUtility.myScript.audioSource.clip.samples;
 		float newX = Mathf.Lerp(-10f, 10f, percent);
 		Vector3 v3 = transform.position;
 		v3.x = newX;
@@ -67,9 +66,8 @@ public class SubtitleUtility : MonoBehaviour
 
 	public virtual void Export()
 	{
-		int index = default(int);
 		string str = string.Empty;
-		index = 0;
+		int index = 0;
 		while (index < subtitles.Count)
 		{
 			// Output format is "position,text" entries joined by "|"; text containing those
@@ -86,13 +84,12 @@ public class SubtitleUtility : MonoBehaviour
 
 	public virtual void Start()
 	{
-		int index = default(int);
 		TrackMark trackMark = null;
 		// TrackMark.ApplyPosition reads the clip through this static, so it must be set before
 		// marks are placed.
 		myScript = this;
 		trackMarks = new List<TrackMark>();
-		index = 0;
+		int index = 0;
 		while (index < subtitles.Count)
 		{
 			trackMark = new TrackMark();
@@ -106,8 +103,7 @@ public class SubtitleUtility : MonoBehaviour
 
 	public virtual void Update()
 	{
-		int i = default(int);
-		float percent = default(float);
+		int i;
 		Subtitle subtitle = null;
 		TrackMark newTrackMark = null;
 		if (Input.GetKeyDown(KeyCode.Space))
@@ -121,13 +117,12 @@ public class SubtitleUtility : MonoBehaviour
 				audioSource.Pause();
 			}
 		}
-		Ray ray = default(Ray);
-		RaycastHit hit = default(RaycastHit);
+		Ray ray;
+		RaycastHit hit;
 		Vector3 trackPosition;
 		if (Input.GetKeyDown(KeyCode.Mouse0))
 		{
 			ray = global::UnityEngine.Camera.main.ScreenPointToRay(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0f));
-			hit = default(RaycastHit);
 			// Layer mask 256 limits hits to layer 8, where the track marks are expected.
 			if (Physics.Raycast(ray, out hit, 50f, 256))
 			{
@@ -253,7 +248,7 @@ public class SubtitleUtility : MonoBehaviour
 		{
 			Export();
 		}
-		percent = audioSource.timeSamples * 1f / audioSource.clip.samples;
+		float percent = audioSource.timeSamples * 1f / audioSource.clip.samples;
 		float newX = Mathf.Lerp(-10f, 10f, percent);
 		Vector3 v3 = scrubber.position;
 		v3.x = newX;
@@ -262,7 +257,7 @@ public class SubtitleUtility : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		bool found = default(bool);
+		bool found;
 		// Clamp after deletions so the walk starts inside the list.
 		if (subIndex >= subtitles.Count)
 		{
