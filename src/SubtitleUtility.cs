@@ -217,7 +217,7 @@ public class SubtitleUtility : MonoBehaviour
 				selectedTrack.ApplyPosition();
 			}
 			// A moved mark may pass another: the list is kept in order for OnGUI and Export.
-			if (Input.GetKey(KeyCode.LeftArrow) || Input.GetKey(KeyCode.RightArrow)) subtitles.Sort(new Comparison<Subtitle>(this.SortSubtitles));
+			if (Input.GetKey(KeyCode.LeftArrow) || Input.GetKey(KeyCode.RightArrow)) subtitles.Sort(this.SortSubtitles);
 			if (Input.GetKeyDown(KeyCode.Delete))
 			{
 				// The mark is removed from both lists before its object is destroyed so OnGUI
@@ -242,7 +242,7 @@ public class SubtitleUtility : MonoBehaviour
 			subtitles.Add(subtitle);
 			trackMarks.Add(newTrackMark);
 			// Sorting by position keeps the list ordered for the index walk in OnGUI.
-			subtitles.Sort(new Comparison<Subtitle>(this.SortSubtitles));
+			subtitles.Sort(this.SortSubtitles);
 		}
 		if (Input.GetKeyDown(KeyCode.E))
 		{
