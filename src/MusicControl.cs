@@ -56,9 +56,9 @@ public class MusicLayer
 	{
 		myStems = new List<MusicStem>();
 		myStemInfo = new List<StemInfo>();
-		int index = default(int);
-		int index2 = default(int);
-		bool pass = default(bool);
+		int index;
+		int index2;
+		bool pass;
 		StemInfo stemInfo = null;
 		MusicStem musicStem = null;
 		List<MusicStem> validStems = new List<MusicStem>();
@@ -213,8 +213,8 @@ public class MusicControl : MonoBehaviour
 	public virtual void PickLayers()
 	{
 		MusicLayer musicLayer = null;
-		int index = default(int);
-		int index2 = default(int);
+		int index;
+		int index2;
 		List<string> tags = null;
 		// The playing stems of the old layers are flagged as replaced before the layers are
 		// discarded so Update frees their audio rather than leaving it to a delayed destroy.
@@ -285,7 +285,7 @@ public class MusicControl : MonoBehaviour
 
 	public virtual void SetActiveLayer()
 	{
-		int index = default(int);
+		int index;
 		StemInfo stemInfo = null;
 		// Intensity 0..1 scaled by 1.99 keeps the lower index at 0 or 1, so the upper layer never
 		// exceeds index 2. Example: intensity 0.75 gives 1.4925, layers 1 and 2 with fraction
@@ -490,7 +490,7 @@ public class MusicControl : MonoBehaviour
 		// follows it.
 		extraIntensity -= Time.deltaTime / 5f;
 		SetActiveLayer();
-		int index = default(int);
+		int index;
 		StemInfo newStemInfo = null;
 		if (activeStems.Count > 0)
 		{
@@ -510,7 +510,7 @@ public class MusicControl : MonoBehaviour
 			currentMeasure = -1;
 		}
 		index = 0;
-		float activeAllowed = default(float);
+		float activeAllowed;
 		// The loop bound is at least hardMaximumStems, but only indexes below the active count do
 		// work.
 		while (index < Mathf.Max(activeStems.Count, hardMaximumStems))
