@@ -214,7 +214,7 @@ public class MusicControl : MonoBehaviour
 	{
 		MusicLayer musicLayer = null;
 		int index;
-		int index2;
+		int stemIndex;
 		List<string> tags = null;
 		// The playing stems of the old layers are flagged as replaced before the layers are
 		// discarded so Update frees their audio rather than leaving it to a delayed destroy.
@@ -223,14 +223,14 @@ public class MusicControl : MonoBehaviour
 			index = 0;
 			while (index < musicLayers.Count)
 			{
-				index2 = 0;
-				while (index2 < musicLayers[index].myStemInfo.Count)
+				stemIndex = 0;
+				while (stemIndex < musicLayers[index].myStemInfo.Count)
 				{
-					if (activeStems.IndexOf(musicLayers[index].myStems[index2]) != -1)
+					if (activeStems.IndexOf(musicLayers[index].myStems[stemIndex]) != -1)
 					{
-						activeStemInfo[activeStems.IndexOf(musicLayers[index].myStems[index2])].replaced = true;
+						activeStemInfo[activeStems.IndexOf(musicLayers[index].myStems[stemIndex])].replaced = true;
 					}
-					index2++;
+					stemIndex++;
 				}
 				index++;
 			}
@@ -265,19 +265,19 @@ public class MusicControl : MonoBehaviour
 		index = 0;
 		while (index < musicLayers.Count)
 		{
-			index2 = 0;
-			while (index2 < musicLayers[index].myStems.Count)
+			stemIndex = 0;
+			while (stemIndex < musicLayers[index].myStems.Count)
 			{
 				// Each clip is briefly played, stopped and destroyed, loading its audio data ahead
 				// of the real playback in Update.
 				layerSource = (AudioSource)((GameObject)UnityEngine.Object.Instantiate(trackPrefab, Vector3.zero, Quaternion.identity)).GetComponent(typeof(AudioSource));
-				layerSource.clip = musicLayers[index].myStems[index2].audioClip;
+				layerSource.clip = musicLayers[index].myStems[stemIndex].audioClip;
 				layerSource.ignoreListenerVolume = true;
 				layerSource.ignoreListenerPause = true;
 				layerSource.Play();
 				layerSource.Stop();
 				UnityEngine.Object.Destroy(layerSource.gameObject);
-				index2++;
+				stemIndex++;
 			}
 			index++;
 		}
