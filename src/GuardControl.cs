@@ -239,7 +239,7 @@ public class GuardControl : MonoBehaviour
 							// Heading uses (y, -x) order to match the model's rotation convention.
 							// The heading is not updated while in overdrive, because the chase
 							// code aims the guard then.
-							if(cPath.Count > 0 && overdriveTimer == 0) goalRot = Mathf.Atan2(cPath[0].y - cTile.y, cTile.x - cPath[0].x) * 180 / 3.1415927f;
+							if(cPath.Count > 0 && overdriveTimer == 0) goalRot = Mathf.Atan2(cPath[0].y - cTile.y, cTile.x - cPath[0].x) * 180 / Mathf.PI;
 
 						} // end if
 						else
@@ -275,7 +275,7 @@ public class GuardControl : MonoBehaviour
 				{
 					// In overdrive the guard turns toward a visible player. Otherwise it keeps
 					// turning 20 degrees past its current yaw, which sweeps the area.
-					if(this.CheckLineOfSight(hero) && PlayerControl.invisibility == 0)goalRot = Mathf.Atan2(hero.position.z - transform.position.z, transform.position.x - hero.position.x) * 180 / 3.1415927f;
+					if(this.CheckLineOfSight(hero) && PlayerControl.invisibility == 0)goalRot = Mathf.Atan2(hero.position.z - transform.position.z, transform.position.x - hero.position.x) * 180 / Mathf.PI;
 					else goalRot = this.transform.localEulerAngles.y + 20;
 				} // end if
 				bool teleportFestivalGo = false;
@@ -363,10 +363,10 @@ public class GuardControl : MonoBehaviour
 					{
 						// Hologram bearing relative to the guard's facing, wrapped into ±π, as in
 						// the player check.
-						goalLook = Mathf.Atan2(goalY, goalX) - 3.1415927f / 2 + transform.localEulerAngles.y * 3.1415927f / 180f;
-						if(goalLook > 3.1415927) goalLook -= 3.1415927f * 2f;
-						if(goalLook < -3.1415927f) goalLook += 3.1415927f * 2f;
-						if((goalLook > -this.lineOfSightAngle * 3.1415927f / 180) && (goalLook < this.lineOfSightAngle * 3.1415927f / 180) && this.CheckLineOfSight(hologram))
+						goalLook = Mathf.Atan2(goalY, goalX) - Mathf.PI / 2 + transform.localEulerAngles.y * Mathf.PI / 180f;
+						if(goalLook > 3.1415927) goalLook -= Mathf.PI * 2f;
+						if(goalLook < -Mathf.PI) goalLook += Mathf.PI * 2f;
+						if((goalLook > -this.lineOfSightAngle * Mathf.PI / 180) && (goalLook < this.lineOfSightAngle * Mathf.PI / 180) && this.CheckLineOfSight(hologram))
 						{
 							closestHologram = hologram;
 							this.turretTarget = new Vector2(this.lastSightPoint.x, this.lastSightPoint.z);
@@ -378,11 +378,11 @@ public class GuardControl : MonoBehaviour
 							{
 								if(this.lastSightPoint.y > 1) gun = new Vector3(this.upperTurret.position.x, this.upperTurret.position.y, this.upperTurret.position.z);
 								else gun = new Vector3(this.lowerTurret.position.x, this.lowerTurret.position.y, this.lowerTurret.position.z);
-								goalLook = Mathf.Atan2(this.lastSightPoint.z - gun.z, gun.x - this.lastSightPoint.x) * 180 / 3.1415927f + 180;
+								goalLook = Mathf.Atan2(this.lastSightPoint.z - gun.z, gun.x - this.lastSightPoint.x) * 180 / Mathf.PI + 180;
 								goalLook += Random.Range(-4f, 4f);
 								myTracer = ((GameObject)(Object.Instantiate(GuardControl.losIndicatorPrivate, gun, Quaternion.Euler(0, goalLook, 0))));
 								myMuzzleFlash = (GameObject)Object.Instantiate(GuardControl.muzzleFlashPrivate, gun, Quaternion.Euler(0, goalLook + 90, 0));
-								if(Physics.Raycast(gun, new Vector3(Mathf.Cos(goalLook * 3.1415927f / 180), 0, -Mathf.Sin(goalLook * 3.1415927f / 180)), out hit))
+								if(Physics.Raycast(gun, new Vector3(Mathf.Cos(goalLook * Mathf.PI / 180), 0, -Mathf.Sin(goalLook * Mathf.PI / 180)), out hit))
 								{
 									if(hit.transform.tag == "Hologram")
 									{
@@ -443,10 +443,10 @@ public class GuardControl : MonoBehaviour
 						// Touching range adds 2 on every step, whether or not the guard can see
 						// the player.
 						if (distSqrd < touchDist * touchDist) spottedCounter += 2;
-						goalLook = Mathf.Atan2(goalY, goalX) - 3.1415927f / 2 + transform.localEulerAngles.y * 3.1415927f / 180f;
-						if(goalLook > 3.1415927) goalLook -= 3.1415927f * 2f;
-						if(goalLook < -3.1415927f) goalLook += 3.1415927f * 2f;
-						if((goalLook > -this.lineOfSightAngle * 3.1415927f / 180) && (goalLook < this.lineOfSightAngle * 3.1415927f / 180) && this.CheckLineOfSight(hero))
+						goalLook = Mathf.Atan2(goalY, goalX) - Mathf.PI / 2 + transform.localEulerAngles.y * Mathf.PI / 180f;
+						if(goalLook > 3.1415927) goalLook -= Mathf.PI * 2f;
+						if(goalLook < -Mathf.PI) goalLook += Mathf.PI * 2f;
+						if((goalLook > -this.lineOfSightAngle * Mathf.PI / 180) && (goalLook < this.lineOfSightAngle * Mathf.PI / 180) && this.CheckLineOfSight(hero))
 						{
 							// Sight gain falls off with distance over 20 units. For example, at 10
 							// units the gain is lerp(2, 0.5, 0.5) = 1.25 per step. Lerp clamps, so
@@ -529,9 +529,9 @@ public class GuardControl : MonoBehaviour
 									this.shootTimer -= this.gunFireRate;	
 									if(this.lastSightPoint.y > 1) gun = new Vector3(this.upperTurret.position.x, this.upperTurret.position.y, this.upperTurret.position.z);
 									else gun = new Vector3(this.lowerTurret.position.x, this.lowerTurret.position.y, this.lowerTurret.position.z);
-									goalLook = Mathf.Atan2(this.lastSightPoint.z - gun.z, gun.x - this.lastSightPoint.x) * 180 / 3.1415927f + 180;
+									goalLook = Mathf.Atan2(this.lastSightPoint.z - gun.z, gun.x - this.lastSightPoint.x) * 180 / Mathf.PI + 180;
 									goalLook += Random.Range(-4f, 4f);
-									if(Physics.Raycast(gun, new Vector3(Mathf.Cos(goalLook * 3.1415927f / 180), 0, -Mathf.Sin(goalLook * 3.1415927f / 180)), out hit))
+									if(Physics.Raycast(gun, new Vector3(Mathf.Cos(goalLook * Mathf.PI / 180), 0, -Mathf.Sin(goalLook * Mathf.PI / 180)), out hit))
 									{
 										if(losIndicatorPrivate != null) myTracer = ((GameObject)(Object.Instantiate(GuardControl.losIndicatorPrivate, gun, Quaternion.Euler(0, goalLook, 0))));
 										if(muzzleFlashPrivate != null) Object.Instantiate(GuardControl.muzzleFlashPrivate, gun, Quaternion.Euler(0, goalLook + 90, 0));
@@ -723,7 +723,7 @@ public class GuardControl : MonoBehaviour
 						if (this.cPath.Count < target && this.cPath.Count < 6) this.confined = true;
 						if (this.cPath.Count > 0)
 						{
-							if (this.overdriveTimer == 0) this.goalRot = Mathf.Atan2(this.cPath[0].y - this.cTile.y, this.cTile.x - this.cPath[0].x) * 180 / 3.1415927f;
+							if (this.overdriveTimer == 0) this.goalRot = Mathf.Atan2(this.cPath[0].y - this.cTile.y, this.cTile.x - this.cPath[0].x) * 180 / Mathf.PI;
 						}
 						else this.goalRot = Random.Range(0, 4) * 90;
 					}
