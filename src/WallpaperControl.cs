@@ -50,7 +50,7 @@ public class WallpaperControl : MonoBehaviour {
 	
 	public virtual void SaveImage( Texture2D texture,   string filename ) {
 		var bytes = texture.EncodeToPNG();
-		var stream = File.Open((((((Application.dataPath + "/") + filename) + ".png")) as string), FileMode.Create);
+		var stream = File.Open(Application.dataPath + "/" + filename + ".png", FileMode.Create);
 		var binary = new BinaryWriter(stream);
 		binary.Write(bytes);
 		stream.Close();
@@ -156,7 +156,7 @@ public class WallpaperControl : MonoBehaviour {
 		// Two independent patterns are chosen: the first fills the bottom rows, the second is
 		// written flipped from the top.
 		for(var globalPrepIterator = 0; globalPrepIterator < 2; globalPrepIterator++){
-			var bestWall = (Wallpaper)null;
+			Wallpaper bestWall = null;
 			// Up to 12 random Julia windows are tried, keeping the one whose noisy fraction is
 			// closest to 30 percent.
 			for (var prepIterator = 0; prepIterator < 12; prepIterator++) {
