@@ -13,7 +13,7 @@ public class AudioListenerControl : MonoBehaviour
 	public virtual void Update()
 	{
 		// The listener copies the camera rotation so stereo panning follows the view.
-		transform.rotation = global::UnityEngine.Camera.main.transform.rotation;
+		transform.rotation = Camera.main.transform.rotation;
 		if (GodControl.paused)
 		{
 			AudioListener.volume = 0f;

@@ -21,14 +21,14 @@ public class KongAPIControl : MonoBehaviour
 		// The info string is expected as "id|name|token"; fewer than three fields throws on the
 		// missing index.
 		string[] kongArray = userInfoString.Split("|"[0]);
-		userId = global::UnityScript.Lang.UnityBuiltins.parseInt(kongArray[0]);
+		userId = UnityScript.Lang.UnityBuiltins.parseInt(kongArray[0]);
 		username = kongArray[1];
 		gameAuthToken = kongArray[2];
 	}
 
 	public virtual void Awake()
 	{
-		global::UnityEngine.Object.DontDestroyOnLoad(this);
+		UnityEngine.Object.DontDestroyOnLoad(this);
 		Debug.Log("Trying to connect to Kongregate API");
 		// The callback name must match the method above, since the page calls back into this
 		// object by that name.

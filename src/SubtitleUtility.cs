@@ -122,7 +122,7 @@ public class SubtitleUtility : MonoBehaviour
 		Vector3 trackPosition;
 		if (Input.GetKeyDown(KeyCode.Mouse0))
 		{
-			ray = global::UnityEngine.Camera.main.ScreenPointToRay(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0f));
+			ray = Camera.main.ScreenPointToRay(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0f));
 			// Layer mask 256 limits hits to layer 8, where the track marks are expected.
 			if (Physics.Raycast(ray, out hit, 50f, 256))
 			{
