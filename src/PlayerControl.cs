@@ -527,7 +527,7 @@ public class PlayerControl : MonoBehaviour
             Vector2 dir = new Vector2();
             RaycastHit[] hits = null;
             int digs = 0;
-            bool ok = default(bool);
+            bool ok = false;
             // Digging waits two physics steps so that OnCollisionStay can first dig permawalls it
             // is touching. The sphere casts below only run when that found none.
             if (digging > 0)
