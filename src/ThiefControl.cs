@@ -331,7 +331,7 @@ public class ThiefControl : MonoBehaviour
 		// Visuals and movement freeze while the player teleports, while crushed, or while time is
 		// stopped.
 		if (!PlayerControl.teleporting && crushed == 0 && Time.timeScale > 0) {
-			int localindex;
+			int wanderLength;
 			//skin
 			brownianOffset += brownianVelocity * Time.deltaTime;
 			bodyGraphic.localPosition = brownianOffset;
@@ -362,8 +362,8 @@ public class ThiefControl : MonoBehaviour
 			{
 				// An idle thief wanders: it asks for a path of 4 to 7 steps (Random.Range excludes
 				// 8) toward (-10,-10).
-				localindex = Random.Range(4,8);
-				cPath = Pathfinding.FindPath(cTile, new Vector2(-10,-10), localindex);
+				wanderLength = Random.Range(4,8);
+				cPath = Pathfinding.FindPath(cTile, new Vector2(-10,-10), wanderLength);
 			}
 			// As above, this comparison is always true, so the thief moves every frame.
 			if (goalTile != null) {
