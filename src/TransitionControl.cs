@@ -144,15 +144,13 @@ public class TransitionControl : MonoBehaviour {
 		int variant;
 		string s;
 		if (konamiAlpha > 0) {
-			float csa = konamiAlpha;
-			Color c5a = GUI.color;
-			c5a.a = csa;
-			GUI.color = c5a;
+			Color color = GUI.color;
+			color.a = konamiAlpha;
+			GUI.color = color;
 			GUI.Box(new Rect(0, 0, Screen.width, Screen.height), string.Empty, konamiStyle);
-			csa = 1;
-			Color c5 = GUI.color;
-			c5.a = csa;
-			GUI.color = c5;
+			color = GUI.color;
+			color.a = 1;
+			GUI.color = color;
 		}
 		if (transitionAlpha > 0) {
 			// Tokens such as "loading" are replaced the first time they are drawn. After that the
@@ -179,10 +177,10 @@ public class TransitionControl : MonoBehaviour {
 			float trueAlpha = transitionAlpha;
 			// Smoothstep, 3a² − 2a³, eases both ends of the fade. Example: a = 0.5 gives 0.5, and
 			// a = 0.25 gives about 0.16.
-			float c1 = 3 * trueAlpha * trueAlpha - 2 * trueAlpha * trueAlpha * trueAlpha;
-			Color c1a = GUI.color;
-			c1a.a = c1;
-			GUI.color = c1a;
+			float easedAlpha = 3 * trueAlpha * trueAlpha - 2 * trueAlpha * trueAlpha * trueAlpha;
+			Color color = GUI.color;
+			color.a = easedAlpha;
+			GUI.color = color;
 			GUI.Box(new Rect(0, 0, Screen.width, Screen.height), loadingText, transitionStyle);
 			string[] introWords = null;
 			introIndex = 0;
@@ -387,10 +385,9 @@ public class TransitionControl : MonoBehaviour {
 				}
 				GUI.Box(new Rect( Screen.width/4f, 0, Screen.width/2f, Screen.height ), cIntro, introStyle);
 			}
-			float c2 = 1;
-			Color c2a = GUI.color;
-			c2a.a = c2;
-			GUI.color = c2a;
+			color = GUI.color;
+			color.a = 1;
+			GUI.color = color;
 		}
 	}
 }
