@@ -170,9 +170,9 @@ public class TransitionControl : MonoBehaviour {
 			}
 			// Sizes are written for a 1080-pixel-high screen and scaled to the current height, so
 			// 720p gives a 46 px font.
-			transitionStyle.fontSize = (int) (70 * Screen.height / 1080);
-			transitionStyle.padding.left = (int)(35 * Screen.height / 1080);
-			transitionStyle.padding.bottom = (int)(25 * Screen.height / 1080);
+			transitionStyle.fontSize = 70 * Screen.height / 1080;
+			transitionStyle.padding.left = 35 * Screen.height / 1080;
+			transitionStyle.padding.bottom = 25 * Screen.height / 1080;
 			GUI.depth = -2;
 			float trueAlpha = transitionAlpha;
 			// Smoothstep, 3a² − 2a³, eases both ends of the fade. Example: a = 0.5 gives 0.5, and
@@ -187,7 +187,7 @@ public class TransitionControl : MonoBehaviour {
 			float thisChance;
 			string introString = null;
 			if (showIntro == true) {
-				introStyle.fontSize = (int) (80 * Screen.height / 1080);
+				introStyle.fontSize = 80 * Screen.height / 1080;
 				// The intro is built only once and kept in cIntro until the fade-in clears it.
 				if (cIntro == string.Empty) {
 					introIndex = 1;
@@ -278,7 +278,7 @@ public class TransitionControl : MonoBehaviour {
 			string building = null;
 			variant = 0;
 			if (buildingCaption != -1) {
-				introStyle.fontSize = (int) (80 * Screen.height / 1080);
+				introStyle.fontSize = 80 * Screen.height / 1080;
 				if (cIntro == string.Empty) {
 					if (buildingCaption == 5) {
 						introWords = new string[] {"Something is different","This place is special","You can sense something","This building doesn't feel normal","Something new"};
