@@ -123,10 +123,9 @@ public class UnlockControl
 	public static List<string> GetUnlockedTraps()
 	{
 		List<string> traps = new List<string>();
-		int level = currentLevel;
 		for (int i = 0; i < trapNames.Length; i++)
 		{
-			if (level >= trapLevels[i])
+			if (currentLevel >= trapLevels[i])
 			{
 				traps.Add(trapNames[i]);
 			}
