@@ -599,7 +599,7 @@ public class blindMenuControl : MonoBehaviour
                     ChallengeControl.selectedChallenge.wallMultiplier = wallsValue;
                     // The slider runs 0..200 percent, so the stored health factor is 0..2.0. For
                     // example, 150 becomes 1.5.
-                    ChallengeControl.selectedChallenge.startingHealth = (float)healthValue/100f;
+                    ChallengeControl.selectedChallenge.startingHealth = healthValue/100f;
                     ChallengeControl.selectedChallenge.inventorySlots = inventoryValue;
                     ChallengeControl.selectedChallenge.burglaryGoal = burglaryValue;
                     ChallengeControl.selectedChallenge.infiniteCharge = infiniteChargeBox.m_pushed;
