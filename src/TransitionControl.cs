@@ -174,10 +174,9 @@ public class TransitionControl : MonoBehaviour {
 			transitionStyle.padding.left = 35 * Screen.height / 1080;
 			transitionStyle.padding.bottom = 25 * Screen.height / 1080;
 			GUI.depth = -2;
-			float trueAlpha = transitionAlpha;
 			// Smoothstep, 3a² − 2a³, eases both ends of the fade. Example: a = 0.5 gives 0.5, and
 			// a = 0.25 gives about 0.16.
-			float easedAlpha = 3 * trueAlpha * trueAlpha - 2 * trueAlpha * trueAlpha * trueAlpha;
+			float easedAlpha = 3 * transitionAlpha * transitionAlpha - 2 * transitionAlpha * transitionAlpha * transitionAlpha;
 			Color color = GUI.color;
 			color.a = easedAlpha;
 			GUI.color = color;
