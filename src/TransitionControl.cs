@@ -274,7 +274,7 @@ public class TransitionControl : MonoBehaviour {
 				}
 				GUI.Box(new Rect( Screen.width/4f, 0, Screen.width/2f, Screen.height ), cIntro, introStyle);
 			}
-			string building = null;
+			string firstLetter = null;
 			variant = 0;
 			if (buildingCaption != -1) {
 				introStyle.fontSize = 80 * Screen.height / 1080;
@@ -359,13 +359,13 @@ public class TransitionControl : MonoBehaviour {
 						// ending added here. In that case the introWords lists above are still the
 						// ones from the caption 4 choices.
 						if (buildingCaption != 0 && buildingCaption != 1 && buildingCaption != 2 && buildingCaption != 3 && buildingCaption != 4) {
-							building = null;
+							firstLetter = null;
 							introWords = new string[] {"building","room","place","storage area","jungle","playground","habitat","structure","maze","office complex","company campus","workplace"};
 							introIndex *= introWords.Length;
 							thisChance = Random.Range(0, introWords.Length);
-							building = introWords[(int)thisChance].Substring(0, 1);
+							firstLetter = introWords[(int)thisChance].Substring(0, 1);
 							List<string> vowels = new List<string>{"a","e","i","o","u"};
-							if(vowels.IndexOf(building) != -1 && s.Substring(s.Length-3, 3) == " a ") {
+							if(vowels.IndexOf(firstLetter) != -1 && s.Substring(s.Length-3, 3) == " a ") {
 								s = s.Substring(0, s.Length-3) + " an ";
 							}
 							s += introWords[(int)thisChance];
